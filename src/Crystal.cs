@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// A crystal with 80 HP that spawns enemies on request until it is destroyed.
+/// </summary>
+public class Crystal : MonoBehaviour
+{
+	private void Start()
+	{
+		this.myAnim = base.GetComponent<Animator>();
+		this.HP = 80f;
+		// The child count at start is recorded, so any child added later, at that index, can be
+		// told to play its hit animation.
+		this.numOfChilds = base.transform.childCount;
+		int num = UnityEngine.Random.Range(0, this.baseSprite.Length);
+		this.sprite.sprite = this.baseSprite[num];
+		float x = 1f;
+		if (UnityEngine.Random.Range(0f, 1f) < 0.5f)
+		{
+			x = -1f;
+		}
+		this.sprite.transform.localScale = new Vector3(x, 1f, 1f);
+	}
+
+	public void SpawnEnemy()
+	{
+		if (!this.isDestroyed)
+		{
+			base.StartCoroutine("SpawnIEnum");
+		}
+	}
+
+	private IEnumerator SpawnIEnum()
+	{
+		this.myAnim.SetInteger("ActionNum", 2);
+		yield return new WaitForSeconds(0.2f);
+		this.myAnim.SetInteger("ActionNum", 0);
+		GameManager.instance.SpawnRandomEnemy(base.transform.position, null);
+		yield break;
+	}
+
+	private void OnTriggerEnter2D(Collider2D other)
+	{
+		if (other.CompareTag("PlayerProjectile") || other.CompareTag("PlayerProjectileRanged"))
+		{
+			if (this.isDestroyed)
+			{
+				return;
+			}
+			base.StopCoroutine("Hit");
+			base.StartCoroutine("Hit");
+			float num = 1f;
+			if (GameManager.instance.runSettings.currentRelics.Contains(31))
+			{
+				num = GameManager.instance.GetRelicValue(31);
+			}
+			// Relic 31 replaces the damage multiplier of 1 with its own value.
+			this.HP -= num * other.GetComponent<PlayerDamage>().ReturnDamage(base.transform.position).x;
+		}
+	}
+
+	private IEnumerator Hit()
+	{
+		if (base.transform.childCount > this.numOfChilds)
+		{
+			base.transform.GetChild(this.numOfChilds).GetComponent<Animator>().SetInteger("ActionNum", 1);
+		}
+		// A hit cancels a spawn still in its wind-up.
+		base.StopCoroutine("SpawnIEnum");
+		this.myAnim.SetInteger("ActionNum", 1);
+		yield return new WaitForEndOfFrame();
+		this.myAnim.SetInteger("ActionNum", 0);
+		if (this.HP <= 0f)
+		{
+			this.myAnim.SetInteger("ActionNum", 3);
+			this.isDestroyed = true;
+			if (!this.isTutorialCrystal)
+			{
+				base.GetComponentInParent<GM_Crystals>().CrystalDestroyed(base.transform.position);
+				// Only values 1 or 2 drop coins, so coins drop with a 2 in 7 chance.
+				int num = UnityEngine.Random.Range(-4, 3);
+				if (num > 0)
+				{
+					Currency component = GameManager.instance.GetComponent<Currency>();
+					Vector3 position = base.transform.position;
+					component.SpawnCoins(position, num);
+				}
+				GameManager.instance.statCounter.StatChange(57, 1);
+			}
+		}
+		yield break;
+	}
+
+	public GameObject[] enemies;
+
+	private Animator myAnim;
+
+	public float HP;
+
+	public bool isDestroyed;
+
+	public bool isTutorialCrystal;
+
+	private int numOfChilds;
+
+	public Sprite[] baseSprite;
+
+	public SpriteRenderer sprite;
+}
