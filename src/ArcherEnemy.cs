@@ -56,7 +56,7 @@ public class ArcherEnemy : EnemyBase
         {
             transform.localScale = new Vector3(1, 1, 1);
         }
-        PreAttackFlash();
+        StartCoroutine(PreAttackFlash());
     }
     /// <summary>
     /// Presumably started once the pre-attack flash ends; it can't be interrupted by stagger while

@@ -184,7 +184,7 @@ public class CameraController : MonoBehaviour
 		}
 	}
 
-	public void ScreenShake(float duration, float magnitude)
+	public void ScreenShake(float duration, float magnitude = 0.2f)
 	{
 		if (canTriggerShaking)
 		{

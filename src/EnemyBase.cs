@@ -461,7 +461,7 @@ public class EnemyBase : MonoBehaviour
 		}
 	}
 
-	public void Hit(float damage, Vector3 pushbackDir, List<int> damageIdList, bool wasItCrit)
+	public void Hit(float damage, Vector3 pushbackDir, List<int> damageIdList, bool wasItCrit = false)
 	{
 		// The custom damage hook runs before the alive and damage checks, so it also fires for
 		// hits that do nothing.

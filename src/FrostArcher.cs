@@ -71,7 +71,7 @@ public class FrostArcher : EnemyBase
             transform.localScale = new Vector3(1, 1, 1);
         }
 
-        PreAttackFlash();
+        StartCoroutine(PreAttackFlash());
     }
 
     private IEnumerator ExecuteAttackIEnum()

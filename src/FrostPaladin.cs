@@ -67,7 +67,7 @@ public class FrostPaladin : EnemyBase
             transform.localScale = new Vector3(1, 1, 1);
         }
 
-        PreAttackFlash();
+        StartCoroutine(PreAttackFlash());
     }
 
     private IEnumerator ExecuteAttackIEnum()

@@ -1470,7 +1470,7 @@ public class GameManager : MonoBehaviour
     }
     #endregion
     #region Enemy spawning
-    public void SpawnRandomEnemy(Vector3 spawnPosition, Transform parent)
+    public void SpawnRandomEnemy(Vector3 spawnPosition, Transform parent = null)
     {
         // The roll is shared across the branches. On each floor, about 15% of rolls pick the elite
         // type, 15% the second, 15% the third, and 55% the basic type.
@@ -1601,7 +1601,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    public void SpawnEnemyFromCurrentFloor(int enemyID, Vector3 spawnPosition, Transform parent)
+    public void SpawnEnemyFromCurrentFloor(int enemyID, Vector3 spawnPosition, Transform parent = null)
     {
 
         GameObject spawnedEnemy;

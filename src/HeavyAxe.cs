@@ -311,7 +311,7 @@ public class HeavyAxe : MonoBehaviour
     /// </summary>
     private IEnumerator ReviveInum()
     {
-        GameManager.instance.EnemyRevived(4);
+        GameManager.instance.EnemyRevived(3);
         ParticleSystem.EmissionModule emission = reviveParticles.emission;
         emission.enabled = true;
         isMidAttack = true;

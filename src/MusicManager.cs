@@ -121,7 +121,7 @@ public class MusicManager : MonoBehaviour {
             }
         }
     }
-    public void StopMusic(float fadeTime)
+    public void StopMusic(float fadeTime = 2f)
     {
         IntroloopPlayer.Instance.StopFade(fadeTime);
     }

@@ -55,7 +55,7 @@ public class PlayerHealth : MonoBehaviour
     /// Positive amounts heal and negative amounts damage each pool; the values are added to run
     /// settings directly, and only regular health is clamped to max.
     /// </summary>
-    public void HealthChange(int amountHP, int soulAmountHP,int temporaryAmountHP)
+    public void HealthChange(int amountHP, int soulAmountHP = 0,int temporaryAmountHP = 0)
     {
         if (GameManager.instance.runSettings.currentRelics.Contains(86))
         {
@@ -327,7 +327,7 @@ public class PlayerHealth : MonoBehaviour
         if(other.CompareTag("PlayerModifier") && !isDamaged && !playerAttack.isRolling && !playerAttack.playerStunned)
         {
             PlayerModifierAoe playerModifer = other.GetComponent<PlayerModifierAoe>();
-            if(playerModifer.modifierType == PlayerModifierAoe.PlayerModiferType.FROST)
+            if(playerModifer.modifierType == PlayerModifierAoe.ModifierType.Frost)
             {
                 GetFrosted(playerModifer.effectStrenght);
             }

@@ -131,7 +131,7 @@ public class PlayerLevelManager : MonoBehaviour
         }
     }
 
-    public void SpawnExperience(Vector3 spawnPosition, bool bossSpawn, bool roomClearReward)
+    public void SpawnExperience(Vector3 spawnPosition, bool bossSpawn, bool roomClearReward = false)
     {
         if (GameManager.instance.runSettings.currentPlayerLevel >= GameManager.instance.runSettings.playerMaxLevel)
         {

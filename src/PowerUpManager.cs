@@ -22,7 +22,7 @@ public class PowerUpManager : MonoBehaviour
     /// Drops stop once more than two health points have spawned since ResetValues, unless
     /// overrideLimit is set; a 2x drop counts as two.
     /// </summary>
-    public void DropHealth(Vector3 spawnPosition, bool overrideLimit)
+    public void DropHealth(Vector3 spawnPosition, bool overrideLimit = false)
     {
         if(healthsSpawned > 2 && overrideLimit == false)
         {

@@ -35,7 +35,7 @@ public class ProckedRelics : MonoBehaviour
         }
     }
 
-    public void RelicProcked(int relicID, float duration)
+    public void RelicProcked(int relicID, float duration = 2f)
     {
         // The strip holds at most 15 relics. A new relic evicts the oldest, and a repeat is moved
         // to the end, restarting its fade. Both lists are kept index-aligned.

@@ -30,7 +30,7 @@ public class SkillSlot : MonoBehaviour {
         var avaliableSkillList = GameManager.instance.runSettings.equipedGems;
 
         bool contain = false;
-        for(int i = 0; i < avaliableSkillList.Count; i++) {
+        for(int i = 0; i < avaliableSkillList.Length; i++) {
             // Equipped gem ids are one higher than skillNum, so gem 1 enables skill 0.
             if(avaliableSkillList[i] - 1 == skillNum) {
                 contain = true;

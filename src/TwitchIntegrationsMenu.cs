@@ -109,8 +109,8 @@ public class TwitchIntegrationsMenu : MonoBehaviour {
             GameManager.instance.saveLoad.twitchPassword = OauthPasswordInput.text;
 
             GameManager.instance.twitch.credentials = new TwitchCredentials {
-                ChannelName = userNameInput.text.ToLower(),
-                Username = channelNameInput.text.ToLower(),
+                ChannelName = channelNameInput.text.ToLower(),
+                Username = userNameInput.text.ToLower(),
                 Password = OauthPasswordInput.text //Needs https://twitchapps.com/tmi/ website connected to a Twitch account - see on website for further instructions
             };
 
