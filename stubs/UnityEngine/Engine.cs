@@ -135,7 +135,7 @@ namespace UnityEngine
             if (c is Behaviour b && b.isActiveAndEnabled && !c.enabledHandled)
             {
                 c.enabledHandled = true;
-                if (c is MonoBehaviour) Send(c, "OnEnable", null, false);
+                Send(c, "OnEnable", null, false);
             }
         }
         static void Deactivate(GameObject go)
@@ -148,7 +148,7 @@ namespace UnityEngine
             if (c is Behaviour && c.enabledHandled)
             {
                 c.enabledHandled = false;
-                if (c is MonoBehaviour) Send(c, "OnDisable", null, false);
+                Send(c, "OnDisable", null, false);
             }
             if (stopCoroutines && c is MonoBehaviour mb) { foreach (var co in mb.coroutines.ToList()) co.Stop(); }
         }

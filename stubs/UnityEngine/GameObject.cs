@@ -53,6 +53,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(t);
             c.gameObject = this;
+            InitSerialized(c);
             if (c is RectTransform rt && tr.GetType() == typeof(Transform)) { ReplaceTransform(rt); return rt; }
             components.Add(c);
             Engine.ComponentAdded(c);

@@ -138,6 +138,29 @@ namespace UnityEngine
             return fieldCache[t] = list.ToArray();
         }
 
+        /// <summary>As Unity's serializer does for a new component: null strings, lists, arrays and [Serializable]
+        /// objects among the serialized fields become empty ones.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var fi in CopiedFields(o.GetType()))
+            {
+                if (fi.DeclaringType.Assembly == typeof(Object).Assembly || fi.GetValue(o) != null) continue;
+                Type t = fi.FieldType;
+                object v = null;
+                if (t == typeof(string)) v = "";
+                else if (t.IsArray && t.GetArrayRank() == 1) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (!t.IsValueType && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+                         && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    v = Activator.CreateInstance(t);
+                    InitSerialized(v, depth + 1);
+                }
+                if (v != null) fi.SetValue(o, v);
+            }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (var fi in CopiedFields(src.GetType()))

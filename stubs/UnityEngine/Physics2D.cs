@@ -184,6 +184,8 @@ namespace UnityEngine
                 if (rb.angularVelocity != 0 && !rb.freezeRotation) rb.transform.Rotate(0, 0, rb.angularVelocity * dt);
                 if (rb.bodyType == RigidbodyType2D.Dynamic && rb.drag > 0) rb.velocity *= 1f / (1f + rb.drag * dt);
             }
+            foreach (var body in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
+                if (!body.isKinematic) body.transform.position += body.velocity * dt;
             var live = colliders.Where(c => c.Live).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < live.Count; i++)
@@ -337,6 +339,25 @@ namespace UnityEngine
             t = tmin;
             n = axis == 0 ? new Vector2(sign, 0) : axis == 1 ? new Vector2(0, sign) : -d;
             return true;
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+    /// <summary>The 3D body, for the Input System sample's projectile: velocity moves it each fixed step.</summary>
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public float mass = 1f;
+        public bool isKinematic;
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force
+                      : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force * Time.fixedDeltaTime / mass;
         }
     }
 }

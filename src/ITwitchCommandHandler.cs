@@ -1,0 +1,7 @@
+/// <summary>
+/// A chat command that CommandCollection runs by name.
+/// </summary>
+public interface ITwitchCommandHandler
+{
+    void HandleCommmand(TwitchCommandData data);
+}

@@ -1,0 +1,206 @@
+// Stand-in for Unity's UnityEngine.UI components (Graphic, Text, Image, Selectable, Button, Toggle, Slider, Dropdown,
+// InputField, ScrollRect, layout groups, Outline): they hold their values and raise their events when a value is set or a
+// button is clicked or submitted. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] Material m_Material;
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public virtual Material material { get => m_Material; set => m_Material = value; }
+        /// <summary>The object's RectTransform, or null when the object has a plain Transform.</summary>
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] Sprite m_Sprite;
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        [SerializeField] float m_FillAmount = 1f;
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+    }
+
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
+    }
+
+    /// <summary>Base of the controls: interactable, and Select() makes it the current EventSystem's selection.</summary>
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] bool m_Interactable = true;
+        public SpriteState spriteState;
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public virtual bool IsInteractable() => m_Interactable && isActiveAndEnabled;
+
+        public virtual void Select()
+        {
+            var es = EventSystem.current;
+            if (es == null || es.alreadySelecting) return;
+            es.SetSelectedGameObject(gameObject);
+        }
+    }
+
+    /// <summary>onClick is raised by OnPointerClick and OnSubmit while the button is interactable (and by onClick.Invoke()).</summary>
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        [NonSerialized] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        void Press() { if (IsInteractable()) m_OnClick.Invoke(); }
+        public virtual void OnPointerClick(PointerEventData eventData) => Press();
+        public virtual void OnSubmit(BaseEventData eventData) => Press();
+    }
+
+    /// <summary>isOn raises onValueChanged when it changes; SetIsOnWithoutNotify does not; a click or submit flips it.</summary>
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        [NonSerialized] public ToggleEvent onValueChanged = new ToggleEvent();
+        [SerializeField] bool m_IsOn = true;
+        public bool isOn { get => m_IsOn; set => Set(value, true); }
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        void Set(bool value, bool notify)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (notify) onValueChanged.Invoke(m_IsOn);
+        }
+        void Flip() { if (IsInteractable()) isOn = !isOn; }
+        public virtual void OnPointerClick(PointerEventData eventData) => Flip();
+        public virtual void OnSubmit(BaseEventData eventData) => Flip();
+    }
+
+    /// <summary>value is clamped to minValue..maxValue (rounded when wholeNumbers) and raises onValueChanged when it changes.</summary>
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        [NonSerialized] public SliderEvent onValueChanged = new SliderEvent();
+        [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
+        [SerializeField] bool m_WholeNumbers;
+
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
+        public virtual float value { get => m_Value; set => Set(value, true); }
+        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
+
+        void Set(float input, bool notify)
+        {
+            float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (notify) onValueChanged.Invoke(v);
+        }
+    }
+
+    /// <summary>value raises onValueChanged and shows the chosen option's text in captionText.</summary>
+    public class Dropdown : Selectable
+    {
+        [Serializable] public class OptionData
+        {
+            public string text;
+            public Sprite image;
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+        }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        [NonSerialized] public DropdownEvent onValueChanged = new DropdownEvent();
+        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] int m_Value;
+        public Text captionText;
+        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
+        public int value { get => m_Value; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+        // Instantiate copies the options list by reference; each dropdown takes its own copy when it wakes.
+        protected virtual void Awake() { m_Options = m_Options.ConvertAll(o => new OptionData(o.text, o.image)); }
+
+        void Set(int input, bool notify)
+        {
+            int v = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
+            if (m_Value == v) return;
+            m_Value = v;
+            RefreshShownValue();
+            if (notify) onValueChanged.Invoke(m_Value);
+        }
+        public void RefreshShownValue()
+        {
+            if (captionText != null) captionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
+        }
+        public void AddOptions(List<string> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
+        public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
+        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+    }
+
+    /// <summary>text raises onValueChanged when it changes; OnSubmit raises onEndEdit.</summary>
+    public class InputField : Selectable, ISubmitHandler
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [NonSerialized] public OnChangeEvent onValueChanged = new OnChangeEvent();
+        [NonSerialized] public SubmitEvent onEndEdit = new SubmitEvent();
+        [SerializeField] string m_Text = "";
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                string v = value ?? "";
+                if (m_Text == v) return;
+                m_Text = v;
+                onValueChanged.Invoke(m_Text);
+            }
+        }
+        public virtual void OnSubmit(BaseEventData eventData) { if (IsInteractable()) onEndEdit.Invoke(m_Text); }
+    }
+
+    /// <summary>Holds its scroll position (0..1 each way, clamped); setting the position raises onValueChanged.</summary>
+    public class ScrollRect : UIBehaviour
+    {
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        [NonSerialized] public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        [SerializeField] Vector2 m_Position = new Vector2(0, 1);
+        public Vector2 normalizedPosition
+        {
+            get => m_Position;
+            set
+            {
+                var v = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
+                if (v == m_Position) return;
+                m_Position = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    /// <summary>Layout groups: enabled only; no layout is computed.</summary>
+    public abstract class LayoutGroup : UIBehaviour { }
+    public class HorizontalLayoutGroup : LayoutGroup { }
+    public class VerticalLayoutGroup : LayoutGroup { }
+    public class GridLayoutGroup : LayoutGroup { }
+
+    public class Shadow : UIBehaviour
+    {
+        public Color effectColor = new Color(0, 0, 0, 0.5f);
+    }
+    public class Outline : Shadow { }
+}
