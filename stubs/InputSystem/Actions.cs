@@ -451,7 +451,7 @@ namespace UnityEngine.InputSystem
                 foreach (var b in a.bindings)
                     if (b.overridePath != null || b.overrideInteractions != null)
                         list.Add(new { action = a.actionMap.name + "/" + a.name, id = b.id.ToString(), path = b.overridePath ?? "", interactions = b.overrideInteractions ?? "", processors = "" });
-            return JsonSerializer.Serialize(new { bindings = list });
+            return JsonSerializer.Serialize(new { bindings = list }, new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
         /// <summary>Applies overrides written by SaveBindingOverridesAsJson, matched by binding id (others first removed unless told not to).</summary>

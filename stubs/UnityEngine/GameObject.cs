@@ -249,6 +249,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type t)
         {
             var so = (ScriptableObject)Activator.CreateInstance(t);
+            InitSerialized(so);
             Engine.Send(so, "Awake", null, false);
             Engine.Send(so, "OnEnable", null, false);
             return so;

@@ -149,8 +149,8 @@ namespace UnityEngine
                 Type t = fi.FieldType;
                 object v = null;
                 if (t == typeof(string)) v = "";
-                else if (t.IsArray && t.GetArrayRank() == 1) v = Array.CreateInstance(t.GetElementType(), 0);
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (t.IsArray && t.GetArrayRank() == 1 && !Nested(t.GetElementType())) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && !Nested(t.GetGenericArguments()[0])) v = Activator.CreateInstance(t);
                 else if (!t.IsValueType && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
                          && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
                 {
@@ -160,6 +160,8 @@ namespace UnityEngine
                 if (v != null) fi.SetValue(o, v);
             }
         }
+
+        static bool Nested(Type t) => t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {

@@ -1,0 +1,76 @@
+// The objects of the game's first scene, created in code as the scene would hold them: the GameManager object with the
+// components that its Awake and Start read, and the splash screen with its two objects.
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Assets.SimpleLocalization;
+
+public static class FirstScene
+{
+    /// <summary>The GameManager object, kept across scenes. Its Awake runs when the object is activated.</summary>
+    public static GameManager CreateGameManager(bool isSteamBuild = false)
+    {
+        var holder = new GameObject("GameManager");
+        holder.SetActive(false);
+        var gm = holder.AddComponent<GameManager>();
+        gm.isSteamBuild = isSteamBuild;
+        gm.saveLoad = holder.AddComponent<SaveLoad>();
+        gm.statCounter = holder.AddComponent<StatCounter>();
+        gm.runSettings = ScriptableObject.CreateInstance<RunSettings>();
+        gm.playerInput = holder.AddComponent<PlayerInput>();
+        gm.playerInput.actions = InputActionAsset.CreateGameActions();
+        holder.AddComponent<Fading>();
+        gm.musicManager = holder.AddComponent<MusicManager>();
+        gm.musicManager.mixer = new AudioMixer();
+        gm.steamIntegration = holder.AddComponent<SteamIntegration>();
+        gm.twitch = holder.AddComponent<TwitchChat>();
+
+        // The loading canvas prefab: GameManager.Awake instantiates it when no LevelLoader exists yet.
+        var loadingCanvas = new GameObject("LoadingCanvas");
+        loadingCanvas.SetActive(false);
+        loadingCanvas.AddComponent<Canvas>();
+        loadingCanvas.AddComponent<LevelLoader>();
+        var prefab = Object.Instantiate(loadingCanvas);
+        Object.DestroyImmediate(loadingCanvas);
+        prefab.name = "LoadingCanvas";
+        Object.DontDestroyOnLoad(prefab);
+        gm.loadingCanvas = prefab;
+        prefab.SetActive(false);
+        gm.loadingCanvas = prefab;
+
+        holder.SetActive(true);
+        return gm;
+    }
+
+    /// <summary>The splash screen: object 0 is the first-launch language menu, object 1 the one that follows it.</summary>
+    public static SplashScreen CreateSplashScreen(out LocalizationChanger languageMenu)
+    {
+        var splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
+        var menu = new GameObject("FirstLocalizationMenu");
+        menu.SetActive(false);
+        menu.transform.SetParent(splash.transform);
+        languageMenu = menu.AddComponent<LocalizationChanger>();
+        languageMenu.firstLocalizationMenu = true;
+        languageMenu.splashScreen = splash;
+        foreach (var language in Languages)
+        {
+            var button = new GameObject(language).AddComponent<Button>();
+            button.transform.SetParent(menu.transform);
+            var changer = languageMenu;
+            var method = typeof(LocalizationChanger).GetMethod("ChangeTo" + language.Replace("Brazilian Portuguese", "BrazPort").Replace(" ", ""));
+            button.onClick.AddListener(() => method.Invoke(changer, null));
+            if (languageMenu.firstButton == null) languageMenu.firstButton = button;
+        }
+        var next = new GameObject("PressAnyKey");
+        next.SetActive(false);
+        next.transform.SetParent(splash.transform);
+        splash.objects = new[] { menu, next };
+        // The scene reads the sheet before the texts localize (Example.Awake in the scene).
+        new GameObject("Localization").AddComponent<Example>();
+        return splash;
+    }
+
+    public static readonly string[] Languages =
+        { "English", "Brazilian Portuguese", "Spanish", "German", "Simplified Chinese", "Japanese", "Traditional Chinese", "Korean" };
+}
