@@ -9,12 +9,11 @@ using Assets.SimpleLocalization;
 public static class FirstScene
 {
     /// <summary>The GameManager object, kept across scenes. Its Awake runs when the object is activated.</summary>
-    public static GameManager CreateGameManager(bool isSteamBuild = false)
+    public static GameManager CreateGameManager(System.Action<GameManager> beforeAwake = null)
     {
         var holder = new GameObject("GameManager");
         holder.SetActive(false);
         var gm = holder.AddComponent<GameManager>();
-        gm.isSteamBuild = isSteamBuild;
         gm.saveLoad = holder.AddComponent<SaveLoad>();
         gm.statCounter = holder.AddComponent<StatCounter>();
         gm.runSettings = ScriptableObject.CreateInstance<RunSettings>();
@@ -27,18 +26,11 @@ public static class FirstScene
         gm.twitch = holder.AddComponent<TwitchChat>();
 
         // The loading canvas prefab: GameManager.Awake instantiates it when no LevelLoader exists yet.
-        var loadingCanvas = new GameObject("LoadingCanvas");
-        loadingCanvas.SetActive(false);
-        loadingCanvas.AddComponent<Canvas>();
-        loadingCanvas.AddComponent<LevelLoader>();
-        var prefab = Object.Instantiate(loadingCanvas);
-        Object.DestroyImmediate(loadingCanvas);
-        prefab.name = "LoadingCanvas";
-        Object.DontDestroyOnLoad(prefab);
-        gm.loadingCanvas = prefab;
-        prefab.SetActive(false);
-        gm.loadingCanvas = prefab;
+        gm.loadingCanvas = Engine.NewPrefab("LoadingCanvas");
+        gm.loadingCanvas.AddComponent<Canvas>();
+        gm.loadingCanvas.AddComponent<LevelLoader>();
 
+        beforeAwake?.Invoke(gm);
         holder.SetActive(true);
         return gm;
     }

@@ -54,9 +54,8 @@ namespace Pathfinding
         public NavGraph AddGraph(Type type)
         {
             var g = (NavGraph)Activator.CreateInstance(type);
-            int free = Array.IndexOf(graphs, null);
-            if (free < 0) { Array.Resize(ref graphs, graphs.Length + 1); free = graphs.Length - 1; }
-            graphs[free] = g;
+            Array.Resize(ref graphs, graphs.Length + 1);
+            graphs[graphs.Length - 1] = g;
             return g;
         }
 

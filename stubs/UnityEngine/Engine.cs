@@ -83,6 +83,10 @@ namespace UnityEngine
             Time.frameCount++;
         }
 
+        /// <summary>A prefab: an object outside every scene, whose components wake only in its copies (Instantiate).
+        /// Children made with NewPrefab too and parented to it belong to it.</summary>
+        public static GameObject NewPrefab(string name) => new GameObject(name, false);
+
         // ---- objects ----
         internal static IEnumerable<GameObject> LiveObjects() => all.Where(g => !g.destroyed).ToList();
         internal static IEnumerable<GameObject> Roots() => all.Where(g => !g.destroyed && g.transform.parent == null).ToList();
