@@ -178,7 +178,8 @@ namespace UnityEngine
             if (v is Object uo) return map.TryGetValue(uo, out var m) ? m : uo;
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate) return v;
-            if (shallow) return v;
+            bool serializableClass = !t.IsValueType && !(v is IList) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null;
+            if (shallow && !serializableClass) return v;
             if (v is Array arr)
             {
                 var na = Array.CreateInstance(t.GetElementType(), arr.Length);
