@@ -14,9 +14,12 @@ public class TwitchChat : MonoBehaviour
     public TcpClient _twitchClient; //used for connecting to Twitch and listening for events
     StreamReader _reader; //listen
     StreamWriter _writer; //write
+    System.Threading.Tasks.Task<string> _nextLine; //the line being read in the background
     public TwitchCredentials credentials;
     public TwitchIntegrationsMenu twitchMenu;
     public bool hasConnected;
+    public string host = "irc.chat.twitch.tv"; //the chat server; tests point it at a local one
+    public int port = 6667;
 
     [Header("TWITCH OPTIONS")]
     public bool chatPicksRelics;
@@ -119,9 +122,10 @@ public class TwitchChat : MonoBehaviour
         _commands = commands;
         // The constructor connects synchronously to the plain-text IRC port. Until the connection
         // succeeds it blocks the main thread, and it throws if the connection fails.
-        _twitchClient = new TcpClient("irc.chat.twitch.tv", 6667);
+        _twitchClient = new TcpClient(host, port);
 
         _reader = new StreamReader(_twitchClient.GetStream());
+        _nextLine = null;
         _writer = new StreamWriter(_twitchClient.GetStream());
 
         // Login lines are buffered and sent together by Flush. PASS has to come before NICK and
@@ -135,10 +139,14 @@ public class TwitchChat : MonoBehaviour
 
     void ReadChat()
     {
-        // Checking Available keeps ReadLine from blocking the frame when no data has arrived.
-        if (_twitchClient.Available > 0)
+        // The line is read in the background, so the frame never waits for data, and lines that the
+        // reader has already buffered are handled too. At the end of the stream the read gives null.
+        if (_nextLine == null)
+            _nextLine = _reader.ReadLineAsync();
+        if (_nextLine.IsCompleted && _nextLine.Result != null)
         {
-            var msg = _reader.ReadLine();
+            var msg = _nextLine.Result;
+            _nextLine = null;
             Debug.Log(msg);
             // The server's welcome line marks the login as successful, which enables automatic
             // reconnects.
