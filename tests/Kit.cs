@@ -34,8 +34,8 @@ public abstract class EngineTest : IDisposable
     public static void FillSceneData(GameManager gm)
     {
         const int relics = 261;
-        gm.relicNamesAndDescriptions = Enumerable.Range(0, relics).Select(i => "Relic " + i + "\nDescription of relic " + i + " {0}\n1\n2\nFlavour " + i).ToArray();
-        gm.relicCurseDescriptions = Enumerable.Range(0, relics).Select(i => "Curse of relic " + i + " {0}").ToArray();
+        gm.relicNamesAndDescriptions = Enumerable.Range(0, relics).Select(i => "Relic " + i + "\nDescription of relic " + i + " [[num]]\n2\nFlavour " + i).ToArray();
+        gm.relicCurseDescriptions = Enumerable.Range(0, relics).Select(i => "Curse of relic " + i + " [[num]]").ToArray();
         gm.relicNormalValues = Enumerable.Repeat(1f, relics).ToArray();
         gm.relicCursedValues = Enumerable.Repeat(1f, relics).ToArray();
         gm.relicSprites = Enumerable.Range(0, relics).Select(i => new Sprite { name = "relic" + i }).ToArray();
