@@ -47,6 +47,14 @@ public class ActivateDialogue : MonoBehaviour
         }
     }
 
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        if (other.name == "Player")
+        {
+            waitForPress = true;
+        }
+    }
+
     private void OnTriggerExit2D(Collider2D other)
     {
         if (other.name == "Player")

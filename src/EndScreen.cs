@@ -63,8 +63,8 @@ public class EndScreen : MonoBehaviour
                 exclusiveBuildObject.SetActive(true);
 
             }
-            // Overwrites rather than keeps the maximum, so an easier win lowers the record.
-            GameManager.instance.saveLoad.highestBeatenDifficulty = GameManager.instance.runSettings.currentDifficultyScore;
+            // Keeps the maximum, so an easier win does not lower the record.
+            GameManager.instance.saveLoad.highestBeatenDifficulty = Mathf.Max(GameManager.instance.saveLoad.highestBeatenDifficulty, GameManager.instance.runSettings.currentDifficultyScore);
 
             if (GameManager.instance.isSteamBuild)
             {

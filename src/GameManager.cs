@@ -330,6 +330,8 @@ public class GameManager : MonoBehaviour
         Cursor.lockState = CursorLockMode.Confined;
         saveLoad.AwakeCall();
         runSettings.OnEnableCall();
+        // The zoom chosen in the settings (PlayerPrefsChanger "CameraZoom") is kept in PlayerPrefs.
+        camSizeMode = PlayerPrefs.GetInt("CameraZoom");
 
         // This runs last so the prologue reset overwrites whatever the save had just loaded.
         LockStuffForPrologueBuild();

@@ -14,8 +14,8 @@ namespace UnityEngine.UI
         [SerializeField] Material m_Material;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
-        /// <summary>The object's RectTransform, or null when the object has a plain Transform.</summary>
-        public RectTransform rectTransform => transform as RectTransform;
+        /// <summary>The object's RectTransform; added when the object has a plain Transform, as Unity adds it with the graphic.</summary>
+        public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
     }
 
     public abstract class MaskableGraphic : Graphic { }
