@@ -37,6 +37,11 @@ namespace UnityEngine
             pendingScene = null; fixedAccumulator = 0;
             Time.ResetClock();
             Application.quitRequested = false;
+            Application.targetFrameRate = -1;
+            Screen.ResetState();
+            QualitySettings.vSyncCount = 1;
+            Cursor.visible = true;
+            Cursor.lockState = CursorLockMode.None;
             if (dataFolder != null) Application.SetDataFolder(dataFolder);
             PlayerPrefs.Load();
             SceneManager.ResetScenes(sceneName);

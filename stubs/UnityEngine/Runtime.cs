@@ -199,6 +199,7 @@ namespace UnityEngine
         public static bool fullScreen = true;
         public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
         public static float dpi => 96f;
+        internal static void ResetState() { current = list[2]; fullScreen = true; fullScreenMode = FullScreenMode.FullScreenWindow; }
         public static void SetResolution(int w, int h, bool full) { current = Make(w, h); fullScreen = full; }
         public static void SetResolution(int w, int h, FullScreenMode mode) { current = Make(w, h); fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
         public static void SetResolution(int w, int h, FullScreenMode mode, RefreshRate rate) => SetResolution(w, h, mode);
