@@ -102,7 +102,7 @@ namespace UnityEngine
                 if (go.destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
                 if (t.IsInstanceOfType(go)) { yield return go; continue; }
                 foreach (var c in go.components.ToList())
-                    if (!c.destroyed && t.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) yield return c;
+                    if (!c.destroyed && t.IsInstanceOfType(c)) yield return c;
             }
         }
 
