@@ -379,6 +379,7 @@ public class BetweenRunsTests : EngineTest
             foreach (var id in gm.modifierRelics) gm.modifierDifficultyScores[id] = 20;
             gm.modifierDifficultyScores[239] = 100;
             gm.modifierDifficultyScores[248] = -10;
+            for (int i = 0; i < gm.relicNamesAndDescriptions.Length; i++) gm.relicNamesAndDescriptions[i] = "Relic " + i + "\nDescription\n-\nFlavour";
             foreach (var r in ShopRarities) gm.relicNamesAndDescriptions[r.Key] = "Relic " + r.Key + "\nDescription\n" + r.Value + "\nFlavour";
             beforeAwake?.Invoke(gm);
         });
