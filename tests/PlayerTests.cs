@@ -63,7 +63,7 @@ public static class PlayerKit
     }
 
     /// <summary>The run scene's objects that the player needs, then the player. Returns the player object.</summary>
-    public static GameObject CreatePlayer(GameManager gm, System.Action<GameManager> runSetup = null, int outfit = 0)
+    public static GameObject CreatePlayer(GameManager gm, System.Action<GameManager> runSetup = null, int outfit = 0, System.Action<GameObject> playerSetup = null)
     {
         // The collision matrix: the pickup colliders meet only pickups, the feet only lava.
         OnlyMeets("PlayerPickup", "Pickup");
@@ -104,7 +104,7 @@ public static class PlayerKit
         SetField(pooler, "playerMuzzle", muzzle);
         var squirt = Prefab("BloodSquirt").AddComponent<SpriteChanger>();
         squirt.isPooled = true;
-        squirt.sprites = new[] { new Sprite() };
+        squirt.sprites = new[] { new Sprite(), new Sprite() };
         squirt.spriteRenderer = squirt.gameObject.AddComponent<SpriteRenderer>();
         SetField(pooler, "bloodSquirts", Enumerable.Repeat(squirt, 5).ToArray());
         Engine.Frames(1);
@@ -253,6 +253,7 @@ public static class PlayerKit
         rolling.audioSource = ball.AddComponent<AudioSource>();
         ball.SetActive(false);
 
+        playerSetup?.Invoke(player); // the scene's own fields on the player's components
         player.SetActive(true);
         Engine.Frames(2);
         return player;
@@ -403,7 +404,7 @@ public class PlayerTests : EngineTest
 
     // ---- J22 damage dealt ----
 
-    static EnemyBase NewEnemy(Vector3 at, float hp = 100)
+    internal static EnemyBase NewEnemy(Vector3 at, float hp = 100)
     {
         var go = PlayerKit.Obj("Enemy", null, "Enemy");
         go.SetActive(false);
