@@ -1,0 +1,940 @@
+// J37-J43 room modes: protection statue, charge statue, gold challenge, relic-hunt traps, push pillars, cleric challenge,
+// props and traps. Each mode starts where the scene starts it (the instructions' startEvent method), spawns its enemies
+// through GameManager on the A* stand-in's walkable nodes, and ends in Stairs.RoomCleared.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Pathfinding;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class RoomModeTests : EngineTest
+{
+    GameManager gm;
+    GameObject player;
+    Stairs stairs;
+
+    // ---- the room: game manager with its run parts, pools, sounds, A* graphs, stairs and a small player ----
+
+    void Room(int floor = 1, bool bigRoom = false, string scene = null)
+    {
+        if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); Frames(1); }
+        gm = NewGameManager(g =>
+        {
+            g.currency = g.gameObject.AddComponent<Currency>();
+            g.powerUpManager = g.gameObject.AddComponent<PowerUpManager>();
+            foreach (var f in new[] { "normalHealthDrop", "soulHealthDrop", "temporaryHealthDrop", "normal2xHealthDrop", "soul2xHealthDrop", "temporary2xHealthDrop" })
+                Set(g.powerUpManager, f, Engine.NewPrefab(f));
+            g.energyDrop = Engine.NewPrefab("EnergyDrop");
+            g.targetIndicator = Engine.NewPrefab("TargetIndicator");
+            g.targetIndicator.AddComponent<Animator>();
+        });
+        var pooler = new GameObject("Pooler").AddComponent<Pooler>();
+        Set(pooler, "coin", PooledCoin("Coin"));
+        Set(pooler, "experience", PooledCoin("Experience"));
+        var blood = Engine.NewPrefab("BloodSplatter");
+        var spatter = blood.AddComponent<BloodSpatter>();
+        blood.AddComponent<Rigidbody2D>(); blood.AddComponent<Animator>(); blood.AddComponent<SortingLayerControll>();
+        spatter.spriteRenderer = blood.AddComponent<SpriteRenderer>();
+        Set(pooler, "bloodSplater", spatter);
+        Set(pooler, "smallPuff", Puff("SmallPuff"));
+        Set(pooler, "bloodSquirts", Enumerable.Range(0, 5).Select(i => Puff("Squirt" + i)).ToArray());
+        var debris = Engine.NewPrefab("PropDebris").AddComponent<PropDebris>();
+        debris.body2D = debris.gameObject.AddComponent<Rigidbody2D>();
+        debris.spriteRenderer = debris.gameObject.AddComponent<SpriteRenderer>();
+        Set(pooler, "propDebris", debris);
+        Frames(1);
+
+        // the run as the locker room starts it, on the given floor
+        gm.modifierRelics ??= new int[0];
+        gm.SetNewRunSettings(false);
+        gm.runSettings.currentRelics = new List<int>();
+        gm.runSettings.levelNumber = floor;
+        gm.runSettings.playerMaxLevel = 10;
+        // four rooms of the floor map, the first one being played: progression 0.25 (no boss preview yet)
+        gm.runSettings.dungeonLevels = Enumerable.Range(1, 4).Select(i => new[] { i, 1, 1, 1, bigRoom ? 1 : 0, 0, 0 }).ToList();
+        gm.runSettings.currentRoom = 0;
+        new GameObject("LevelBar").AddComponent<PlayerLevelManager>().enabled = false;
+        gm.collectableCloset = new GameObject("CollectableCloset").AddComponent<CollectableCloset>();
+
+        var sounds = new GameObject("GameSoundEffects");
+        for (int i = 0; i < 3; i++) new GameObject("Source" + i).AddComponent<AudioSource>().transform.SetParent(sounds.transform);
+        gm.soundEffetcs = sounds.AddComponent<GameSoundEffects>();
+
+        // the room's A* object: small room, big-room walls and 3x3 traps, one size, walls block
+        var astar = new GameObject("A*").AddComponent<AstarPath>();
+        for (int i = 0; i < 3; i++)
+        {
+            var graph = (GridGraph)astar.data.AddGraph(typeof(GridGraph));
+            graph.center = Vector3.zero;
+            graph.SetDimensions(16, 12, 1);
+            graph.collision.mask = LayerMask.GetMask("Wall");
+        }
+        astar.Scan();
+
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.transform.SetParent(new GameObject("CameraHolder").transform);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraController>();
+        camera.AddComponent<RipplePostProcessor>();
+
+        // the player as the run scene holds it, with the HUD parts it reads
+        new GameObject("AttackWaveSliderFill").AddComponent<RectTransform>();
+        new GameObject("AttackWaveText").AddComponent<Text>();
+        var hud = new GameObject("HealthUI").AddComponent<HealthUI>();
+        hud.normalHeart = Engine.NewPrefab("Heart");
+        hud.normalHeart.AddComponent<Animator>();
+        Child(hud.normalHeart, "Inner").AddComponent<Animator>();
+        var strip = new GameObject("ProckedRelics").AddComponent<ProckedRelics>();
+        strip.currentProckedRelics = new List<int>();
+        strip.currentRelicObjects = new List<GameObject>();
+        strip.relicPrefab = Engine.NewPrefab("ProckedRelic");
+        strip.relicPrefab.AddComponent<ProckedRelicItem>().image = Child(strip.relicPrefab, "Icon").AddComponent<Image>();
+        player = new GameObject("Player") { tag = "Player" };
+        player.SetActive(false);
+        var attack = player.AddComponent<PlayerAttack>();
+        attack.body2D = player.AddComponent<Rigidbody2D>();
+        attack.myAnim = player.AddComponent<Animator>();
+        player.AddComponent<PlayerMovement>();
+        var health = player.AddComponent<PlayerHealth>();
+        health.playerAttack = attack;
+        health.body2D = attack.body2D;
+        health.myAnim = attack.myAnim;
+        health.sprite = player.AddComponent<SpriteRenderer>();
+        health.missText = Engine.NewPrefab("MissText");
+        new GameObject("CoinMagnet").transform.SetParent(player.transform, false);
+        var ground = new GameObject("PlayerGround") { tag = "PlayerGround" };
+        ground.transform.SetParent(player.transform, false);
+        ground.AddComponent<CircleCollider2D>().radius = 0.2f;
+        var body = new GameObject("PlayerBody") { tag = "Player" };
+        body.transform.SetParent(player.transform, false);
+        body.AddComponent<CircleCollider2D>().radius = 0.2f;
+        player.SetActive(true);
+
+        stairs = NewStairs("Stairs", room: true);
+        foreach (var name in new[] { "Instructions", "Controls", "ProgressBar" }) new GameObject(name).AddComponent<Animator>();
+        Frames(1);
+    }
+
+    static Stairs NewStairs(string name, bool room)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<Animator>();
+        var s = go.AddComponent<Stairs>();
+        s.roomStairs = room;
+        s.randomStartingLocation = room;
+        s.collectabaleCloset = Engine.NewPrefab("CollectableClosetPrefab");
+        return s;
+    }
+
+    static Coin PooledCoin(string name)
+    {
+        var go = Engine.NewPrefab(name);
+        var coin = go.AddComponent<Coin>();
+        coin.isPooledObject = true;
+        coin.isXP = name == "Experience";
+        Set(coin, "myAnim", go.AddComponent<Animator>());
+        return coin;
+    }
+
+    static SpriteChanger Puff(string name)
+    {
+        var go = Engine.NewPrefab(name);
+        var puff = go.AddComponent<SpriteChanger>();
+        puff.isPooled = true;
+        puff.sprites = new[] { new Sprite(), new Sprite() };
+        puff.spriteRenderer = go.AddComponent<SpriteRenderer>();
+        return puff;
+    }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    static T Get<T>(object target, string field) =>
+        (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = Engine.NewPrefab(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>A plain EnemyBase enemy prefab (a peasant) as the floor's enemy slots hold it.</summary>
+    static GameObject EnemyPrefab(string name, int typeId, float hp = 30)
+    {
+        var go = Engine.NewPrefab(name);
+        go.tag = "Enemy";
+        var e = go.AddComponent<ShovelEnemy>();
+        e.enemyTypeID = typeId;
+        e.maxHP = hp;
+        e.attackDistance = 2f;
+        e.deadListDelayTime = 1f;
+        e.aiPath = go.AddComponent<AIPath>();
+        e.aiPath.maxSpeed = 3f;
+        e.aiPath.endReachedDistance = 0.5f;
+        e.aiPath.canMove = e.aiPath.canSearch = false;
+        e.destinationSetter = go.AddComponent<AIDestinationSetter>();
+        go.AddComponent<AudioSource>();
+        e.myAnim = go.AddComponent<Animator>();
+        e.body2D = go.AddComponent<Rigidbody2D>();
+        go.AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.8f);
+        e.sprite = go.AddComponent<SpriteRenderer>();
+        e.sprite.material = new Material { name = "Base" };
+        e.attackFlashMaterial = new Material { name = "Flash" };
+        e.materialSolidWhite = new Material { name = "White" };
+        e.deathShadow = Child(go, "Shadow");
+        var bar = Child(go, "HpBar");
+        e.slider = bar.AddComponent<Slider>();
+        Child(Child(bar, "Fill Area"), "Fill").AddComponent<Image>();
+        e.twitchNameText = Child(go, "TwitchName").AddComponent<TextMeshProUGUI>();
+        e.statusEffectIcons = Enumerable.Range(0, 3).Select(i => Child(go, "Status" + i)).ToArray();
+        foreach (var icon in e.statusEffectIcons) icon.SetActive(false);
+        e.attackDirectionArrow = Child(go, "Arrow").AddComponent<SpriteRenderer>();
+        e.reviveParticles = Child(go, "ReviveParticles").AddComponent<ParticleSystem>();
+        e.bodyHitSounds = new[] { new AudioClip { name = "hit" } };
+        e.deathSounds = new[] { new AudioClip { name = "death" } };
+        return go;
+    }
+
+    /// <summary>Floor 1's enemy slots (peasant, pitchfork guy, blacksmith), each a plain enemy of its type id.</summary>
+    void FloorOneEnemies()
+    {
+        gm.shovelPeasant = EnemyPrefab("ShovelPeasant", 1);
+        gm.pitchforksGuy = EnemyPrefab("PitchforksGuy", 2);
+        gm.blackSmith = EnemyPrefab("BlackSmith", 3);
+    }
+
+    /// <summary>A player attack's hitbox (tagged, with PlayerDamage, under the weapon that swings it) laid over the target
+    /// for a few frames, so the fixed step raises the trigger, then taken away.</summary>
+    void Strike(Vector3 at, float damage, string tag = "PlayerProjectile", params int[] ids)
+    {
+        var weapon = new GameObject("PlayerWeapon");
+        weapon.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;   // the player's body carries it
+        weapon.transform.position = at + Vector3.left;
+        var hitbox = new GameObject("Hitbox") { tag = tag };
+        hitbox.transform.SetParent(weapon.transform);
+        hitbox.transform.position = at;
+        hitbox.AddComponent<BoxCollider2D>().isTrigger = true;
+        var pd = hitbox.AddComponent<PlayerDamage>();
+        pd.damage = damage;
+        pd.damageID = ids.Length > 0 ? ids.ToList() : new List<int> { 1 };
+        Frames(3);
+        Object.DestroyImmediate(weapon);
+    }
+
+    /// <summary>The player cuts down every enemy alive now.</summary>
+    void KillAlive()
+    {
+        foreach (var e in gm.enemyListAlive.ToList()) Strike(e.transform.position, 1000);
+        Frames(2);
+    }
+
+    int Alive => gm.enemyListAlive.Count;
+    static int CoinsOut => Object.FindObjectsOfType<Coin>().Count(c => !c.isXP);
+
+    static void NoErrors()
+    {
+        var errors = Debug.Lines.Where(l => l.Contains("Exception")).ToList();
+        if (errors.Count > 0) Assert.Fail(string.Join("\n", errors));
+    }
+
+    /// <summary>A room controller object with its sounds, slider bar and animator, as the scene holds it.</summary>
+    static T Controller<T>(out Slider bar) where T : MonoBehaviour
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.AddComponent<Animator>();
+        go.AddComponent<AudioSource>();
+        go.AddComponent<BoxCollider2D>().size = new Vector2(1, 1.5f);
+        var c = go.AddComponent<T>();
+        bar = new GameObject("PowerBar").AddComponent<Slider>();
+        return c;
+    }
+
+    static Animator Anim(string name) => GameObject.Find(name).GetComponent<Animator>();
+
+    // =====================================================================================================
+    // J37 protection statue
+
+    [Fact]
+    public void ProtectionStatueFillsFromPlayerHitsWhileWavesSpawnAndThenClearsTheRoom()
+    {
+        Room();
+        FloorOneEnemies();
+        var statue = Controller<GM_ProtectionStatue>(out var bar);
+        statue.powerBarHandle = bar;
+        statue.transform.position = new Vector3(3, 0, 0);
+        Frames(1);
+        float max = 300 * Mathf.Sqrt(0.25f * 9 + 1);
+        Assert.Equal(max, statue.maxStatuePower, 2);
+        Assert.Equal(max, bar.maxValue, 2);
+        Assert.Equal(1, Anim("Instructions").GetInteger("ActionNum"));
+
+        statue.StartGame();                                   // the instructions' startEvent
+        Engine.Seconds(0.6f);
+        Assert.Equal(1, Anim("Controls").GetInteger("ActionNum"));
+        Assert.Equal(1, Anim("ProgressBar").GetInteger("ActionNum"));
+        Assert.Equal(1, statue.transform.childCount);          // the target indicator
+        Engine.Seconds(2.5f);
+        Assert.Equal(3, Alive);                               // first wave of three on walkable nodes
+        Engine.Seconds(6f);
+        Assert.Equal(6, Alive);
+
+        Strike(statue.transform.position, 300);
+        Assert.Equal(300, statue.currentStatuePower);
+        Assert.Equal(1, statue.transform.GetChild(0).GetComponent<Animator>().GetInteger("ActionNum"));   // the indicator pulses
+        Assert.False(stairs.isOpened);
+        Engine.Seconds(1f);
+        Assert.InRange(bar.value, 250, 300);                  // the bar eases to the charge
+
+        Strike(statue.transform.position, 300);
+        Assert.Equal(max, statue.currentStatuePower, 2);      // capped
+        Assert.True(stairs.isOpened);
+        Assert.Equal(2, statue.GetComponent<Animator>().GetInteger("ActionNum"));
+        Assert.Equal(1, gm.runSettings.roomsClearedThisRun);
+        Engine.Seconds(7f);
+        Assert.Equal(6, Object.FindObjectsOfType<ShovelEnemy>().Length);   // no wave after the statue is charged
+        Strike(statue.transform.position, 300);
+        Assert.Equal(max, statue.currentStatuePower, 2);
+        NoErrors();
+    }
+
+    // =====================================================================================================
+    // J38 charge statue
+
+    [Fact]
+    public void ChargeStatueChargesFromKillsClearsTheRoomAndItsRippleKillsTheRest()
+    {
+        Room();
+        FloorOneEnemies();
+        var statue = Controller<GM_ChargeStatue>(out var bar);
+        statue.powerBarHandle = bar;
+        statue.enemyParticles = Engine.NewPrefab("EnemyParticles");
+        statue.chargeBlip = new AudioClip { name = "blip" };
+        Frames(1);
+        Assert.Same(statue, gm.chargeStatue);
+        float max = 300 * Mathf.Sqrt(0.25f * 20 + 1);
+        Assert.Equal(max, statue.maxCharge, 2);
+
+        statue.StartGame();
+        Engine.Seconds(0.6f);
+        Assert.True(gm.playerAttack.canMove);
+        Assert.Equal(1, Anim("Controls").GetInteger("ActionNum"));
+        statue.StartGame();                                   // a second start does nothing more
+        Engine.Seconds(2.3f);
+        Assert.Equal(3, Alive);
+
+        KillAlive();
+        Engine.Seconds(2f);
+        Assert.Equal(300, statue.currentCharge, 1);
+        Assert.Equal(300, bar.value, 1);
+        Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("EnemyParticles")));
+        Assert.False(stairs.isOpened);
+
+        for (int wave = 0; wave < 2; wave++) { Engine.Seconds(6f); KillAlive(); }   // 9 kills in all
+        Engine.Seconds(1.5f);
+        Assert.True(stairs.isOpened);
+        Assert.Equal(2, statue.GetComponent<Animator>().GetInteger("ActionNum"));
+        Assert.Null(gm.chargeStatue);
+
+        // enemies still standing when it is charged are struck by the statue's ripple (its animation event)
+        gm.SpawnEnemyFromCurrentFloor(1, new Vector3(-4, 2, 0));
+        gm.SpawnEnemyFromCurrentFloor(2, new Vector3(4, -2, 0));
+        Frames(1);
+        Assert.Equal(2, Alive);
+        statue.CreateRipple();
+        Engine.Seconds(0.5f);
+        Assert.Equal(0, Alive);
+        Engine.Seconds(7f);
+        Assert.Equal(0, Alive);                               // no more waves
+        NoErrors();
+    }
+
+    [Fact]
+    public void ChargeStatueInABigRoomNeedsDoubleChargeAndSpawnsFiveAWaveUpToFifteen()
+    {
+        Room(bigRoom: true);
+        FloorOneEnemies();
+        var statue = Controller<GM_ChargeStatue>(out var bar);
+        statue.powerBarHandle = bar;
+        statue.enemyParticles = Engine.NewPrefab("EnemyParticles");
+        Frames(1);
+        Assert.Equal(2 * 300 * Mathf.Sqrt(0.25f * 20 + 1), statue.maxCharge, 2);
+        statue.StartGame();
+        Engine.Seconds(3.2f);
+        Assert.Equal(5, Alive);
+        Engine.Seconds(6f * 3);
+        Assert.Equal(15, Alive);                              // capped
+        NoErrors();
+    }
+
+    // =====================================================================================================
+    // J39 gold challenge
+
+    GM_GoldChallenge GoldRoom(out ChallengeRoomSwitch[] switches, out FireballTrap[] traps)
+    {
+        FloorOneEnemies();
+        var go = new GameObject("GoldChallenge");
+        var gold = go.AddComponent<GM_GoldChallenge>();
+        Set(gold, "audioSource", go.AddComponent<AudioSource>());
+        Set(gold, "newWaveSound", new AudioClip { name = "wave" });
+        Set(gold, "quitSound", new AudioClip { name = "quit" });
+        var fireball = Engine.NewPrefab("Fireball");
+        fireball.AddComponent<Rigidbody2D>();
+        traps = Enumerable.Range(0, 4).Select(i =>
+        {
+            var t = new GameObject("FireballTrap" + i);
+            t.transform.position = new Vector3(-7, -4 + 2 * i, 0);
+            var trap = t.AddComponent<FireballTrap>();
+            trap.isBossTrap = true;                           // waits for the challenge to start it
+            trap.fireBall = fireball;
+            trap.shootDirection = Vector3.right;
+            trap.projectileSpeed = 4;
+            trap.myAnim = t.AddComponent<Animator>();
+            return trap;
+        }).ToArray();
+        Set(gold, "fireballTraps", traps);
+        switches = new ChallengeRoomSwitch[2];
+        for (int i = 0; i < 2; i++)
+        {
+            var s = new GameObject(i == 0 ? "ContinueSwitch" : "LeaveSwitch");
+            s.transform.position = new Vector3(i == 0 ? -3 : 3, 4, 0);
+            var box = s.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            var sw = s.AddComponent<ChallengeRoomSwitch>();
+            sw.switchNum = i;
+            sw.myAnim = s.AddComponent<Animator>();
+            sw.confirmAction = UnityEngine.InputSystem.InputActionReference.Create(gm.playerInput.actions["Attack"]);
+            Set(sw, "goldChallengeGM", gold);
+            Set(sw, "infoBubbleTarget", s);
+            switches[i] = sw;
+        }
+        Set(gold, "switches", switches.Select(s => s.myAnim).ToArray());
+        var cloud = new GameObject("RelicInfoCloud").AddComponent<RelicInfoTextCloud>();
+        cloud.text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+        cloud.rectTransform = cloud.gameObject.AddComponent<RectTransform>();
+        gm.relicInfoTextCloud = cloud;
+        cloud.gameObject.SetActive(false);
+        Frames(1);
+        return gold;
+    }
+
+    /// <summary>Waits for the wave to come, clears it and waits for the pay-out; returns the coins paid.</summary>
+    int ClearWave(int expected)
+    {
+        Engine.Seconds(1.2f);
+        Assert.Equal(expected, Alive);
+        KillAlive();
+        Engine.Seconds(0.5f);
+        int before = CoinsOut;
+        Engine.Seconds(3.5f);
+        return CoinsOut - before;
+    }
+
+    [Fact]
+    public void GoldChallengeRunsWavesPaysCoinsAndTheSwitchesContinueOrLeave()
+    {
+        Room();
+        var gold = GoldRoom(out var switches, out var traps);
+
+        gold.StartGoldChallengeGM();                          // the instructions' startEvent
+        Engine.Seconds(0.6f);
+        Assert.Equal(1, Anim("Controls").GetInteger("ActionNum"));
+        Assert.True(gm.playerAttack.canMove);
+        Engine.Seconds(1f);
+        Assert.Equal(9, ClearWave(8));                        // 6 peasants, 2 pitchfork guys; 10 coins in 3 heaps: 3 each
+        Assert.All(switches, s => Assert.Equal(1, s.myAnim.GetInteger("ActionNum")));
+        Assert.False(stairs.isOpened);
+
+        // the player walks onto Continue: its text shows, the confirm press starts the next wave
+        player.transform.position = switches[0].transform.position;
+        Frames(2);
+        Assert.True(gm.relicInfoTextCloud.gameObject.activeSelf);
+        Assert.Equal("Continue", gm.relicInfoTextCloud.text.text);
+        Assert.True(gm.isMakingDecision);
+        gm.playerInput.actions["Attack"].Press();
+        Frames(1);
+        Assert.All(switches, s => Assert.Equal(0, s.myAnim.GetInteger("ActionNum")));
+        gm.playerInput.actions["Attack"].Press();             // a press while the wave runs is ignored
+        Frames(1);
+        Assert.Equal(18, ClearWave(10));                      // 20 coins in 6 heaps: 3 each
+
+        // then off it (the text goes) and onto Leave: the challenge ends and the stairs open
+        player.transform.position = Vector3.zero;
+        Frames(2);
+        Assert.False(gm.relicInfoTextCloud.gameObject.activeSelf);
+        Assert.False(gm.isMakingDecision);
+        player.transform.position = switches[1].transform.position;
+        Frames(2);
+        Assert.True(gm.relicInfoTextCloud.gameObject.activeSelf);
+        Assert.Equal("Leave", gm.relicInfoTextCloud.text.text);
+        gm.playerInput.actions["Attack"].Press();
+        Frames(1);
+        Assert.True(stairs.isOpened);
+        Assert.All(traps, t => Assert.Equal(0, t.myAnim.GetInteger("ActionNum")));
+        NoErrors();
+    }
+
+    [Fact]
+    public void GoldChallengeThirdWaveFiresTheTrapsAndOnFloorOneEndsTheChallenge()
+    {
+        Room();
+        var gold = GoldRoom(out var switches, out var traps);
+        gold.StartGoldChallengeGM();
+        Engine.Seconds(1.5f);
+        ClearWave(8);
+        gold.ConfirmSelection(0);                             // Continue, as its switch calls it
+        ClearWave(10);
+        gold.ConfirmSelection(0);
+        Engine.Seconds(1.2f);
+        Assert.Equal(14, Alive);                              // 6 + 4 + 4 blacksmiths
+        Assert.All(traps, t => Assert.Equal(1, t.myAnim.GetInteger("ActionNum")));
+        Engine.Seconds(1f);
+        Assert.True(Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("Fireball(")) >= 4);
+        KillAlive();
+        Engine.Seconds(0.5f);
+        int before = CoinsOut;
+        Engine.Seconds(3.5f);
+        Assert.Equal(36, CoinsOut - before);                  // 40 coins in 12 heaps: 3 each
+        Assert.All(traps, t => Assert.Equal(0, t.myAnim.GetInteger("ActionNum")));
+        Assert.True(stairs.isOpened);                         // floor 1 ends after three waves
+        Assert.All(switches, s => Assert.Equal(0, s.myAnim.GetInteger("ActionNum")));
+        gold.ConfirmSelection(0);                             // no fourth wave
+        Engine.Seconds(1.5f);
+        Assert.Equal(0, Alive);
+        Assert.Equal("", gold.GetSwitchDescription(2));
+        NoErrors();
+    }
+
+    // =====================================================================================================
+    // J40 relic-hunt traps
+
+    GM_Traps TrapRoom(out Stairs deeper)
+    {
+        gm.pickUpableRelic = Engine.NewPrefab("Relic");
+        var relic = gm.pickUpableRelic.AddComponent<RelicPickup>();
+        relic.confirmAction = UnityEngine.InputSystem.InputActionReference.Create(gm.playerInput.actions["Attack"]);
+        Set(relic, "sprite", gm.pickUpableRelic.AddComponent<SpriteRenderer>());
+        Set(relic, "spriteOutline", gm.pickUpableRelic.AddComponent<SpriteOutline>());
+        Set(relic, "rarityColors", new[] { Color.white, Color.white, Color.white, Color.red });
+
+        // the trap room pieces: a pressure plate at the piece's far end
+        var pieces = Enumerable.Range(0, 3).Select(i =>
+        {
+            var p = Engine.NewPrefab("TrapPiece" + i);
+            var piece = p.AddComponent<TrapRoomPiece>();
+            var plate = Child(p, "PressurePlate");
+            plate.transform.localPosition = new Vector3(12, 0, 0);
+            var box = plate.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            piece.presurePlate = plate.AddComponent<PressurePlate>();
+            return p;
+        }).ToArray();
+
+        var go = new GameObject("GM_Traps");
+        go.AddComponent<AudioSource>();
+        var traps = go.AddComponent<GM_Traps>();
+        traps.trapRoomPieces = pieces;
+        traps.endRoom = new GameObject("EndRoom");
+        traps.levelIndicator = new GameObject("LevelIndicator").AddComponent<SpriteRenderer>();
+        traps.levelIndicatorSprites = Enumerable.Range(0, 4).Select(i => new Sprite { name = "stage" + i }).ToArray();
+        traps.counter = new GameObject("Counter").AddComponent<Animator>();
+        traps.presurePlateSlider = new GameObject("PlateSlider").AddComponent<Slider>();
+        traps.presurePlateCountText = new GameObject("PlateCount").AddComponent<TextMeshProUGUI>();
+        traps.room4excludedObjects = new[] { new GameObject("BigAreaTrigger") };
+        traps.endStairs = stairs;
+        deeper = NewStairs("DeeperStairs", room: false);
+        deeper.isRelicHuntDeeperStaircase = true;
+        traps.deeperStairs = deeper;
+        return traps;
+    }
+
+    /// <summary>The pressure plates of the pieces laid out, wired to their piece as the prefab wires them.</summary>
+    static PressurePlate[] LaidPlates() => Object.FindObjectsOfType<TrapRoomPiece>().Select(p =>
+    {
+        p.presurePlate.triggerFunction.AddListener(p.PresurePlatePressed);
+        return p.presurePlate;
+    }).ToArray();
+
+    [Fact]
+    public void RelicHuntLaysOutPiecesAndEachPlateReachedCountsUntilBothStairsOpen()
+    {
+        Room(scene: "GM_Traps");
+        gm.currentRelicHuntRoom = 1;
+        gm.currentHuntRoomRarity = 1;
+        var traps = TrapRoom(out var deeper);
+        Frames(2);
+        Assert.Equal("stage1", traps.levelIndicator.sprite.name);
+        Assert.Equal(2, traps.roomDificultyInt);
+        var plates = LaidPlates();
+        Assert.Equal(2, plates.Length);
+        Assert.Equal(new[] { 0f, 16f }, Object.FindObjectsOfType<TrapRoomPiece>().Select(p => p.transform.position.x).OrderBy(x => x));
+        Assert.Equal(new Vector3(30, 0, 0), traps.endRoom.transform.position);
+        var relic = Object.FindObjectsOfType<RelicPickup>().Single();
+        Assert.Equal(new Vector3(32, 2.5f, 0), relic.transform.position);
+        Assert.DoesNotContain(relic.relicID, gm.runSettings.relicHuntDissabledRelics);
+        Assert.Equal(2, traps.presurePlateSlider.maxValue);
+
+        traps.StartGame();                                    // the instructions' startEvent
+        Engine.Seconds(0.6f);
+        Assert.True(gm.playerAttack.canMove);
+        Assert.Equal(1, traps.counter.GetInteger("ActionNum"));
+        Assert.Equal("0/2", traps.presurePlateCountText.text);
+
+        // the player's feet reach the first plate: a checkpoint and a few coins
+        int coins = CoinsOut;
+        player.transform.position = plates[0].transform.position;
+        Frames(3);
+        Assert.Equal("1/2", traps.presurePlateCountText.text);
+        Assert.InRange(CoinsOut - coins, 2, 5);
+        Assert.False(stairs.isOpened);
+        player.transform.position = plates[0].transform.position + Vector3.up * 3;
+        Frames(2);
+        player.transform.position = plates[0].transform.position;   // stepping on it again counts nothing
+        Frames(2);
+        Assert.Equal("1/2", traps.presurePlateCountText.text);
+
+        player.transform.position = plates[1].transform.position;
+        Frames(3);
+        Assert.Equal("2/2", traps.presurePlateCountText.text);
+        Assert.True(stairs.isOpened);
+        Assert.True(deeper.isOpened);
+        NoErrors();
+    }
+
+    [Fact]
+    public void RelicHuntLastStageOpensOnlyTheExitAndTakesOutTheBigRoomParts()
+    {
+        Room(scene: "GM_Traps");
+        gm.currentRelicHuntRoom = 3;
+        var traps = TrapRoom(out var deeper);
+        Frames(2);
+        Assert.Equal(4, traps.roomDificultyInt);
+        Assert.False(traps.room4excludedObjects[0].activeSelf);
+        var plates = LaidPlates();
+        Assert.Equal(4, plates.Length);
+        Assert.Equal(4, Object.FindObjectsOfType<TrapRoomPiece>().Select(p => p.name).Distinct().Count() + 1);   // three kinds, one repeated
+        foreach (var plate in plates) { player.transform.position = plate.transform.position; Frames(3); }
+        Assert.Equal("4/4", traps.presurePlateCountText.text);
+        Assert.True(stairs.isOpened);
+        Assert.False(deeper.isOpened);
+        NoErrors();
+    }
+
+    // =====================================================================================================
+    // J41 push pillars
+
+    static void OnlyMeets(string layer, params string[] others)
+    {
+        int l = LayerMask.NameToLayer(layer);
+        var keep = others.Select(LayerMask.NameToLayer).ToList();
+        for (int i = 0; i < 32; i++) Physics2D.IgnoreLayerCollision(l, i, !keep.Contains(i));
+    }
+
+    PilarGM PillarRoom()
+    {
+        Random.seed = 11;                                     // one fixed layout of the seals and pillars
+        OnlyMeets("PilarFloor", "PilarBase");                 // a seal feels only the pillars' bases
+        var pilar = Engine.NewPrefab("Pilar");
+        pilar.AddComponent<Rigidbody2D>();
+        pilar.AddComponent<Animator>();
+        var p = pilar.AddComponent<Pilar>();
+        p.boxCollider = pilar.AddComponent<BoxCollider2D>();
+        p.boxCollider.isTrigger = true;
+        p.boxCollider.size = new Vector2(1, 1.5f);
+        p.audioSource = pilar.AddComponent<AudioSource>();
+        p.shape = Child(pilar, "Shape").AddComponent<SpriteRenderer>();
+        p.shapeBack = Child(pilar, "ShapeBack").AddComponent<SpriteRenderer>();
+        var pilarBase = Child(pilar, "Base");
+        pilarBase.layer = LayerMask.NameToLayer("PilarBase");
+        pilarBase.AddComponent<CircleCollider2D>().radius = 0.1f;
+
+        var floor = Engine.NewPrefab("PilarFloor");
+        floor.layer = LayerMask.NameToLayer("PilarFloor");
+        var f = floor.AddComponent<PilarFloor>();
+        f.pilarPrefab = pilar;
+        f.childShape = Child(floor, "Shape").AddComponent<SpriteRenderer>();
+        f.particleSystem1 = Child(floor, "Particles").AddComponent<ParticleSystem>();
+        var area = floor.AddComponent<CircleCollider2D>();
+        area.isTrigger = true;
+        area.radius = 1.2f;
+
+        var go = new GameObject("PilarGM");
+        go.AddComponent<AudioSource>();
+        var gmPilar = go.AddComponent<PilarGM>();
+        gmPilar.timerBar = new GameObject("TimerBar");
+        gmPilar.timerBar.AddComponent<Animator>();
+        gmPilar.timerBarHandle = gmPilar.timerBar.AddComponent<Slider>();
+        gmPilar.timerText = new GameObject("TimerText").AddComponent<TextMeshProUGUI>();
+        gmPilar.shapes = Enumerable.Range(0, 5).Select(i => new Sprite { name = "shape" + i }).ToArray();
+        gmPilar.gradients = Enumerable.Range(0, 5).Select(i => new Gradient { colorKeys = new[] { new GradientColorKey(new Color(0.2f * i, 0, 0, 1), 0) } }).ToArray();
+        gmPilar.pilarFloorPrefab = floor;
+        gmPilar.fastClearSign = new GameObject("FastClear");
+        gmPilar.fastClearSign.SetActive(false);
+        Frames(2);
+        return gmPilar;
+    }
+
+    /// <summary>The pillar slides up to its seal (as the player's pushes bring it) and the seal draws it in.</summary>
+    static void PushOnto(PilarFloor floor)
+    {
+        floor.pilar.transform.position = floor.transform.position + new Vector3(0.6f, 0, 0);
+        Engine.Seconds(1.5f);
+    }
+
+    [Fact]
+    public void PillarsPushedByHitsSealTheirFloorsAndAFastClearPaysABonus()
+    {
+        Room();
+        FloorOneEnemies();
+        var room = PillarRoom();
+        var floors = Object.FindObjectsOfType<PilarFloor>();
+        Assert.Equal(3, floors.Length);
+        Assert.Equal(3, Object.FindObjectsOfType<Pilar>().Length);
+        Assert.All(floors, f => Assert.Equal(f.shapeSprite, f.pilar.shape.sprite));
+        Assert.Equal(3, floors.Select(f => f.shapeSprite.name).Distinct().Count());
+
+        room.StartGame();                                     // the instructions' startEvent
+        Engine.Seconds(0.6f);
+        Assert.True(gm.playerAttack.canMove);
+        Assert.Equal(1, Anim("Controls").GetInteger("ActionNum"));
+
+        // a melee hit shoves the pillar away from the player, at least at the least speed
+        var pilar = floors[0].pilar;
+        pilar.transform.position = new Vector3(0, 3, 0);
+        player.transform.position = new Vector3(-1, 3, 0);
+        var body = pilar.GetComponent<Rigidbody2D>();
+        Strike(pilar.transform.position, 5);
+        Assert.True(body.velocity.x > 0);
+        Assert.InRange(body.velocity.magnitude, 6.9f, 22.1f);
+        Frames(1);
+        Assert.True(pilar.audioSource.enabled);               // it rumbles while it slides
+        body.velocity = Vector2.zero;
+
+        int coins = CoinsOut;
+        foreach (var f in floors) PushOnto(f);
+        Assert.All(floors, f => Assert.True(f.pilar.isLocked));
+        Assert.All(floors, f => Assert.Equal(f.transform.position, f.pilar.transform.position));
+        Assert.True(room.fastClearSign.activeSelf);            // all sealed before the first wave
+        Assert.InRange(CoinsOut - coins, 5, 9 + 3 * 2);
+        Assert.True(stairs.isOpened);
+        Engine.Seconds(16f);
+        Assert.Equal(0, Alive);                               // the countdown stopped
+        NoErrors();
+    }
+
+    [Fact]
+    public void PillarCountdownLocksThePillarsAndUnsealedFloorsSpawnUntilTheFightEnds()
+    {
+        Room();
+        FloorOneEnemies();
+        var room = PillarRoom();
+        var floors = Object.FindObjectsOfType<PilarFloor>();
+        PushOnto(floors[0]);
+        Assert.False(room.fastClearSign.activeSelf);
+        room.StartGame();
+        Engine.Seconds(0.5f + 15.5f);
+        Assert.Equal("0", room.timerText.text);
+        Engine.Seconds(1.5f);
+        Assert.Equal(6, Alive);                               // three at each unsealed floor
+        Assert.True(room.hasSpawnedAtLeastOnce);
+        Assert.All(floors.Skip(1), f => Assert.True(f.pilar.isLocked));
+        Assert.All(floors.Skip(1), f => Assert.False(f.pilar.boxCollider.enabled));
+
+        KillAlive();
+        Engine.Seconds(0.5f);
+        Assert.Equal("15", room.timerText.text);              // the countdown starts again
+        Assert.All(floors.Skip(1), f => Assert.False(f.pilar.isLocked));
+        Assert.False(floors[0].pilar.boxCollider.enabled);    // a sealed pillar stays put
+        Assert.Equal(floors[0].transform.position, floors[0].pilar.transform.position);
+        PushOnto(floors[1]);
+        PushOnto(floors[2]);
+        Assert.True(stairs.isOpened);
+        Assert.False(room.fastClearSign.activeSelf);
+        NoErrors();
+    }
+
+    // =====================================================================================================
+    // J42 cleric challenge
+
+    [Fact]
+    public void ClericChallengeButtonLoadsItsSceneWhichFillsTheRoomWithClerics()
+    {
+        // the challenge scene: its A* room with a wall across the middle, and the challenge object
+        Room(floor: 2);
+        var wall = new GameObject("Wall") { layer = LayerMask.NameToLayer("Wall") };
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(16, 2);
+        gm.basicCleric = EnemyPrefab("BasicCleric", 6);
+        var controls = new GameObject("ChallengeControls").AddComponent<Animator>();
+        var challenge = new GameObject("ClericChallenge");
+        challenge.SetActive(false);
+        challenge.AddComponent<ClericChallenge>().controlsAnim = controls;
+        challenge.SetActive(true);
+        Frames(2);
+        Assert.Equal(24, Alive);
+        Assert.All(gm.enemyListAlive, e => Assert.True(Mathf.Abs(e.transform.position.y) > 1f));   // none inside the wall
+        Assert.Equal(1, controls.GetInteger("ActionNum"));
+
+        // the button that opens it (again) from a menu
+        var button = new GameObject("ChallengeButton").AddComponent<Button>();
+        button.onClick.AddListener(button.gameObject.AddComponent<ClericChallengeButton>().LoadTestLevel);
+        button.onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "TestChallenge", 600));
+        NoErrors();
+    }
+
+    // =====================================================================================================
+    // J43 props and traps
+
+    GameObject PropPrefab(string name, float hp, bool byEnemy = false)
+    {
+        var go = Engine.NewPrefab(name);
+        var prop = go.AddComponent<Prop>();
+        prop.HP = hp;
+        prop.canBeDestroyedByEnemy = byEnemy;
+        prop.audioSource = go.AddComponent<AudioSource>();
+        prop.myAnim = go.AddComponent<Animator>();
+        prop.spriteRenderer = go.AddComponent<SpriteRenderer>();
+        prop.boxCollider2D = go.AddComponent<BoxCollider2D>();
+        prop.boxCollider2D.isTrigger = true;
+        prop.wallCollider = Child(go, "WallCollider");
+        prop.wallCollider.layer = LayerMask.NameToLayer("Wall");
+        prop.wallCollider.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+        Child(go, "Shadow");
+        prop.levelBaseSprites = Enumerable.Range(1, 4).Select(i => new Sprite { name = "base" + i }).ToArray();
+        prop.wreckParticles = new[] { new Sprite(), new Sprite() };
+        prop.wreckParticles2 = new[] { new Sprite(), new Sprite(), new Sprite() };
+        prop.wreckParticles3 = new[] { new Sprite() };
+        prop.wreckParticles4 = new[] { new Sprite() };
+        prop.dropItems = new[] { Engine.NewPrefab("HealthDrop") };
+        return go;
+    }
+
+    [Fact]
+    public void PropsSpawnOnWalkableNodesBreakUnderPlayerHitsAndDropCoinsAndDebris()
+    {
+        Room(floor: 2);
+        gm.runSettings.currentRelics.Add(46);                 // the coin chance relic, at a sure 100%
+        gm.relicNormalValues[46] = 100;
+        var table = PropPrefab("Table", 10);
+        var spawner = new GameObject("SpawnProps").AddComponent<SpawnProps>();
+        spawner.numberOfProps = 40;                           // 15 x 11 counted nodes / 40 = 4 props
+        spawner.props = new[] { table };
+        spawner.powerPack = PropPrefab("PowerPack", 10);
+        spawner.spawnTraps = true;
+        spawner.traps = new[] { Engine.NewPrefab("TrapPrefab") };
+        Frames(3);
+        Assert.Same(spawner, gm.spawnProps);
+        var props = Object.FindObjectsOfType<Prop>();
+        Assert.Equal(4, props.Length);
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("TrapPrefab("));   // a third of them
+        Assert.Null(AstarPath.active.data.graphs[2]);        // the trap graph is done with
+        Assert.All(props, q => Assert.Equal("base2", q.spriteRenderer.sprite.name));
+
+        var prop = props[0];
+        Strike(prop.transform.position, 4);
+        Assert.Equal(6, prop.HP);
+        Assert.True(prop.myAnim.GetCurrentAnimatorStateInfo(0).IsName("prop01Hit"));
+        Strike(prop.transform.position, 4, ids: 20);          // damage that never hurts props
+        Assert.Equal(6, prop.HP);
+
+        int coins = CoinsOut, debris = Object.FindObjectsOfType<PropDebris>().Length;
+        Strike(prop.transform.position, 6, "PlayerProjectileRanged");
+        Assert.False(prop.spriteRenderer.enabled);
+        Assert.False(prop.wallCollider.activeSelf);
+        Assert.Equal(coins + 1, CoinsOut);
+        Assert.Equal(debris + 3, Object.FindObjectsOfType<PropDebris>().Length);   // floor 2's three wreck pieces
+        Assert.Equal(1, gm.saveLoad.allStatsCounter[12]);
+        Assert.Contains(gm.collectableCloset.transform.Cast<Transform>(), t => t.name.StartsWith("HealthDrop"));
+        Engine.Seconds(0.6f);
+        Assert.True(prop == null);
+        Assert.Equal(3, Object.FindObjectsOfType<Prop>().Length);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SpikeTrapFiresOnceUnderThePlayersFeetAndItsSpikesHurtThePlayerOnce()
+    {
+        Room();
+        Random.seed = 7;
+        var trapObject = new GameObject("SpikeTrap");
+        trapObject.transform.position = new Vector3(4, -3, 0);
+        trapObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        var trap = trapObject.AddComponent<Trap>();
+        trap.spikePrepSound = new AudioClip { name = "prep" };
+        trapObject.AddComponent<Animator>();
+        var spikes = new GameObject("Spikes") { tag = "EnemyProjectile" };
+        spikes.transform.SetParent(trapObject.transform, false);
+        spikes.AddComponent<BoxCollider2D>().isTrigger = true;
+        spikes.SetActive(false);
+        Frames(1);
+        int hp = gm.runSettings.playerHealthHolder;
+
+        player.transform.position = new Vector3(4, -3, 0);
+        Frames(2);
+        Assert.Equal(1, gm.saveLoad.allStatsCounter[59]);     // the spikes fired (their pulse is over by the frame's end)
+        Assert.Equal(hp, gm.runSettings.playerHealthHolder);
+        trap.TriggerSpikePrepSound();                         // animation events: the warning, then the spikes up
+        spikes.SetActive(true);
+        Frames(3);
+        Assert.Equal(hp - 1, gm.runSettings.playerHealthHolder);
+        Frames(10);
+        Assert.Equal(hp - 1, gm.runSettings.playerHealthHolder);
+        Assert.Equal(1, gm.saveLoad.allStatsCounter[59]);     // standing on it fires it no more
+        NoErrors();
+    }
+
+    [Fact]
+    public void RoomPickerTorchesWallTilesAndPropSpawnsDressTheRoomAndEnemiesSmashProps()
+    {
+        Room(floor: 3);
+        var rooms = Enumerable.Range(0, 3).Select(i => new GameObject("Layout" + i)).ToArray();
+        foreach (var r in rooms) r.SetActive(false);
+        var picker = new GameObject("RoomPicker");
+        picker.SetActive(false);
+        picker.AddComponent<RoomPicker>().rooms = rooms;
+        picker.SetActive(true);
+        Frames(1);
+        Assert.Single(rooms, r => r != null && r.activeSelf);
+        Assert.Equal(2, rooms.Count(r => r == null));
+
+        var wall = new GameObject("WallTile").AddComponent<WallTiles>();
+        wall.spriteRenderer = wall.gameObject.AddComponent<SpriteRenderer>();
+        wall.wallSprites = Enumerable.Range(1, 4).Select(i => new Sprite { name = "wall" + i }).ToArray();
+        var torch = new GameObject("Torch");
+        torch.AddComponent<ParticleSystem>();
+        var light = Child2(torch, "Light").AddComponent<Light>();
+        var t = torch.AddComponent<Torch>();
+        t.grad = Enumerable.Range(0, 3).Select(i => new Gradient { colorKeys = new[] { new GradientColorKey(new Color(i, 0, 0, 1), 0) } }).ToArray();
+        t.setLight = 3;
+        var spawn = new GameObject("PropSpawn").AddComponent<PropSpawn>();
+        spawn.transform.position = new Vector3(2, 2, 0);
+        spawn.props = new[] { PropPrefab("Barrel", 5, byEnemy: true) };
+        Frames(2);
+        Assert.Equal("wall3", wall.spriteRenderer.sprite.name);
+        Assert.Equal(new Color(2, 0, 0, 1), light.color);
+        Assert.True(spawn == null);
+        var barrel = Object.FindObjectsOfType<Prop>().Single();
+        Assert.Equal(new Vector2(2, 2), (Vector2)barrel.transform.position);
+
+        // an enemy walking into a breakable prop smashes it at once
+        gm.frostWarrior = EnemyPrefab("FrostWarrior", 9);
+        gm.SpawnEnemyFromCurrentFloor(1, barrel.transform.position + Vector3.right * 3);
+        Frames(1);
+        gm.enemyListAlive[0].transform.position = barrel.transform.position;
+        Frames(3);
+        Assert.False(barrel.spriteRenderer.enabled);
+        NoErrors();
+    }
+
+    static GameObject Child2(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}
