@@ -20,6 +20,8 @@ public static class FirstScene
         gm.playerInput = holder.AddComponent<PlayerInput>();
         gm.playerInput.actions = InputActionAsset.CreateGameActions();
         holder.AddComponent<Fading>();
+        gm.currency = holder.AddComponent<Currency>();
+        gm.powerUpManager = holder.AddComponent<PowerUpManager>();
         gm.musicManager = holder.AddComponent<MusicManager>();
         gm.musicManager.mixer = new AudioMixer();
         gm.steamIntegration = holder.AddComponent<SteamIntegration>();

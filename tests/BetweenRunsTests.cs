@@ -364,8 +364,6 @@ public class BetweenRunsTests : EngineTest
         return NewGameManager(gm =>
         {
             var go = gm.gameObject;
-            gm.currency = go.AddComponent<Currency>();
-            go.AddComponent<PowerUpManager>();
             go.AddComponent<Pooler>();
             var pause = UI<PauseMenu>("PauseMenu", go.transform);
             pause.soundMutedImage = UI<Image>("SoundMuted", pause.transform);

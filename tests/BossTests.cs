@@ -28,11 +28,10 @@ public class BossTests : EngineTest
         gm = NewGameManager();
         gm.saveLoad.tutorialNum = tutorialNum;
         gm.runSettings.playerMaxLevel = 10;
-        gm.gameObject.AddComponent<Currency>();
         gm.targetIndicator = Prefab("TargetIndicator", typeof(Animator));
         gm.targetIndicator.AddComponent<DestroyDelay>().destroyTimeDelay = 2;
 
-        var pm = gm.gameObject.AddComponent<PowerUpManager>();
+        var pm = gm.powerUpManager;
         pm.normalHealthDrop = pm.normal2xHealthDrop = pm.soulHealthDrop = pm.soul2xHealthDrop = pm.temporaryHealthDrop = pm.temporary2xHealthDrop = Prefab("HealthDrop");
         gm.powerUpManager = pm;
 

@@ -47,7 +47,6 @@ public class MenuTests : EngineTest
     {
         beforeAwake?.Invoke(gm);
         gm.musicManager.gameMusic = Enumerable.Range(0, 4).Select(i => ScriptableObject.CreateInstance<IntroloopAudio>()).ToArray();
-        gm.currency = gm.gameObject.AddComponent<Currency>();
         gm.gameObject.AddComponent<Pooler>();
     });
 

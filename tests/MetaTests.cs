@@ -18,7 +18,7 @@ public class MetaTests : EngineTest
     /// <summary>The GameManager object with the Currency component that the scene puts on it, and a run in progress.</summary>
     static GameManager Game(int coins = 100)
     {
-        var gm = NewGameManager(g => g.currency = g.gameObject.AddComponent<Currency>());
+        var gm = NewGameManager();
         gm.runSettings.currentRelics = new List<int>();
         gm.runSettings.runDissabledRelics = new List<int>();
         gm.runSettings.coins = coins;

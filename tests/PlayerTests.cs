@@ -77,7 +77,6 @@ public static class PlayerKit
         cam.AddComponent<RipplePostProcessor>();
 
         // Currency lives on the GameManager object (CoinFountain reads it from there).
-        gm.currency = gm.GetComponent<Currency>() ?? gm.gameObject.AddComponent<Currency>();
         var ui = Obj("Canvas");
         ui.AddComponent<Canvas>();
         Obj("CoinsText", ui.transform).AddComponent<Text>();
@@ -132,7 +131,6 @@ public static class PlayerKit
         }
         var confirm = Obj("SkillConfirmButton", ui.transform).AddComponent<SkillConfirmButton>();
         confirm.rectTransform = confirm.gameObject.AddComponent<RectTransform>();
-        gm.powerUpManager = Obj("PowerUpManager").AddComponent<PowerUpManager>();
         gm.powerUpManager.audio = gm.powerUpManager.gameObject.AddComponent<AudioSource>();
         gm.powerUpManager.positivePuff = Prefab("PositivePuff");
         gm.collectableCloset = Obj("CollectableCloset").AddComponent<CollectableCloset>();

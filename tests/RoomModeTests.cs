@@ -24,8 +24,6 @@ public class RoomModeTests : EngineTest
         if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); Frames(1); }
         gm = NewGameManager(g =>
         {
-            g.currency = g.gameObject.AddComponent<Currency>();
-            g.powerUpManager = g.gameObject.AddComponent<PowerUpManager>();
             foreach (var f in new[] { "normalHealthDrop", "soulHealthDrop", "temporaryHealthDrop", "normal2xHealthDrop", "soul2xHealthDrop", "temporary2xHealthDrop" })
                 Set(g.powerUpManager, f, Engine.NewPrefab(f));
             g.energyDrop = Engine.NewPrefab("EnergyDrop");

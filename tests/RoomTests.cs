@@ -25,8 +25,6 @@ public class RoomTests : EngineTest
             g.targetIndicator = Engine.NewPrefab("TargetIndicator");
             g.targetIndicator.AddComponent<Animator>();
             g.treasureGoblin = Engine.NewPrefab("TreasureGoblin");
-            g.currency = g.gameObject.AddComponent<Currency>();
-            g.powerUpManager = g.gameObject.AddComponent<PowerUpManager>();
             g.powerUpManager.normalHealthDrop = Engine.NewPrefab("HealthDrop1");
             g.powerUpManager.normal2xHealthDrop = Engine.NewPrefab("HealthDrop2");
             g.powerUpManager.soulHealthDrop = Engine.NewPrefab("SoulHealthDrop1");

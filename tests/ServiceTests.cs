@@ -50,7 +50,6 @@ public class ServiceTests : EngineTest
     public void CheatCodesChangeTheSaveAndTheRun()
     {
         var gm = NewGameManager();
-        gm.currency = gm.gameObject.AddComponent<Currency>();
         gm.runSettings.currentRelics = new List<int>();
         var console = Console(out var audio);
 
