@@ -13,18 +13,16 @@ using Object = UnityEngine.Object;
 
 public class EnemyTests : EngineTest
 {
-    GameManager gm;
-    GameObject playerObject;
-    Transform ground;
+    static GameManager gm;
+    static GameObject playerObject;
+    static Transform ground;
 
     // ---- the room: game manager with its run parts, pooler, sounds, A* graphs and a small player ----
 
-    void Room(int floor = 1, bool twitchNames = false)
+    internal static void Room(int floor = 1, bool twitchNames = false)
     {
         gm = NewGameManager(g =>
         {
-            g.currency = g.gameObject.AddComponent<Currency>();
-            g.powerUpManager = g.gameObject.AddComponent<PowerUpManager>();
             foreach (var f in new[] { "normalHealthDrop", "soulHealthDrop", "temporaryHealthDrop", "normal2xHealthDrop", "soul2xHealthDrop", "temporary2xHealthDrop" })
                 typeof(PowerUpManager).GetField(f).SetValue(g.powerUpManager, Engine.NewPrefab(f));
             g.energyDrop = Engine.NewPrefab("EnergyDrop");
@@ -91,13 +89,13 @@ public class EnemyTests : EngineTest
         return puff;
     }
 
-    static void SetPrivate(object target, string field, object value) =>
+    internal static void SetPrivate(object target, string field, object value) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
-    static object Call(object target, string method, params object[] args) =>
+    internal static object Call(object target, string method, params object[] args) =>
         target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args.Length == 0 ? null : args);
 
-    static GameObject Child(GameObject parent, string name)
+    internal static GameObject Child(GameObject parent, string name)
     {
         var go = Engine.NewPrefab(name);
         go.transform.SetParent(parent.transform, false);
@@ -116,7 +114,7 @@ public class EnemyTests : EngineTest
 
     /// <summary>An EnemyBase enemy prefab: its script, pathing, body, sprite, HP bar, shadow, status icons,
     /// chat name text, attack arrow and revive particles.</summary>
-    static T EnemyPrefab<T>(string name, int typeId, float hp, float attackDistance = 2f) where T : EnemyBase
+    internal static T EnemyPrefab<T>(string name, int typeId, float hp, float attackDistance = 2f) where T : EnemyBase
     {
         var go = Engine.NewPrefab(name);
         go.tag = "Enemy";
@@ -177,10 +175,10 @@ public class EnemyTests : EngineTest
         return script;
     }
 
-    static GameObject Marker(string name) => Engine.NewPrefab(name);
+    internal static GameObject Marker(string name) => Engine.NewPrefab(name);
 
     /// <summary>A flying thing with a body and a trigger (arrows, bullets, cards).</summary>
-    static GameObject Shot(string name)
+    internal static GameObject Shot(string name)
     {
         var go = Engine.NewPrefab(name);
         go.AddComponent<Rigidbody2D>();
@@ -189,7 +187,7 @@ public class EnemyTests : EngineTest
         return go;
     }
 
-    static GameObject Effect(string name) => Engine.NewPrefab(name);
+    internal static GameObject Effect(string name) => Engine.NewPrefab(name);
 
     /// <summary>A thrown pitchfork: a body that collides, and a child pickup that its thrower walks onto.</summary>
     static GameObject PitchforkPrefab()
@@ -209,7 +207,7 @@ public class EnemyTests : EngineTest
         return go;
     }
 
-    static GameObject IceCrystalPrefab()
+    internal static GameObject IceCrystalPrefab()
     {
         var go = Engine.NewPrefab("IceCrystal");
         var crystal = go.AddComponent<IceCrystal>();
@@ -221,14 +219,14 @@ public class EnemyTests : EngineTest
         return go;
     }
 
-    static Transform Point(Component owner, string name, Vector3 local)
+    internal static Transform Point(Component owner, string name, Vector3 local)
     {
         var t = Child(owner.gameObject, name).transform;
         t.localPosition = local;
         return t;
     }
 
-    static GameObject Wall(Vector3 at, Vector2 size)
+    internal static GameObject Wall(Vector3 at, Vector2 size)
     {
         var wall = new GameObject("Wall") { tag = "Wall" };
         wall.transform.position = at;
@@ -240,7 +238,7 @@ public class EnemyTests : EngineTest
 
     /// <summary>A player attack's hitbox (tagged, with PlayerDamage, under the weapon that swings it) laid over the
     /// target for two frames, so the fixed step raises the trigger, then taken away.</summary>
-    void Strike(Component target, float damage, params int[] damageIds)
+    internal static void Strike(Component target, float damage, params int[] damageIds)
     {
         var weapon = new GameObject("PlayerWeapon");
         weapon.transform.position = target.transform.position + Vector3.left;
@@ -255,38 +253,38 @@ public class EnemyTests : EngineTest
         Object.DestroyImmediate(weapon);
     }
 
-    static void NoErrors()
+    internal static void NoErrors()
     {
         var errors = Debug.Lines.Where(l => l.Contains("Exception")).ToList();
         if (errors.Count > 0) Assert.Fail(string.Join("\n", errors));
     }
 
     static T Spawned<T>() where T : Component => Object.FindObjectsOfType<T>().Single();
-    static int Count(string namePart) => Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(namePart));
+    internal static int Count(string namePart) => Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(namePart));
 
     /// <summary>The floor's spawner call, then one frame for the copy's Start.</summary>
-    T Spawn<T>(int idOnFloor, Vector3 at) where T : Component
+    internal static T Spawn<T>(int idOnFloor, Vector3 at) where T : Component
     {
         gm.SpawnEnemyFromCurrentFloor(idOnFloor, at);
         Frames(1);
         return Object.FindObjectsOfType<T>().Last();
     }
 
-    void AssertAimedAtPlayer(Vector2 velocity, Vector3 from, float speed)
+    internal static void AssertAimedAtPlayer(Vector2 velocity, Vector3 from, float speed)
     {
         Assert.InRange(velocity.magnitude, speed * 0.95f, speed * 1.001f);   // the aim also spans the small z offsets
         Assert.True(Vector2.Dot(velocity.normalized, ((Vector2)(ground.position - from)).normalized) > 0.98f);
     }
 
-    void Kill(EnemyBase e)
+    internal static void Kill(EnemyBase e)
     {
         Strike(e, e.currentHP + 50);
         Engine.Seconds(0.3f);
         Assert.False(e.isAlive);
         Assert.Equal(10, e.myAnim.GetInteger("ActionNum"));
     }
-    int Coins => Object.FindObjectsOfType<Coin>().Count(c => !c.isXP);
-    int XpOrbs => Object.FindObjectsOfType<Coin>().Count(c => c.isXP);
+    internal static int Coins => Object.FindObjectsOfType<Coin>().Count(c => !c.isXP);
+    internal static int XpOrbs => Object.FindObjectsOfType<Coin>().Count(c => c.isXP);
 
     // =====================================================================================================
     // J44 enemy core
