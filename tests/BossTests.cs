@@ -357,6 +357,7 @@ public class BossTests : EngineTest
     public void Boss2WindowEndsAfterFiveSecondsAndRelic227CapsTheDamageOfAWindow()
     {
         Room("GM_Boss2");
+        Random.seed = 11;                                         // the pieces' landing spots: none under the player
         gm.runSettings.currentRelics.Add(227);                    // a window takes at most 25% of max health
         gm.relicNormalValues[227] = 25;
         var boss = Chained(out var anim);

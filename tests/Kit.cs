@@ -12,7 +12,8 @@ public abstract class EngineTest : IDisposable
 {
     protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "standin-test-" + Guid.NewGuid().ToString("N"));
 
-    protected EngineTest() { Engine.Reset(DataFolder, "Test"); Debug.Lines.Clear(); }
+    /// <summary>Random is seeded the same for every test, so a run of the frames is the same each time.</summary>
+    protected EngineTest() { Engine.Reset(DataFolder, "Test"); Debug.Lines.Clear(); UnityEngine.Random.seed = 1; }
 
     public void Dispose()
     {
