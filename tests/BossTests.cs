@@ -171,6 +171,17 @@ public class BossTests : EngineTest
         Assert.False(stairs.isOpened);
     }
 
+    /// <summary>The finishing blow: the boss falls to 0 health, the room's bar closes and the defeat's rewards show.</summary>
+    void Defeat(MonoBehaviour boss, Animator bar)
+    {
+        int level = gm.runSettings.levelNumber;
+        Hit(boss.transform.position, 5000);
+        Assert.Equal(0, (float)GetField(boss, "health"));
+        Engine.Seconds(4);
+        Assert.Equal(0, bar.GetInteger("ActionNum"));
+        AssertRewards(boss.gameObject, level);
+    }
+
     // ---------- J50 Boss 1 ----------
 
     Boss1ScareCrow ScareCrow(out Animator anim)
@@ -345,12 +356,7 @@ public class BossTests : EngineTest
 
         Hit(boss.transform.position, 400);
         Assert.Equal(600, boss.health);
-        int level = gm.runSettings.levelNumber;
-        Hit(boss.transform.position, 5000);
-        Assert.Equal(0, boss.health);
-        Engine.Seconds(4);
-        Assert.Equal(0, bar.GetInteger("ActionNum"));
-        AssertRewards(boss.gameObject, level);
+        Defeat(boss, bar);
     }
 
     [Fact]
@@ -615,11 +621,6 @@ public class BossTests : EngineTest
         Assert.Equal(5.5f, boss.transform.position.y, 3);
         Assert.Equal(0, boss.transform.position.x, 3);
         Assert.True(Count("SwordStrike") > 0);                    // swords dropped along the charges
-        int level = gm.runSettings.levelNumber;
-        Hit(boss.transform.position, 5000);
-        Assert.Equal(0, boss.health);
-        Engine.Seconds(4);
-        Assert.Equal(0, bar.GetInteger("ActionNum"));
-        AssertRewards(boss.gameObject, level);
+        Defeat(boss, bar);
     }
 }

@@ -21,12 +21,7 @@ public class EnemyTests : EngineTest
 
     internal static void Room(int floor = 1, bool twitchNames = false)
     {
-        gm = NewGameManager(g =>
-        {
-            foreach (var f in new[] { "normalHealthDrop", "soulHealthDrop", "temporaryHealthDrop", "normal2xHealthDrop", "soul2xHealthDrop", "temporary2xHealthDrop" })
-                typeof(PowerUpManager).GetField(f).SetValue(g.powerUpManager, Engine.NewPrefab(f));
-            g.energyDrop = Engine.NewPrefab("EnergyDrop");
-        });
+        gm = NewGameManager(DropPrefabs);
         gm.saveLoad.twitchEnabledThings[1] = twitchNames;
         gm.runSettings.currentRelics = new List<int>();
         gm.runSettings.levelNumber = floor;
@@ -34,16 +29,7 @@ public class EnemyTests : EngineTest
         new GameObject("LevelBar").AddComponent<PlayerLevelManager>().enabled = false;   // registers itself; its bar is not needed here
         gm.collectableCloset = new GameObject("CollectableCloset").AddComponent<CollectableCloset>();
 
-        var pooler = new GameObject("Pooler").AddComponent<Pooler>();
-        SetPrivate(pooler, "coin", PooledCoin("Coin"));
-        SetPrivate(pooler, "experience", PooledCoin("Experience"));
-        var blood = Engine.NewPrefab("BloodSplatter");
-        var spatter = blood.AddComponent<BloodSpatter>();
-        blood.AddComponent<Rigidbody2D>(); blood.AddComponent<Animator>(); blood.AddComponent<SortingLayerControll>();
-        spatter.spriteRenderer = blood.AddComponent<SpriteRenderer>();
-        SetPrivate(pooler, "bloodSplater", spatter);
-        SetPrivate(pooler, "smallPuff", Puff("SmallPuff"));
-        SetPrivate(pooler, "bloodSquirts", Enumerable.Range(0, 5).Select(i => Puff("Squirt" + i)).ToArray());
+        NewPooler();
 
         var sounds = new GameObject("GameSoundEffects");
         for (int i = 0; i < 3; i++) new GameObject("Source" + i).AddComponent<AudioSource>().transform.SetParent(sounds.transform);
@@ -67,6 +53,30 @@ public class EnemyTests : EngineTest
         ground = new GameObject("PlayerGround").transform;
         ground.SetParent(playerObject.transform, false);
         Frames(1);
+    }
+
+    /// <summary>The prefabs that kills drop: the six health drops and the energy drop.</summary>
+    internal static void DropPrefabs(GameManager g)
+    {
+        foreach (var f in new[] { "normalHealthDrop", "soulHealthDrop", "temporaryHealthDrop", "normal2xHealthDrop", "soul2xHealthDrop", "temporary2xHealthDrop" })
+            typeof(PowerUpManager).GetField(f).SetValue(g.powerUpManager, Engine.NewPrefab(f));
+        g.energyDrop = Engine.NewPrefab("EnergyDrop");
+    }
+
+    /// <summary>The pooler with the coin, XP orb, blood and puff prefabs it copies.</summary>
+    internal static Pooler NewPooler()
+    {
+        var pooler = new GameObject("Pooler").AddComponent<Pooler>();
+        SetPrivate(pooler, "coin", PooledCoin("Coin"));
+        SetPrivate(pooler, "experience", PooledCoin("Experience"));
+        var blood = Engine.NewPrefab("BloodSplatter");
+        var spatter = blood.AddComponent<BloodSpatter>();
+        blood.AddComponent<Rigidbody2D>(); blood.AddComponent<Animator>(); blood.AddComponent<SortingLayerControll>();
+        spatter.spriteRenderer = blood.AddComponent<SpriteRenderer>();
+        SetPrivate(pooler, "bloodSplater", spatter);
+        SetPrivate(pooler, "smallPuff", Puff("SmallPuff"));
+        SetPrivate(pooler, "bloodSquirts", Enumerable.Range(0, 5).Select(i => Puff("Squirt" + i)).ToArray());
+        return pooler;
     }
 
     static Coin PooledCoin(string name)
@@ -238,13 +248,19 @@ public class EnemyTests : EngineTest
 
     /// <summary>A player attack's hitbox (tagged, with PlayerDamage, under the weapon that swings it) laid over the
     /// target for two frames, so the fixed step raises the trigger, then taken away.</summary>
-    internal static void Strike(Component target, float damage, params int[] damageIds)
+    internal static void Strike(Component target, float damage, params int[] damageIds) =>
+        Strike(target.transform.position, damage, "PlayerProjectile", false, damageIds);
+
+    /// <summary>The same hitbox laid over a point; carried: the player's (kinematic) body carries the weapon, for targets
+    /// without a body of their own.</summary>
+    internal static void Strike(Vector3 at, float damage, string tag, bool carried, params int[] damageIds)
     {
         var weapon = new GameObject("PlayerWeapon");
-        weapon.transform.position = target.transform.position + Vector3.left;
-        var hitbox = new GameObject("Hitbox") { tag = "PlayerProjectile" };
+        if (carried) weapon.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        weapon.transform.position = at + Vector3.left;
+        var hitbox = new GameObject("Hitbox") { tag = tag };
         hitbox.transform.SetParent(weapon.transform);
-        hitbox.transform.position = target.transform.position;
+        hitbox.transform.position = at;
         hitbox.AddComponent<BoxCollider2D>().isTrigger = true;
         var pd = hitbox.AddComponent<PlayerDamage>();
         pd.damage = damage;

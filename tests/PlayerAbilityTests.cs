@@ -71,6 +71,13 @@ public class PlayerAbilityTests : EngineTest
         return shot;
     }
 
+    /// <summary>Past the skill slots' first-second lockout, the player presses the ability's button.</summary>
+    static void UseAbility(string action)
+    {
+        Engine.Seconds(1.1f);
+        Act(action).Press();
+    }
+
     static void NoErrors() => Assert.DoesNotContain(Debug.Lines, l => l.Contains("Exception"));
 
     static GameObject[] Live(string name) =>
@@ -187,8 +194,7 @@ public class PlayerAbilityTests : EngineTest
         Pathfinding();
         skills.zombie = ZombiePrefab();
         var enemy = Enemy(new Vector3(4, 0));
-        Engine.Seconds(1.1f);
-        Act("Ability 1").Press();
+        UseAbility("Ability 1");
         Engine.Seconds(1f);
         var zombies = Object.FindObjectsOfType<PlayerZombie>();
         Assert.Equal(4, zombies.Length);
@@ -287,8 +293,7 @@ public class PlayerAbilityTests : EngineTest
         var player = NewPlayer(g => run.equipedGems[0] = 0);
         var confirm = gm.skillCOnfirmButton;
         Assert.False(confirm.gameObject.activeSelf);
-        Engine.Seconds(1.1f);
-        Act("Ability 2").Press(); // the rolling ability waits for a confirm
+        UseAbility("Ability 2"); // the rolling ability waits for a confirm
         Frames(2);
         Assert.True(confirm.gameObject.activeSelf);
         Assert.Same(player, confirm.target);
@@ -318,8 +323,7 @@ public class PlayerAbilityTests : EngineTest
     {
         NewPlayer(g => run.equipedGems[0] = 1);
         var enemy = Enemy(new Vector3(2, 0));
-        Engine.Seconds(1.1f);
-        Act("Ability 2").Press();
+        UseAbility("Ability 2");
         Engine.Seconds(0.35f);
         var shots = Object.FindObjectsOfType<LightCrystalProjectile>();
         Assert.Equal(16, shots.Length);
@@ -378,8 +382,7 @@ public class PlayerAbilityTests : EngineTest
         gm.playerAbilityExplosion = PlayerKit.Prefab("AbilityExplosion");
         Wall(new Vector3(9.5f, 0), new Vector2(1, 20));
         var enemy = Enemy(new Vector3(3, -0.75f));
-        Engine.Seconds(1.1f);
-        Act("Ability 2").Press();
+        UseAbility("Ability 2");
         Engine.Seconds(0.6f);
         var swords = Object.FindObjectsOfType<SwordStrikeSword>().OrderBy(s => s.transform.position.x).ToArray();
         // 2.5 steps of the aim (clamped to 1.2 long); a third would stand in the wall.
@@ -427,8 +430,7 @@ public class PlayerAbilityTests : EngineTest
         zap.playerDamage.damage = 4;
         gm.playerAttack.chainLightningAfterShock = shock;
         var enemy = Enemy(new Vector3(-1.05f, 0)); // behind the zap's start, out of an unscaled shock's reach
-        Engine.Seconds(1.1f);
-        Act("Ability 1").Press();
+        UseAbility("Ability 1");
         Engine.Seconds(0.5f);
         Assert.Empty(Object.FindObjectsOfType<ZapDamageCollider>());
         Engine.Seconds(0.8f);

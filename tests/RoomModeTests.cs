@@ -9,6 +9,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static EnemyTests;
 using Object = UnityEngine.Object;
 
 public class RoomModeTests : EngineTest
@@ -24,26 +25,15 @@ public class RoomModeTests : EngineTest
         if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); Frames(1); }
         gm = NewGameManager(g =>
         {
-            foreach (var f in new[] { "normalHealthDrop", "soulHealthDrop", "temporaryHealthDrop", "normal2xHealthDrop", "soul2xHealthDrop", "temporary2xHealthDrop" })
-                Set(g.powerUpManager, f, Engine.NewPrefab(f));
-            g.energyDrop = Engine.NewPrefab("EnergyDrop");
+            DropPrefabs(g);
             g.targetIndicator = Engine.NewPrefab("TargetIndicator");
             g.targetIndicator.AddComponent<Animator>();
         });
-        var pooler = new GameObject("Pooler").AddComponent<Pooler>();
-        Set(pooler, "coin", PooledCoin("Coin"));
-        Set(pooler, "experience", PooledCoin("Experience"));
-        var blood = Engine.NewPrefab("BloodSplatter");
-        var spatter = blood.AddComponent<BloodSpatter>();
-        blood.AddComponent<Rigidbody2D>(); blood.AddComponent<Animator>(); blood.AddComponent<SortingLayerControll>();
-        spatter.spriteRenderer = blood.AddComponent<SpriteRenderer>();
-        Set(pooler, "bloodSplater", spatter);
-        Set(pooler, "smallPuff", Puff("SmallPuff"));
-        Set(pooler, "bloodSquirts", Enumerable.Range(0, 5).Select(i => Puff("Squirt" + i)).ToArray());
+        var pooler = NewPooler();
         var debris = Engine.NewPrefab("PropDebris").AddComponent<PropDebris>();
         debris.body2D = debris.gameObject.AddComponent<Rigidbody2D>();
         debris.spriteRenderer = debris.gameObject.AddComponent<SpriteRenderer>();
-        Set(pooler, "propDebris", debris);
+        SetPrivate(pooler, "propDebris", debris);
         Frames(1);
 
         // the run as the locker room starts it, on the given floor
@@ -80,17 +70,7 @@ public class RoomModeTests : EngineTest
         camera.AddComponent<RipplePostProcessor>();
 
         // the player as the run scene holds it, with the HUD parts it reads
-        new GameObject("AttackWaveSliderFill").AddComponent<RectTransform>();
-        new GameObject("AttackWaveText").AddComponent<Text>();
-        var hud = new GameObject("HealthUI").AddComponent<HealthUI>();
-        hud.normalHeart = Engine.NewPrefab("Heart");
-        hud.normalHeart.AddComponent<Animator>();
-        Child(hud.normalHeart, "Inner").AddComponent<Animator>();
-        var strip = new GameObject("ProckedRelics").AddComponent<ProckedRelics>();
-        strip.currentProckedRelics = new List<int>();
-        strip.currentRelicObjects = new List<GameObject>();
-        strip.relicPrefab = Engine.NewPrefab("ProckedRelic");
-        strip.relicPrefab.AddComponent<ProckedRelicItem>().image = Child(strip.relicPrefab, "Icon").AddComponent<Image>();
+        RoomTests.Hud();
         player = new GameObject("Player") { tag = "Player" };
         player.SetActive(false);
         var attack = player.AddComponent<PlayerAttack>();
@@ -128,74 +108,11 @@ public class RoomModeTests : EngineTest
         return s;
     }
 
-    static Coin PooledCoin(string name)
-    {
-        var go = Engine.NewPrefab(name);
-        var coin = go.AddComponent<Coin>();
-        coin.isPooledObject = true;
-        coin.isXP = name == "Experience";
-        Set(coin, "myAnim", go.AddComponent<Animator>());
-        return coin;
-    }
-
-    static SpriteChanger Puff(string name)
-    {
-        var go = Engine.NewPrefab(name);
-        var puff = go.AddComponent<SpriteChanger>();
-        puff.isPooled = true;
-        puff.sprites = new[] { new Sprite(), new Sprite() };
-        puff.spriteRenderer = go.AddComponent<SpriteRenderer>();
-        return puff;
-    }
-
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     static T Get<T>(object target, string field) =>
         (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = Engine.NewPrefab(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     /// <summary>A plain EnemyBase enemy prefab (a peasant) as the floor's enemy slots hold it.</summary>
-    static GameObject EnemyPrefab(string name, int typeId, float hp = 30)
-    {
-        var go = Engine.NewPrefab(name);
-        go.tag = "Enemy";
-        var e = go.AddComponent<ShovelEnemy>();
-        e.enemyTypeID = typeId;
-        e.maxHP = hp;
-        e.attackDistance = 2f;
-        e.deadListDelayTime = 1f;
-        e.aiPath = go.AddComponent<AIPath>();
-        e.aiPath.maxSpeed = 3f;
-        e.aiPath.endReachedDistance = 0.5f;
-        e.aiPath.canMove = e.aiPath.canSearch = false;
-        e.destinationSetter = go.AddComponent<AIDestinationSetter>();
-        go.AddComponent<AudioSource>();
-        e.myAnim = go.AddComponent<Animator>();
-        e.body2D = go.AddComponent<Rigidbody2D>();
-        go.AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.8f);
-        e.sprite = go.AddComponent<SpriteRenderer>();
-        e.sprite.material = new Material { name = "Base" };
-        e.attackFlashMaterial = new Material { name = "Flash" };
-        e.materialSolidWhite = new Material { name = "White" };
-        e.deathShadow = Child(go, "Shadow");
-        var bar = Child(go, "HpBar");
-        e.slider = bar.AddComponent<Slider>();
-        Child(Child(bar, "Fill Area"), "Fill").AddComponent<Image>();
-        e.twitchNameText = Child(go, "TwitchName").AddComponent<TextMeshProUGUI>();
-        e.statusEffectIcons = Enumerable.Range(0, 3).Select(i => Child(go, "Status" + i)).ToArray();
-        foreach (var icon in e.statusEffectIcons) icon.SetActive(false);
-        e.attackDirectionArrow = Child(go, "Arrow").AddComponent<SpriteRenderer>();
-        e.reviveParticles = Child(go, "ReviveParticles").AddComponent<ParticleSystem>();
-        e.bodyHitSounds = new[] { new AudioClip { name = "hit" } };
-        e.deathSounds = new[] { new AudioClip { name = "death" } };
-        return go;
-    }
+    static GameObject EnemyPrefab(string name, int typeId, float hp = 30) => EnemyPrefab<ShovelEnemy>(name, typeId, hp).gameObject;
 
     /// <summary>Floor 1's enemy slots (peasant, pitchfork guy, blacksmith), each a plain enemy of its type id.</summary>
     void FloorOneEnemies()
@@ -205,23 +122,9 @@ public class RoomModeTests : EngineTest
         gm.blackSmith = EnemyPrefab("BlackSmith", 3);
     }
 
-    /// <summary>A player attack's hitbox (tagged, with PlayerDamage, under the weapon that swings it) laid over the target
-    /// for a few frames, so the fixed step raises the trigger, then taken away.</summary>
-    void Strike(Vector3 at, float damage, string tag = "PlayerProjectile", params int[] ids)
-    {
-        var weapon = new GameObject("PlayerWeapon");
-        weapon.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;   // the player's body carries it
-        weapon.transform.position = at + Vector3.left;
-        var hitbox = new GameObject("Hitbox") { tag = tag };
-        hitbox.transform.SetParent(weapon.transform);
-        hitbox.transform.position = at;
-        hitbox.AddComponent<BoxCollider2D>().isTrigger = true;
-        var pd = hitbox.AddComponent<PlayerDamage>();
-        pd.damage = damage;
-        pd.damageID = ids.Length > 0 ? ids.ToList() : new List<int> { 1 };
-        Frames(3);
-        Object.DestroyImmediate(weapon);
-    }
+    /// <summary>A player attack's hitbox laid over the point, its weapon carried by the player's body (statues, pillars and
+    /// props have no body of their own).</summary>
+    static void Strike(Vector3 at, float damage, string tag = "PlayerProjectile", params int[] ids) => EnemyTests.Strike(at, damage, tag, true, ids);
 
     /// <summary>The player cuts down every enemy alive now.</summary>
     void KillAlive()
@@ -231,13 +134,6 @@ public class RoomModeTests : EngineTest
     }
 
     int Alive => gm.enemyListAlive.Count;
-    static int CoinsOut => Object.FindObjectsOfType<Coin>().Count(c => !c.isXP);
-
-    static void NoErrors()
-    {
-        var errors = Debug.Lines.Where(l => l.Contains("Exception")).ToList();
-        if (errors.Count > 0) Assert.Fail(string.Join("\n", errors));
-    }
 
     /// <summary>A room controller object with its sounds, slider bar and animator, as the scene holds it.</summary>
     static T Controller<T>(out Slider bar) where T : MonoBehaviour
@@ -376,9 +272,9 @@ public class RoomModeTests : EngineTest
         FloorOneEnemies();
         var go = new GameObject("GoldChallenge");
         var gold = go.AddComponent<GM_GoldChallenge>();
-        Set(gold, "audioSource", go.AddComponent<AudioSource>());
-        Set(gold, "newWaveSound", new AudioClip { name = "wave" });
-        Set(gold, "quitSound", new AudioClip { name = "quit" });
+        SetPrivate(gold, "audioSource", go.AddComponent<AudioSource>());
+        SetPrivate(gold, "newWaveSound", new AudioClip { name = "wave" });
+        SetPrivate(gold, "quitSound", new AudioClip { name = "quit" });
         var fireball = Engine.NewPrefab("Fireball");
         fireball.AddComponent<Rigidbody2D>();
         traps = Enumerable.Range(0, 4).Select(i =>
@@ -393,7 +289,7 @@ public class RoomModeTests : EngineTest
             trap.myAnim = t.AddComponent<Animator>();
             return trap;
         }).ToArray();
-        Set(gold, "fireballTraps", traps);
+        SetPrivate(gold, "fireballTraps", traps);
         switches = new ChallengeRoomSwitch[2];
         for (int i = 0; i < 2; i++)
         {
@@ -406,11 +302,11 @@ public class RoomModeTests : EngineTest
             sw.switchNum = i;
             sw.myAnim = s.AddComponent<Animator>();
             sw.confirmAction = UnityEngine.InputSystem.InputActionReference.Create(gm.playerInput.actions["Attack"]);
-            Set(sw, "goldChallengeGM", gold);
-            Set(sw, "infoBubbleTarget", s);
+            SetPrivate(sw, "goldChallengeGM", gold);
+            SetPrivate(sw, "infoBubbleTarget", s);
             switches[i] = sw;
         }
-        Set(gold, "switches", switches.Select(s => s.myAnim).ToArray());
+        SetPrivate(gold, "switches", switches.Select(s => s.myAnim).ToArray());
         var cloud = new GameObject("RelicInfoCloud").AddComponent<RelicInfoTextCloud>();
         cloud.text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
         cloud.rectTransform = cloud.gameObject.AddComponent<RectTransform>();
@@ -427,9 +323,9 @@ public class RoomModeTests : EngineTest
         Assert.Equal(expected, Alive);
         KillAlive();
         Engine.Seconds(0.5f);
-        int before = CoinsOut;
+        int before = Coins;
         Engine.Seconds(3.5f);
-        return CoinsOut - before;
+        return Coins - before;
     }
 
     [Fact]
@@ -494,9 +390,9 @@ public class RoomModeTests : EngineTest
         Assert.True(Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("Fireball(")) >= 4);
         KillAlive();
         Engine.Seconds(0.5f);
-        int before = CoinsOut;
+        int before = Coins;
         Engine.Seconds(3.5f);
-        Assert.Equal(36, CoinsOut - before);                  // 40 coins in 12 heaps: 3 each
+        Assert.Equal(36, Coins - before);                  // 40 coins in 12 heaps: 3 each
         Assert.All(traps, t => Assert.Equal(0, t.myAnim.GetInteger("ActionNum")));
         Assert.True(stairs.isOpened);                         // floor 1 ends after three waves
         Assert.All(switches, s => Assert.Equal(0, s.myAnim.GetInteger("ActionNum")));
@@ -515,9 +411,9 @@ public class RoomModeTests : EngineTest
         gm.pickUpableRelic = Engine.NewPrefab("Relic");
         var relic = gm.pickUpableRelic.AddComponent<RelicPickup>();
         relic.confirmAction = UnityEngine.InputSystem.InputActionReference.Create(gm.playerInput.actions["Attack"]);
-        Set(relic, "sprite", gm.pickUpableRelic.AddComponent<SpriteRenderer>());
-        Set(relic, "spriteOutline", gm.pickUpableRelic.AddComponent<SpriteOutline>());
-        Set(relic, "rarityColors", new[] { Color.white, Color.white, Color.white, Color.red });
+        SetPrivate(relic, "sprite", gm.pickUpableRelic.AddComponent<SpriteRenderer>());
+        SetPrivate(relic, "spriteOutline", gm.pickUpableRelic.AddComponent<SpriteOutline>());
+        SetPrivate(relic, "rarityColors", new[] { Color.white, Color.white, Color.white, Color.red });
 
         // the trap room pieces: a pressure plate at the piece's far end
         var pieces = Enumerable.Range(0, 3).Select(i =>
@@ -584,11 +480,11 @@ public class RoomModeTests : EngineTest
         Assert.Equal("0/2", traps.presurePlateCountText.text);
 
         // the player's feet reach the first plate: a checkpoint and a few coins
-        int coins = CoinsOut;
+        int coins = Coins;
         player.transform.position = plates[0].transform.position;
         Frames(3);
         Assert.Equal("1/2", traps.presurePlateCountText.text);
-        Assert.InRange(CoinsOut - coins, 2, 5);
+        Assert.InRange(Coins - coins, 2, 5);
         Assert.False(stairs.isOpened);
         player.transform.position = plates[0].transform.position + Vector3.up * 3;
         Frames(2);
@@ -713,12 +609,12 @@ public class RoomModeTests : EngineTest
         Assert.True(pilar.audioSource.enabled);               // it rumbles while it slides
         body.velocity = Vector2.zero;
 
-        int coins = CoinsOut;
+        int coins = Coins;
         foreach (var f in floors) PushOnto(f);
         Assert.All(floors, f => Assert.True(f.pilar.isLocked));
         Assert.All(floors, f => Assert.Equal(f.transform.position, f.pilar.transform.position));
         Assert.True(room.fastClearSign.activeSelf);            // all sealed before the first wave
-        Assert.InRange(CoinsOut - coins, 5, 9 + 3 * 2);
+        Assert.InRange(Coins - coins, 5, 9 + 3 * 2);
         Assert.True(stairs.isOpened);
         Engine.Seconds(16f);
         Assert.Equal(0, Alive);                               // the countdown stopped
@@ -840,11 +736,11 @@ public class RoomModeTests : EngineTest
         Strike(prop.transform.position, 4, ids: 20);          // damage that never hurts props
         Assert.Equal(6, prop.HP);
 
-        int coins = CoinsOut, debris = Object.FindObjectsOfType<PropDebris>().Length;
+        int coins = Coins, debris = Object.FindObjectsOfType<PropDebris>().Length;
         Strike(prop.transform.position, 6, "PlayerProjectileRanged");
         Assert.False(prop.spriteRenderer.enabled);
         Assert.False(prop.wallCollider.activeSelf);
-        Assert.Equal(coins + 1, CoinsOut);
+        Assert.Equal(coins + 1, Coins);
         Assert.Equal(debris + 3, Object.FindObjectsOfType<PropDebris>().Length);   // floor 2's three wreck pieces
         Assert.Equal(1, gm.saveLoad.allStatsCounter[12]);
         Assert.Contains(gm.collectableCloset.transform.Cast<Transform>(), t => t.name.StartsWith("HealthDrop"));

@@ -101,24 +101,12 @@ public class RoomTests : EngineTest
         astar.SetActive(true);
         path.Scan();
 
-        new GameObject("AttackWaveSliderFill").AddComponent<RectTransform>();
-        new GameObject("AttackWaveText").AddComponent<Text>();
-        var hud = new GameObject("HealthUI").AddComponent<HealthUI>();
-        hud.normalHeart = Engine.NewPrefab("Heart");
-        hud.normalHeart.AddComponent<Animator>();
-        Child(hud.normalHeart, "Inner").AddComponent<Animator>();
+        Hud();
         new GameObject("Controls").AddComponent<Animator>();
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         new GameObject("ProgressBar").AddComponent<Animator>();
-
-        var strip = new GameObject("ProckedRelics").AddComponent<ProckedRelics>();
-        strip.currentProckedRelics = new List<int>();
-        strip.currentRelicObjects = new List<GameObject>();
-        strip.relicPrefab = Engine.NewPrefab("ProckedRelic");
-        var item = strip.relicPrefab.AddComponent<ProckedRelicItem>();
-        item.image = Child(strip.relicPrefab, "Icon").AddComponent<Image>();
 
         var pooler = new GameObject("Pooler");
         pooler.SetActive(false);
@@ -171,6 +159,22 @@ public class RoomTests : EngineTest
         body.AddComponent<CircleCollider2D>().radius = 0.2f;
         player.SetActive(true);
         return attack;
+    }
+
+    /// <summary>The HUD parts the player reads: the attack-wave bar and text, the hearts and the procked-relic strip.</summary>
+    internal static void Hud()
+    {
+        new GameObject("AttackWaveSliderFill").AddComponent<RectTransform>();
+        new GameObject("AttackWaveText").AddComponent<Text>();
+        var hud = new GameObject("HealthUI").AddComponent<HealthUI>();
+        hud.normalHeart = Engine.NewPrefab("Heart");
+        hud.normalHeart.AddComponent<Animator>();
+        Child(hud.normalHeart, "Inner").AddComponent<Animator>();
+        var strip = new GameObject("ProckedRelics").AddComponent<ProckedRelics>();
+        strip.currentProckedRelics = new List<int>();
+        strip.currentRelicObjects = new List<GameObject>();
+        strip.relicPrefab = Engine.NewPrefab("ProckedRelic");
+        strip.relicPrefab.AddComponent<ProckedRelicItem>().image = Child(strip.relicPrefab, "Icon").AddComponent<Image>();
     }
 
     /// <summary>The exit stairs with the collectable closet prefab they spawn.</summary>
