@@ -70,6 +70,16 @@ public class AudioCameraTests : EngineTest
         Frames(1);
         button.onClick.Invoke();
         Assert.Same(clip, button.GetComponent<AudioSource>().lastOneShot);
+
+        var onAwake = new GameObject("Spawned");
+        onAwake.SetActive(false);
+        var sound = onAwake.AddComponent<PlaySoundOnAwakeWithGamemanager>();
+        var pop = AudioClip.Create("pop", 44100, 1, 44100, false);
+        foreach (var (field, value) in new (string, object)[] { ("audioClip", pop), ("minPitch", 1f), ("maxPitch", 1f), ("volume", 0.7f), ("soundID", 2) })
+            typeof(PlaySoundOnAwakeWithGamemanager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(sound, value);
+        Frames(1);
+        onAwake.SetActive(true);
+        Assert.Contains(effects.audio, a => a.clip == pop && a.isPlaying && a.volume == 0.7f);
     }
 
     [Fact]

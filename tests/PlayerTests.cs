@@ -614,6 +614,11 @@ public class PlayerTests : EngineTest
         gm.currency.AddCurrency(-4, 1);
         Assert.Equal("0", GameObject.Find("CoinsText").GetComponent<Text>().text);
         Assert.Equal(4, gm.currency.coinsThisRound);
+
+        run.coins = 7;                                            // a scene's CoinsUpdateUI shows the carried coins when it loads
+        PlayerKit.Obj("CoinsUpdater").AddComponent<CoinsUpdateUI>();
+        Frames(1);
+        Assert.Equal("7", GameObject.Find("CoinsText").GetComponent<Text>().text);
         NoErrors();
     }
 

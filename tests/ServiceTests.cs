@@ -19,6 +19,17 @@ public class ServiceTests : EngineTest
         Assert.True(gm.steamIntegration.IsThisAchievementUnlocked("ACH_DefeatBoss1"));
         gm.steamIntegration.ClearAchievementStatus("ACH_DefeatBoss1");
         Assert.False(gm.steamIntegration.IsThisAchievementUnlocked("ACH_DefeatBoss1"));
+        var tester = new GameObject("TestAchievements").AddComponent<TestAchievements>();
+        Input.Press(KeyCode.Alpha2);
+        Frames(1);
+        Assert.True(gm.steamIntegration.IsThisAchievementUnlocked("ACH_FirstGame"));
+        Input.Press(KeyCode.Alpha1);
+        Frames(1);
+        Assert.True(Logged("Achievement ACH_FirstGame status: True"));
+        Input.Press(KeyCode.Alpha3);
+        Frames(1);
+        Assert.False(gm.steamIntegration.IsThisAchievementUnlocked("ACH_FirstGame"));
+
         Application.Quit();
         Assert.False(Steamworks.SteamClient.IsValid);
     }
