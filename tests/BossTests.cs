@@ -387,6 +387,50 @@ public class BossTests : EngineTest
         Assert.Equal(750, boss.health);
     }
 
+    [Fact]
+    public void Boss2ClericWalksToItsSpotBeamsAtTheBossAndDiesToAHit()
+    {
+        Room("GM_Boss2");
+        Object.DestroyImmediate(Object.FindObjectOfType<Pooler>().gameObject);   // the pooler with the kill's blood
+        Pooler.instance = null;
+        EnemyTests.NewPooler();
+        var boss = Chained(out _);
+        var prefab = EnemyTests.EnemyPrefab<ClericBoss2>("ClericBoss2", 100, 60);
+        prefab.aiPath.canMove = prefab.aiPath.canSearch = true;   // no start delay: it sets off at once
+        prefab.randomPosition = EnemyTests.Marker("ClericSpot");
+        var beam = EnemyTests.Child(prefab.gameObject, "Beam");
+        prefab.reviveBeam = beam.AddComponent<ParticleSystem>();
+        var em = prefab.reviveBeam.emission;
+        em.enabled = false;                                       // the beam is off until the cast
+        prefab.particleSeek = beam.AddComponent<ParticleSeek>();
+        var cleric = Object.Instantiate(prefab.gameObject, new Vector3(-6, 0, 0), Quaternion.identity).GetComponent<ClericBoss2>();
+        cleric.customDeathFunction.AddListener(cleric.CustomDeath);   // the prefab's death hook
+        Frames(1);
+
+        var spot = cleric.randomPosition.transform;               // a marker copied onto a random walkable node
+        Assert.Same(spot, cleric.destinationSetter.target);
+        Assert.Equal("ClericSpot(Clone)", spot.name);
+        Assert.True(AstarPath.active.GetNearest(spot.position).node.Walkable);
+        float far = Vector2.Distance(cleric.transform.position, spot.position);
+        Engine.Seconds(1.3f);
+        Assert.True(Vector2.Distance(cleric.transform.position, spot.position) < far - 1);
+        Assert.False(cleric.reviveBeam.emission.enabled);
+
+        Engine.Seconds(0.4f);                                     // after 1.5 s it stops and beams at the boss
+        Assert.Equal(2, cleric.myAnim.GetInteger("ActionNum"));
+        Assert.False(cleric.aiPath.canMove);
+        Assert.True(cleric.reviveBeam.emission.enabled);
+        Assert.Same(boss.transform, cleric.particleSeek.target);
+        Assert.Equal(cleric.transform.position.x < boss.transform.position.x, cleric.transform.localScale.x > 0);
+        Engine.Seconds(2);
+        Assert.True(cleric.reviveBeam.emission.enabled);          // it holds the beam while alive
+
+        EnemyTests.Kill(cleric);
+        Assert.False(cleric.reviveBeam.emission.enabled);
+        Assert.DoesNotContain(cleric, gm.enemyListAlive);
+        EnemyTests.NoErrors();
+    }
+
     // ---------- J53 Boss 4 ----------
 
     GM_Boss4 room4;

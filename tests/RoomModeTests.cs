@@ -750,6 +750,54 @@ public class RoomModeTests : EngineTest
         NoErrors();
     }
 
+    /// <summary>A table prefab with its four chair prefabs (plain sprites) and three chair materials, copied to the spot.</summary>
+    static void Table(Vector3 at, out Material[] materials)
+    {
+        var prefab = Engine.NewPrefab("Table");
+        var table = prefab.AddComponent<PropTable>();
+        foreach (var side in new[] { "Top", "Left", "Right", "Bottom" })
+        {
+            var chair = Engine.NewPrefab("Chair" + side);
+            chair.AddComponent<SpriteRenderer>().material = new Material { name = "ChairBase" };
+            typeof(PropTable).GetField("chair" + side).SetValue(table, chair);
+        }
+        table.materials = materials = Enumerable.Range(0, 3).Select(i => new Material { name = "Wood" + i }).ToArray();
+        Object.Instantiate(prefab, at, Quaternion.identity);
+    }
+
+    static SpriteRenderer[] Chairs(Vector3 table) => Object.FindObjectsOfType<SpriteRenderer>()
+        .Where(c => c.name.StartsWith("Chair") && Vector2.Distance(c.transform.position, table) < 1.5f).ToArray();
+
+    [Fact]
+    public void TableSetsChairsOnWalkableSidesSharingOneMaterialOnFloorOneOnly()
+    {
+        Room(floor: 1);
+        Random.seed = 2;                                      // the right side's 80% roll fails
+        var open = new Vector3(0.5f, 0.5f, 0);
+        Table(open, out var materials);
+        Frames(1);
+        var chairs = Chairs(open);
+        Assert.Equal(new[] { "ChairBottom(Clone)", "ChairLeft(Clone)", "ChairTop(Clone)" }, chairs.Select(c => c.name).OrderBy(n => n));
+        Assert.Contains(chairs, c => (Vector2)c.transform.position == new Vector2(0.5f, -0.5f));
+        Assert.Contains(materials, m => m == chairs[0].sharedMaterial);
+        Assert.All(chairs, c => Assert.Same(chairs[0].sharedMaterial, c.sharedMaterial));
+
+        // the same rolls on floor 2, the table's lower side taken by a crate on the graph's wall layer
+        gm.runSettings.levelNumber = 2;
+        var crate = new GameObject("Crate") { layer = LayerMask.NameToLayer("Wall") };
+        crate.transform.position = new Vector3(4.5f, -0.5f, 0);
+        crate.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+        AstarPath.active.Scan();
+        Random.seed = 2;
+        var blocked = new Vector3(4.5f, 0.5f, 0);
+        Table(blocked, out _);
+        Frames(1);
+        chairs = Chairs(blocked);
+        Assert.Equal(new[] { "ChairLeft(Clone)", "ChairTop(Clone)" }, chairs.Select(c => c.name).OrderBy(n => n));
+        Assert.All(chairs, c => Assert.Equal("ChairBase", c.sharedMaterial.name));
+        NoErrors();
+    }
+
     [Fact]
     public void SpikeTrapFiresOnceUnderThePlayersFeetAndItsSpikesHurtThePlayerOnce()
     {
