@@ -75,43 +75,8 @@ namespace TMPro
         }
     }
 
-    /// <summary>value raises onValueChanged and shows the chosen option's text in captionText (when one is set).</summary>
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : DropdownBase<TMP_Text>
     {
-        [Serializable] public class OptionData
-        {
-            public string text;
-            public Sprite image;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-        }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-        [NonSerialized] public DropdownEvent onValueChanged = new DropdownEvent();
-        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] int m_Value;
-        public TMP_Text captionText;
-        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-        // Instantiate copies the options list by reference; each dropdown takes its own copy when it wakes.
-        protected virtual void Awake() { m_Options = m_Options.ConvertAll(o => new OptionData(o.text, o.image)); }
-
-        void Set(int input, bool notify)
-        {
-            int v = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
-            if (m_Value == v) return;
-            m_Value = v;
-            RefreshShownValue();
-            if (notify) onValueChanged.Invoke(m_Value);
-        }
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
-        }
-        public void AddOptions(List<string> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+        protected override void ShowCaption(TMP_Text caption, string text) => caption.text = text;
     }
 }

@@ -111,8 +111,9 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>value raises onValueChanged and shows the chosen option's text in captionText.</summary>
-    public class Dropdown : Selectable
+    /// <summary>The part that Dropdown and TMP_Dropdown share: value raises onValueChanged and shows the chosen option's
+    /// text in captionText (when one is set).</summary>
+    public abstract class DropdownBase<TCaption> : Selectable where TCaption : Graphic
     {
         [Serializable] public class OptionData
         {
@@ -127,7 +128,7 @@ namespace UnityEngine.UI
         [NonSerialized] public DropdownEvent onValueChanged = new DropdownEvent();
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
-        public Text captionText;
+        public TCaption captionText;
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public int value { get => m_Value; set => Set(value, true); }
         public void SetValueWithoutNotify(int input) => Set(input, false);
@@ -144,11 +145,17 @@ namespace UnityEngine.UI
         }
         public void RefreshShownValue()
         {
-            if (captionText != null) captionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
+            if (captionText != null) ShowCaption(captionText, m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "");
         }
         public void AddOptions(List<string> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+        protected abstract void ShowCaption(TCaption caption, string text);
+    }
+
+    public class Dropdown : DropdownBase<Text>
+    {
+        protected override void ShowCaption(Text caption, string text) => caption.text = text;
     }
 
     /// <summary>text raises onValueChanged when it changes; OnSubmit raises onEndEdit.</summary>
