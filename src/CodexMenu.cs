@@ -119,8 +119,7 @@ public class CodexMenu : MonoBehaviour {
         }
 
         for (int i = 0; i < negativeModifierRelics.Count; i++) {
-            // The negative modifiers are also placed under positiveModifierRelicContainer.
-            GameObject relicObject = Instantiate(relicPrefab, positiveModifierRelicContainer.transform);
+            GameObject relicObject = Instantiate(relicPrefab, negativeModifierRelicContainer.transform);
             relicObject.GetComponentInChildren<RelicPauseMenuElement>().relicID = negativeModifierRelics[i];
             relicObject.GetComponentInChildren<RelicPauseMenuElement>().relicsContainer = relicsContainer;
         }

@@ -26,11 +26,11 @@ public class CollectableCloset : MonoBehaviour {
                 }
 
                 //we check if any of the picups are left to grab, 
-                if (GameManager.instance.runSettings.remainingCollectablesList[i].Contains("HealthDrop1")) {
+                if (GameManager.instance.runSettings.remainingCollectablesList[i].StartsWith("HealthDrop1")) {
                     GameManager.instance.procketRelics.RelicProcked(144);
                     Instantiate(GameManager.instance.powerUpManager.normalHealthDrop, spawnPosition, Quaternion.identity, GameManager.instance.collectableCloset.transform);
                 }
-                else if (GameManager.instance.runSettings.remainingCollectablesList[i].Contains("HealthDrop2")) {
+                else if (GameManager.instance.runSettings.remainingCollectablesList[i].StartsWith("HealthDrop2")) {
                     GameManager.instance.procketRelics.RelicProcked(144);
                     Instantiate(GameManager.instance.powerUpManager.normal2xHealthDrop, spawnPosition, Quaternion.identity, GameManager.instance.collectableCloset.transform);
                 }

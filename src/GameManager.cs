@@ -301,7 +301,8 @@ public class GameManager : MonoBehaviour
         }
 
 
-        // This reads saveLoad.unlockedRelics, and it runs before saveLoad.AwakeCall further down.
+        // This fills the lists that a new save reads; it runs again after saveLoad.AwakeCall, for the
+        // loaded relics.
         SetOutfitLockedRelics();
 
         // The manager survives scene loads, which is why LoadDelay rebuilds the enemy lists
@@ -329,6 +330,7 @@ public class GameManager : MonoBehaviour
 
         Cursor.lockState = CursorLockMode.Confined;
         saveLoad.AwakeCall();
+        SetOutfitLockedRelics();
         runSettings.OnEnableCall();
         // The zoom chosen in the settings (PlayerPrefsChanger "CameraZoom") is kept in PlayerPrefs.
         camSizeMode = PlayerPrefs.GetInt("CameraZoom");

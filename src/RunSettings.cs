@@ -213,6 +213,9 @@ public class RunSettings : ScriptableObject
 
         gemEquipAvailable = data.gemEquipAvailable;
 
+        currentBarRefreshCost = data.currentBarRefreshCost;
+        currentBarDebuffRemoveCost = data.currentBarDebuffRemoveCost;
+
         // Runs after selectedOutfitNum is loaded.
         GameManager.instance.SetOutfitLockedRelics();
     }
@@ -226,8 +229,8 @@ public class RunSettings : ScriptableObject
 
 
 /// <summary>
-/// Serializable snapshot of RunSettings. Unlike loading, it also copies both bar costs and does not
-/// write back a padded curse array.
+/// Serializable snapshot of RunSettings. Unlike loading, it does not write back a padded curse
+/// array.
 /// </summary>
 [System.Serializable]
 public class RunSettingsSave

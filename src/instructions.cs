@@ -183,7 +183,7 @@ public class Instructions : MonoBehaviour
 				GameManager.instance.procketRelics.RelicProcked(237, 2);
 			}
 		}
-		if(GameManager.instance.twitch.hasConnected && GameManager.instance.twitch.chatPicksRelics)
+		if(GameManager.instance.twitch.hasConnected && GameManager.instance.twitch.chatSpawnsStuff)
 		{
 			if(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "GM_Traps")
 			{

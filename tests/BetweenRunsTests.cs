@@ -31,6 +31,8 @@ public class BetweenRunsTests : EngineTest
         gm.runSettings.dungeonLevels.Add(new[] { 0, 4, 4, 1, 0, 0, 1 });
         gm.runSettings.currentRelics.Add(5);
         gm.runSettings.coins = 33;
+        gm.runSettings.currentBarRefreshCost = 50;
+        gm.runSettings.currentBarDebuffRemoveCost = 80;
         gm.runSettings.SaveRunSettings();
         save.Save();
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save.json")));
@@ -52,7 +54,8 @@ public class BetweenRunsTests : EngineTest
         Assert.Contains(239, run.currentRelics);
         Assert.Contains(5, run.currentRelics);
         Assert.Equal(33, run.coins);
-        Assert.Equal(25, fresh.LoadPlayer().currentBarRefreshCost);
+        Assert.Equal(50, run.currentBarRefreshCost);
+        Assert.Equal(80, run.currentBarDebuffRemoveCost);
     }
 
     [Fact]

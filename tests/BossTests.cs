@@ -203,7 +203,11 @@ public class BossTests : EngineTest
         Child(go, "Glow").AddComponent<SpriteRenderer>();
         boss.particleSystem1.transform.localPosition = Vector3.left;
         boss.particleSystem2.transform.localPosition = Vector3.right;
+        boss.body2D.bodyType = RigidbodyType2D.Dynamic;           // she rolls against the room's walls
+        go.AddComponent<CircleCollider2D>().radius = 0.8f;
         boss.scareCrowBounce = go.AddComponent<ScareCrowBounce>();
+        boss.scareCrowBounce.body2D = boss.body2D;
+        boss.scareCrowBounce.boss = boss;
         boss.materialSolidWhite = new Material { name = "White" };
         boss.materialPhaseTwo = new Material { name = "PhaseTwo" };
         boss.progressBarAnim = new GameObject("BossBar").AddComponent<Animator>();
@@ -270,7 +274,11 @@ public class BossTests : EngineTest
         boss.StartRollingAttack();                                // the roll animation's event
         Frames(2);
         Assert.True(boss.isRolling);
-        Assert.Equal(10, boss.scareCrowBounce.currentSpeed);
+        Assert.True(boss.body2D.velocity.y < -9.9f);             // rolling down at the player
+        EnemyTests.Wall(boss.transform.position + Vector3.down * 2, new Vector2(20, 1));
+        Assert.True(Engine.RunUntil(() => boss.body2D.velocity.y > 0, 60));
+        Assert.Equal(10, boss.body2D.velocity.magnitude, 3);      // off the wall, back up at the roll's speed
+        Assert.True(boss.body2D.velocity.y > 9.9f);
         float before = boss.health;                               // (a zombie shot next to her may have hit her)
         Hit(boss.transform.position, 300);
         Assert.Equal(before, boss.health);                        // no damage while rolling

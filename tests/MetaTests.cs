@@ -791,6 +791,10 @@ public class MetaTests : EngineTest
     public void CodexListsEveryRelicByKindAndHidesTheLockedOnes()
     {
         var gm = Game();
+        gm.saveLoad.unlockedRelics[93] = 1;
+        gm.saveLoad.Save();
+        Engine.Reset(DataFolder, "Test");   // a new start with relic 93 owned and no saved run
+        gm = Game();
         var go = new GameObject("Codex");
         go.SetActive(false);
         var codex = go.AddComponent<CodexMenu>();
@@ -826,7 +830,8 @@ public class MetaTests : EngineTest
         Assert.Equal(gm.runSettings.outfitSpecificRelics[1], Ids(codex.outfitRelicContainer2));
         Assert.Equal(gm.gemSpecificRelics, Ids(codex.powerGemRelicContainer));
         Assert.Equal(gm.allNegativeRelics, Ids(codex.negativeRelicContainer));
-        Assert.Equal(gm.modifierRelics, Ids(codex.positiveModifierRelicContainer));
+        Assert.Equal(Enumerable.Range(248, 8), Ids(codex.positiveModifierRelicContainer));
+        Assert.Equal(new[] { 239, 244, 240, 257, 241, 227, 242, 243, 256, 245, 246, 247 }, Ids(codex.negativeModifierRelicContainer));
         var generic = Ids(codex.genericRelicContainer);
         Assert.Equal(238, generic.Last());
         Assert.Equal(261 - 1 - 60 - 24 - 16 - 20, generic.Length);
@@ -836,6 +841,7 @@ public class MetaTests : EngineTest
         var lockedGemRelic = entries.First(e => e.relicID == 87);
         var open = entries.First(e => e.relicID == 0);
         Assert.Equal(Color.black, lockedGemRelic.relicImage.color);
+        Assert.NotEqual(Color.black, entries.First(e => e.relicID == 95).relicImage.color);
         Assert.NotEqual(Color.black, open.relicImage.color);
         Assert.Equal("relic0", open.relicImage.sprite.name);
         lockedGemRelic.Hovering();

@@ -796,15 +796,18 @@ public class RoomTests : EngineTest
         Scene(gm);
         var stairs = NewStairs();
         Frames(1);
-        Object.Instantiate(gm.energyDrop, Vector3.zero, Quaternion.identity, gm.collectableCloset.transform);
+        gm.relicNormalValues[144] = 3;
+        foreach (var left in new[] { gm.energyDrop, gm.powerUpManager.soulHealthDrop, gm.powerUpManager.temporaryHealthDrop })
+            Object.Instantiate(left, Vector3.zero, Quaternion.identity, gm.collectableCloset.transform);
         ClearAndTakeStairs(stairs);
-        Assert.Equal(new[] { "EnergyDrop(Clone)" }, gm.runSettings.remainingCollectablesList);
+        Assert.Equal(new[] { "EnergyDrop(Clone)", "SoulHealthDrop1(Clone)", "TemporaryHealthDrop1(Clone)" }, gm.runSettings.remainingCollectablesList);
         Assert.True(Engine.RunUntil(() => ActiveScene() == "LevelSelect", 120));
 
         Scene(gm);
         NewStairs();
         Frames(2);
-        Assert.Single(gm.collectableCloset.transform.Cast<Transform>(), t => t.name.StartsWith("EnergyDrop"));
+        Assert.Equal(new[] { "EnergyDrop(Clone)", "SoulHealthDrop1(Clone)", "TemporaryHealthDrop1(Clone)" },
+            gm.collectableCloset.transform.Cast<Transform>().Select(t => t.name));
         Assert.Contains(144, gm.procketRelics.currentProckedRelics);
     }
 

@@ -156,7 +156,19 @@ public class TwitchTests : EngineTest, IDisposable
         Assert.Equal("0 / 2", stuff.counterTexts[2].text);
 
         Say("early", "!spawnenergy");
-        gm.twitch.chatIsSpawning = true; // the room's instructions open spawning
+        Assert.False(gm.twitch.chatIsSpawning);
+        gm.playerAttack = New<PlayerAttack>();
+        gm.playerAttack.enabled = false;
+        var pause = new GameObject("PauseMenu");
+        pause.SetActive(false);
+        gm.pauseMenu = pause.AddComponent<PauseMenu>();
+        gm.pauseMenu.gamepadCursorControl = new GameObject("GamepadCursor");
+        var room = New<Instructions>();
+        room.myAnim = room.gameObject.AddComponent<Animator>();
+        EnemyTests.SetPrivate(room, "confirmButton", New<Button>());
+        gm.saveLoad.wasGameTypeEncountered[room.roomTypeId] = true;
+        Engine.Seconds(0.8f);                  // a seen room starts by itself and opens spawning
+        Assert.True(gm.twitch.chatIsSpawning);
         Say("anna", "!spawnenergy");
         Say("anna", "!spawnhealth");
         Say("ben", "!spawnenemy");
