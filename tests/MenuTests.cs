@@ -2,7 +2,6 @@
 // the welcome screen's and a run's menus hold.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.SimpleLocalization;
 using TMPro;
@@ -173,16 +172,6 @@ public class MenuTests : EngineTest
 
     // ---- J4 language ----
 
-    /// <summary>The shipped sheet's text for the key in the language (English where the cell is empty).</summary>
-    static string SheetText(string key, string language)
-    {
-        var rows = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", "Localization.csv"));
-        var header = rows[0].Split(',');
-        var row = rows.First(r => r.StartsWith(key + ",")).Split(',');
-        string cell = row[Array.IndexOf(header, language)];
-        return cell != "" ? cell : row[Array.IndexOf(header, "English")];
-    }
-
     [Fact]
     public void LanguageButtonsSetTheLanguageAndEveryLocalizedPartFollows()
     {
@@ -213,9 +202,9 @@ public class MenuTests : EngineTest
         changer.ChangeToGerman();
         Assert.Equal("German", LocalizationManager.Language);
         Assert.Equal("German", PlayerPrefs.GetString("CurrentLanguage"));
-        Assert.Equal(SheetText("Menu.Settings", "German"), text.text);
-        Assert.Equal(SheetText("Menu.AbandonRun", "German"), tmp.text);
-        Assert.Equal(SheetText("Menu.SettingsNeverTime", "German"), dropdown.options[0].text);
+        Assert.Equal("Einstellungen", text.text);
+        Assert.Equal("Durchgang abbrechen", tmp.text);
+        Assert.Equal("Nie", dropdown.options[0].text);
         Assert.Equal(dropdown.options[0].text, dropdown.captionText.text);
 
         changer.ChangeToTraditionalChinese();

@@ -55,16 +55,14 @@ namespace Assets.SimpleLocalization
             }
         }
 
-        /// <summary>The current language's text for the key; English where that cell is empty or the language is not
-        /// in the sheet (as before any language is chosen); the key itself where the sheet lacks the key.</summary>
+        /// <summary>The current language's text for the key; English where the language is not in the sheet (as before
+        /// any language is chosen); the key itself where the sheet lacks the key.</summary>
         public static string Localize(string localizationKey)
         {
             if (!read) Read();
             string key = localizationKey?.Trim() ?? "";
-            if (language != null && sheets.TryGetValue(language, out var texts) && texts.TryGetValue(key, out var text) && text != "")
+            if ((sheets.TryGetValue(language ?? "", out var texts) || sheets.TryGetValue(DefaultLanguage, out texts)) && texts.TryGetValue(key, out var text))
                 return text;
-            if (sheets.TryGetValue(DefaultLanguage, out var english) && english.TryGetValue(key, out var englishText))
-                return englishText;
             if (reported.Add(key)) Debug.LogWarning("Localization key not found: " + key);
             return localizationKey;
         }
