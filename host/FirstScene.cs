@@ -1,5 +1,6 @@
 // The objects of the game's first scene, created in code as the scene would hold them: the GameManager object with the
 // components that its Awake and Start read, and the splash screen with its two objects.
+using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.InputSystem;
@@ -18,7 +19,7 @@ public static class FirstScene
         gm.statCounter = holder.AddComponent<StatCounter>();
         gm.runSettings = ScriptableObject.CreateInstance<RunSettings>();
         gm.playerInput = holder.AddComponent<PlayerInput>();
-        gm.playerInput.actions = InputActionAsset.CreateGameActions();
+        gm.playerInput.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "PlayerControls.inputactions")));
         holder.AddComponent<Fading>();
         gm.currency = holder.AddComponent<Currency>();
         gm.powerUpManager = holder.AddComponent<PowerUpManager>();

@@ -1,5 +1,5 @@
 // Stand-in for the Input System's actions: InputAction (phases, started/performed/canceled, CallbackContext), InputBinding,
-// InputActionMap, InputActionAsset (binding overrides as JSON), InputActionReference, and the Tap / SlowTap interactions.
+// InputActionMap, InputActionAsset (read from an .inputactions file's JSON, binding overrides as JSON), InputActionReference, and the Tap / SlowTap interactions.
 // Actions are not driven by devices: a test or the start sets them (Press, Hold, SetValue); the value latches at the start
 // of the next frame, events are raised then, and the "this frame" answers clear at the end of that frame.
 using System;
@@ -249,7 +249,7 @@ namespace UnityEngine.InputSystem
 
         internal void AddBindingRaw(InputBinding b)
         {
-            b.id = NameId((actionMap != null ? actionMap.name : "") + "/" + name + "#" + m_Bindings.Count);
+            if (b.id == Guid.Empty) b.id = NameId((actionMap != null ? actionMap.name : "") + "/" + name + "#" + m_Bindings.Count);
             b.action = name;
             b.owner = this;
             b.index = m_Bindings.Count;
@@ -402,7 +402,7 @@ namespace UnityEngine.InputSystem
         public override string ToString() => name;
     }
 
-    public partial class InputActionAsset : ScriptableObject
+    public class InputActionAsset : ScriptableObject
     {
         readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         public IReadOnlyList<InputActionMap> actionMaps => m_ActionMaps;
@@ -440,6 +440,32 @@ namespace UnityEngine.InputSystem
         public void Enable() { foreach (var m in m_ActionMaps) m.Enable(); }
         public void Disable() { foreach (var m in m_ActionMaps) m.Disable(); }
         public void RemoveAllBindingOverrides() { foreach (var m in m_ActionMaps) m.RemoveAllBindingOverrides(); }
+
+        /// <summary>A new asset (all disabled until Enable) from the text of an .inputactions file: its name, and each map's
+        /// actions and bindings in the file's order, with the file's binding ids.</summary>
+        public static InputActionAsset FromJson(string json)
+        {
+            using var doc = JsonDocument.Parse(json);
+            var asset = CreateInstance<InputActionAsset>();
+            asset.name = Text(doc.RootElement, "name");
+            foreach (var m in doc.RootElement.GetProperty("maps").EnumerateArray())
+            {
+                var map = asset.AddActionMap(Text(m, "name"));
+                foreach (var a in m.GetProperty("actions").EnumerateArray())
+                    map.AddAction(Text(a, "name"), Enum.Parse<InputActionType>(Text(a, "type")), interactions: Text(a, "interactions"),
+                        expectedControlLayout: Text(a, "expectedControlType"));
+                foreach (var b in m.GetProperty("bindings").EnumerateArray())
+                    map.FindAction(Text(b, "action"), true).AddBindingRaw(new InputBinding
+                    {
+                        name = Text(b, "name"), id = Guid.Parse(Text(b, "id")), path = Text(b, "path"), interactions = Text(b, "interactions"),
+                        groups = Text(b, "groups"), isComposite = b.GetProperty("isComposite").GetBoolean(),
+                        isPartOfComposite = b.GetProperty("isPartOfComposite").GetBoolean()
+                    });
+            }
+            return asset;
+        }
+
+        static string Text(JsonElement e, string property) => e.GetProperty(property).GetString();
 
         IEnumerable<InputAction> AllActions() => m_ActionMaps.SelectMany(m => m.actions);
 

@@ -11,12 +11,8 @@ namespace UnityEngine.InputSystem
         [SerializeField] string m_CurrentControlScheme = "Keyboard&Mouse";
         [NonSerialized] InputUser m_User;
 
-        /// <summary>The action asset; when none was set, the game's own (InputActionAsset.CreateGameActions()).</summary>
-        public InputActionAsset actions
-        {
-            get { if (m_Actions == null) m_Actions = InputActionAsset.CreateGameActions(); return m_Actions; }
-            set => m_Actions = value;
-        }
+        /// <summary>The action asset, as the scene sets it.</summary>
+        public InputActionAsset actions { get => m_Actions; set => m_Actions = value; }
 
         /// <summary>"Keyboard&amp;Mouse" until switched.</summary>
         public string currentControlScheme => m_CurrentControlScheme;
