@@ -20,6 +20,8 @@ public static class FirstScene
         gm.runSettings = ScriptableObject.CreateInstance<RunSettings>();
         gm.playerInput = holder.AddComponent<PlayerInput>();
         gm.playerInput.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "PlayerControls.inputactions")));
+        // The saved rebinds are applied when the object is enabled, before any menu opens.
+        holder.AddComponent<RebindSaveLoad>().actions = gm.playerInput.actions;
         holder.AddComponent<Fading>();
         gm.currency = holder.AddComponent<Currency>();
         gm.powerUpManager = holder.AddComponent<PowerUpManager>();

@@ -491,15 +491,15 @@ public class MenuTests : EngineTest
         Assert.Equal("X", icon.buttonText.text);
         Assert.Equal(20, frame.sizeDelta.x);
 
-        // A new start restores the override.
+        // A new start applies the override before any menu opens.
         Engine.Reset(DataFolder, "Test");
         gm = NewGameManager();
-        controls = NewControlsMenu(gm.playerInput.actions);
+        Assert.Equal("<Keyboard>/leftShift", gm.playerInput.actions["Attack"].bindings[0].effectivePath);
         icon = NewKeyIcon(gm.playerInput.actions["Attack"], out _);
         Frames(1);
         Assert.Equal("Left Shift", icon.buttonText.text);
 
-        controls.ResetBindings();
+        gm.GetComponent<RebindSaveLoad>().ResetBindings();
         Assert.False(PlayerPrefs.HasKey("rebinds"));
         Assert.Equal("<Mouse>/leftButton", gm.playerInput.actions["Attack"].bindings[0].effectivePath);
     }
