@@ -5,14 +5,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using UnityEngine.InputSystem.Interactions;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
     /// <summary>Marker for interactions; the stand-in knows TapInteraction and SlowTapInteraction.</summary>
@@ -22,30 +21,18 @@ namespace UnityEngine.InputSystem
     {
         public struct CallbackContext
         {
-            internal InputAction m_Action;
-            internal InputActionPhase m_Phase;
             internal IInputInteraction m_Interaction;
             internal double m_Time, m_StartTime;
-            internal Vector2 m_Value;
-            public InputAction action => m_Action;
-            public InputActionPhase phase => m_Phase;
-            public bool started => m_Phase == InputActionPhase.Started;
-            public bool performed => m_Phase == InputActionPhase.Performed;
-            public bool canceled => m_Phase == InputActionPhase.Canceled;
             /// <summary>The interaction that drove this callback (null for the default behaviour).</summary>
             public IInputInteraction interaction => m_Interaction;
-            public double time => m_Time;
-            public double startTime => m_StartTime;
             /// <summary>Seconds since the action started.</summary>
             public double duration => m_Time - m_StartTime;
-            public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
         }
 
         readonly List<InputBinding> m_Bindings = new List<InputBinding>();
         public string name { get; }
         public InputActionType type { get; }
         public string interactions { get; }
-        public string expectedControlType { get; }
         public InputActionMap actionMap { get; internal set; }
         public IReadOnlyList<InputBinding> bindings => m_Bindings;
         public bool enabled { get; private set; }
@@ -62,14 +49,11 @@ namespace UnityEngine.InputSystem
         IInputInteraction activeInteraction;
         double startTime;
 
-        public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null,
-            string processors = null, string expectedControlType = null)
+        internal InputAction(string name, InputActionType type, string interactions)
         {
             this.name = name ?? "";
             this.type = type;
             this.interactions = interactions ?? "";
-            this.expectedControlType = expectedControlType;
-            if (binding != null) AddBinding(binding);
         }
 
         // ---- test-facing ----
@@ -89,7 +73,6 @@ namespace UnityEngine.InputSystem
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(value);
         public bool IsPressed() => enabled && value.magnitude >= InputRuntime.PressPoint;
         public bool WasPressedThisFrame() => enabled && pressedNow;
-        public bool WasReleasedThisFrame() => enabled && releasedNow;
         public bool WasPerformedThisFrame() => enabled && performedNow;
         public bool triggered => WasPerformedThisFrame();
 
@@ -224,8 +207,7 @@ namespace UnityEngine.InputSystem
             if (newPhase == InputActionPhase.Performed) performedNow = true;
             var ctx = new CallbackContext
             {
-                m_Action = this, m_Phase = newPhase, m_Interaction = interaction,
-                m_Time = InputRuntime.time, m_StartTime = startTime, m_Value = value
+                m_Interaction = interaction, m_Time = InputRuntime.time, m_StartTime = startTime
             };
             Delegate handlers = newPhase == InputActionPhase.Started ? started : newPhase == InputActionPhase.Performed ? (Delegate)performed : canceled;
             InputRuntime.InvokeAll(handlers, ctx);
@@ -233,23 +215,18 @@ namespace UnityEngine.InputSystem
         }
 
         // ---- bindings ----
-        /// <summary>Adds a binding (path such as "&lt;Keyboard&gt;/space"; groups names its control scheme).</summary>
-        public BindingSyntax AddBinding(string path, string interactions = null, string processors = null, string groups = null)
-        {
-            AddBindingRaw(new InputBinding { path = path, interactions = interactions, groups = groups });
-            return new BindingSyntax(this, m_Bindings.Count - 1);
-        }
+        /// <summary>Adds a binding (path such as "&lt;Keyboard&gt;/space").</summary>
+        public void AddBinding(string path) => AddBindingRaw(new InputBinding { path = path });
 
         /// <summary>Adds a composite (e.g. "2DVector"); its parts are added with With.</summary>
-        public CompositeSyntax AddCompositeBinding(string composite, string interactions = null, string processors = null)
+        public CompositeSyntax AddCompositeBinding(string composite)
         {
-            AddBindingRaw(new InputBinding { name = composite, path = composite, interactions = interactions, isComposite = true });
+            AddBindingRaw(new InputBinding { name = composite, path = composite, isComposite = true });
             return new CompositeSyntax(this);
         }
 
         internal void AddBindingRaw(InputBinding b)
         {
-            if (b.id == Guid.Empty) b.id = NameId((actionMap != null ? actionMap.name : "") + "/" + name + "#" + m_Bindings.Count);
             b.action = name;
             b.owner = this;
             b.index = m_Bindings.Count;
@@ -258,8 +235,6 @@ namespace UnityEngine.InputSystem
         }
 
         internal void SetBinding(int index, InputBinding b) { m_Bindings[index] = b; parsedInteractions = null; }
-
-        static Guid NameId(string key) => new Guid(MD5.HashData(Encoding.UTF8.GetBytes(key)));
 
         /// <summary>Overrides the path of one binding (what a rebind does); kept until removed.</summary>
         public void ApplyBindingOverride(int bindingIndex, string path)
@@ -275,36 +250,20 @@ namespace UnityEngine.InputSystem
             {
                 var b = m_Bindings[i];
                 b.overridePath = null;
-                b.overrideInteractions = null;
                 SetBinding(i, b);
             }
         }
 
         public override string ToString() => (actionMap != null ? actionMap.name + "/" : "") + name;
 
-        public struct BindingSyntax
-        {
-            readonly InputAction action;
-            readonly int index;
-            internal BindingSyntax(InputAction action, int index) { this.action = action; this.index = index; }
-            /// <summary>Adds a control scheme group to the binding.</summary>
-            public BindingSyntax WithGroup(string group)
-            {
-                var b = action.m_Bindings[index];
-                b.groups = string.IsNullOrEmpty(b.groups) ? group : b.groups + ";" + group;
-                action.SetBinding(index, b);
-                return this;
-            }
-        }
-
         public struct CompositeSyntax
         {
             readonly InputAction action;
             internal CompositeSyntax(InputAction action) { this.action = action; }
             /// <summary>Adds a part of the composite ("up", "down", "left", "right" ...).</summary>
-            public CompositeSyntax With(string name, string binding, string groups = null, string processors = null)
+            public CompositeSyntax With(string name, string binding)
             {
-                action.AddBindingRaw(new InputBinding { name = name, path = binding, groups = groups, isPartOfComposite = true });
+                action.AddBindingRaw(new InputBinding { name = name, path = binding, isPartOfComposite = true });
                 return this;
             }
         }
@@ -316,8 +275,6 @@ namespace UnityEngine.InputSystem
         public string path { get; set; }
         public string overridePath { get; set; }
         public string interactions { get; set; }
-        public string overrideInteractions { get; set; }
-        public string groups { get; set; }
         public string action { get; set; }
         public bool isComposite { get; set; }
         public bool isPartOfComposite { get; set; }
@@ -370,11 +327,9 @@ namespace UnityEngine.InputSystem
     public sealed class InputActionMap
     {
         readonly List<InputAction> m_Actions = new List<InputAction>();
-        public InputActionMap(string name = null) { this.name = name ?? ""; }
+        public InputActionMap(string name) { this.name = name; }
         public string name { get; }
-        public InputActionAsset asset { get; internal set; }
         public IReadOnlyList<InputAction> actions => m_Actions;
-        public bool enabled => m_Actions.Count > 0 && m_Actions.All(a => a.enabled);
 
         public InputAction this[string actionNameOrId] =>
             FindAction(actionNameOrId) ?? throw new KeyNotFoundException("Cannot find action '" + actionNameOrId + "' in map '" + name + "'");
@@ -387,12 +342,11 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>Adds an action to the map (type Value by default, as in the real API).</summary>
-        public InputAction AddAction(string name, InputActionType type = default, string binding = null, string interactions = null,
-            string processors = null, string groups = null, string expectedControlLayout = null)
+        public InputAction AddAction(string name, InputActionType type = default, string binding = null, string interactions = null)
         {
-            var action = new InputAction(name, type, null, interactions, processors, expectedControlLayout) { actionMap = this };
+            var action = new InputAction(name, type, interactions) { actionMap = this };
             m_Actions.Add(action);
-            if (binding != null) action.AddBinding(binding, groups: groups);
+            if (binding != null) action.AddBinding(binding);
             return action;
         }
 
@@ -406,36 +360,18 @@ namespace UnityEngine.InputSystem
     {
         readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         public IReadOnlyList<InputActionMap> actionMaps => m_ActionMaps;
-        public bool enabled => m_ActionMaps.Count > 0 && m_ActionMaps.All(m => m.enabled);
 
         public InputActionMap AddActionMap(string name)
         {
-            if (FindActionMap(name) != null) throw new InvalidOperationException("The asset already has a map named '" + name + "'");
-            var map = new InputActionMap(name) { asset = this };
+            var map = new InputActionMap(name);
             m_ActionMaps.Add(map);
             return map;
         }
 
-        public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
-        {
-            var m = m_ActionMaps.FirstOrDefault(x => string.Equals(x.name, nameOrId, StringComparison.OrdinalIgnoreCase));
-            if (m == null && throwIfNotFound) throw new ArgumentException("No action map '" + nameOrId + "' in the asset");
-            return m;
-        }
-
-        /// <summary>Finds an action by name in any map, or by "Map/Action".</summary>
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            InputAction a = null;
-            int slash = actionNameOrId?.IndexOf('/') ?? -1;
-            if (slash > 0) a = FindActionMap(actionNameOrId.Substring(0, slash))?.FindAction(actionNameOrId.Substring(slash + 1));
-            else if (actionNameOrId != null) a = m_ActionMaps.Select(m => m.FindAction(actionNameOrId)).FirstOrDefault(x => x != null);
-            if (a == null && throwIfNotFound) throw new ArgumentException("No action '" + actionNameOrId + "' in the asset");
-            return a;
-        }
-
-        public InputAction this[string actionNameOrId] =>
-            FindAction(actionNameOrId) ?? throw new KeyNotFoundException("Cannot find action '" + actionNameOrId + "'");
+        /// <summary>The action of that name in any map.</summary>
+        public InputAction this[string actionName] =>
+            m_ActionMaps.Select(m => m.FindAction(actionName)).FirstOrDefault(x => x != null)
+            ?? throw new KeyNotFoundException("Cannot find action '" + actionName + "'");
 
         public void Enable() { foreach (var m in m_ActionMaps) m.Enable(); }
         public void Disable() { foreach (var m in m_ActionMaps) m.Disable(); }
@@ -452,13 +388,12 @@ namespace UnityEngine.InputSystem
             {
                 var map = asset.AddActionMap(Text(m, "name"));
                 foreach (var a in m.GetProperty("actions").EnumerateArray())
-                    map.AddAction(Text(a, "name"), Enum.Parse<InputActionType>(Text(a, "type")), interactions: Text(a, "interactions"),
-                        expectedControlLayout: Text(a, "expectedControlType"));
+                    map.AddAction(Text(a, "name"), Enum.Parse<InputActionType>(Text(a, "type")), interactions: Text(a, "interactions"));
                 foreach (var b in m.GetProperty("bindings").EnumerateArray())
                     map.FindAction(Text(b, "action"), true).AddBindingRaw(new InputBinding
                     {
                         name = Text(b, "name"), id = Guid.Parse(Text(b, "id")), path = Text(b, "path"), interactions = Text(b, "interactions"),
-                        groups = Text(b, "groups"), isComposite = b.GetProperty("isComposite").GetBoolean(),
+                        isComposite = b.GetProperty("isComposite").GetBoolean(),
                         isPartOfComposite = b.GetProperty("isPartOfComposite").GetBoolean()
                     });
             }
@@ -475,8 +410,8 @@ namespace UnityEngine.InputSystem
             var list = new List<object>();
             foreach (var a in AllActions())
                 foreach (var b in a.bindings)
-                    if (b.overridePath != null || b.overrideInteractions != null)
-                        list.Add(new { action = a.actionMap.name + "/" + a.name, id = b.id.ToString(), path = b.overridePath ?? "", interactions = b.overrideInteractions ?? "", processors = "" });
+                    if (b.overridePath != null)
+                        list.Add(new { action = a.actionMap.name + "/" + a.name, id = b.id.ToString(), path = b.overridePath, interactions = "", processors = "" });
             return JsonSerializer.Serialize(new { bindings = list }, new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
@@ -496,7 +431,6 @@ namespace UnityEngine.InputSystem
                         if (a.bindings[i].id != id) continue;
                         var b = a.bindings[i];
                         if (e.TryGetProperty("path", out var p) && !string.IsNullOrEmpty(p.GetString())) b.overridePath = p.GetString();
-                        if (e.TryGetProperty("interactions", out var it) && !string.IsNullOrEmpty(it.GetString())) b.overrideInteractions = it.GetString();
                         a.SetBinding(i, b);
                     }
             }
@@ -508,7 +442,6 @@ namespace UnityEngine.InputSystem
     {
         [SerializeField] InputAction m_Action;
         public InputAction action => m_Action;
-        public void Set(InputAction action) => m_Action = action;
         public static InputActionReference Create(InputAction action)
         {
             var r = CreateInstance<InputActionReference>();

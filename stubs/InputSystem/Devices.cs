@@ -15,7 +15,6 @@ namespace UnityEngine.InputSystem
         internal static double time;
         internal static readonly List<InputDevice> devices = new List<InputDevice>();
         internal static readonly List<InputAction> enabledActions = new List<InputAction>();
-        internal static readonly Dictionary<int, List<InputDevice>> pairings = new Dictionary<int, List<InputDevice>>();
         static bool hooked;
 
         internal static void Ensure()
@@ -56,7 +55,6 @@ namespace UnityEngine.InputSystem
             enabledActions.Clear();
             foreach (var d in devices) d.added = false;
             devices.Clear();
-            pairings.Clear();
             Keyboard.s_Current = null; Mouse.s_Current = null; Gamepad.s_Current = null;
             InputSystem.ClearAfterUpdate();
             time = 0;
@@ -153,7 +151,6 @@ namespace UnityEngine.InputSystem
 
         public bool isPressed => value >= InputRuntime.PressPoint;
         public bool wasPressedThisFrame => pressedNow;
-        public bool wasReleasedThisFrame => releasedNow;
         public bool IsPressed() => isPressed;
         public override float ReadValue() => value;
 
@@ -312,24 +309,16 @@ namespace UnityEngine.InputSystem.LowLevel
 
 namespace UnityEngine.InputSystem.Users
 {
-    /// <summary>A player's user: the devices paired with it.</summary>
+    /// <summary>A player's user (devices are not routed per user here).</summary>
     public struct InputUser
     {
         static int nextId = 1;
         internal int id;
         public bool valid => id != 0;
-        public IReadOnlyList<InputDevice> pairedDevices =>
-            valid && InputRuntime.pairings.TryGetValue(id, out var list) ? list : (IReadOnlyList<InputDevice>)Array.Empty<InputDevice>();
         internal static InputUser Create() => new InputUser { id = nextId++ };
 
         /// <summary>Pairs a device with the user (a new user when none is given) and returns the user.</summary>
-        public static InputUser PerformPairingWithDevice(InputDevice device, InputUser user = default)
-        {
-            if (!user.valid) user = Create();
-            if (!InputRuntime.pairings.TryGetValue(user.id, out var list)) InputRuntime.pairings[user.id] = list = new List<InputDevice>();
-            if (device != null && !list.Contains(device)) list.Add(device);
-            return user;
-        }
+        public static InputUser PerformPairingWithDevice(InputDevice device, InputUser user = default) => user.valid ? user : Create();
     }
 }
 

@@ -1,9 +1,8 @@
 // Stand-in for SimpleControls, the class the Input System's "Simple Demo" sample generates from its actions file
 // (global namespace, as generated): map "gameplay" with fire (Tap, SlowTap), move and look.
-using System;
 using UnityEngine.InputSystem;
 
-public class SimpleControls : IDisposable
+public class SimpleControls
 {
     public InputActionAsset asset { get; }
     readonly InputActionMap m_Gameplay;
@@ -16,15 +15,14 @@ public class SimpleControls : IDisposable
         var fire = m_Gameplay.AddAction("fire", InputActionType.Button, interactions: "Tap,SlowTap");
         fire.AddBinding("<Gamepad>/buttonSouth");
         fire.AddBinding("<Mouse>/leftButton");
-        var move = m_Gameplay.AddAction("move", InputActionType.Value, "<Gamepad>/leftStick", expectedControlLayout: "Vector2");
+        var move = m_Gameplay.AddAction("move", InputActionType.Value, "<Gamepad>/leftStick");
         move.AddCompositeBinding("2DVector").With("up", "<Keyboard>/w").With("down", "<Keyboard>/s").With("left", "<Keyboard>/a").With("right", "<Keyboard>/d");
-        var look = m_Gameplay.AddAction("look", InputActionType.Value, "<Gamepad>/rightStick", expectedControlLayout: "Vector2");
+        var look = m_Gameplay.AddAction("look", InputActionType.Value, "<Gamepad>/rightStick");
         look.AddBinding("<Mouse>/delta");
     }
 
     public void Enable() => asset.Enable();
     public void Disable() => asset.Disable();
-    public void Dispose() => asset.Disable();
 
     public GameplayActions gameplay => new GameplayActions(this);
 
@@ -35,9 +33,5 @@ public class SimpleControls : IDisposable
         public InputAction fire => m_Wrapper.m_Gameplay["fire"];
         public InputAction move => m_Wrapper.m_Gameplay["move"];
         public InputAction look => m_Wrapper.m_Gameplay["look"];
-        public InputActionMap Get() => m_Wrapper.m_Gameplay;
-        public void Enable() => Get().Enable();
-        public void Disable() => Get().Disable();
-        public bool enabled => Get().enabled;
     }
 }
