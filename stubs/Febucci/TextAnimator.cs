@@ -22,9 +22,6 @@ namespace Febucci.UI
 
         /// <summary>The text without event tags.</summary>
         public string text => shown;
-        /// <summary>How many characters of text the typewriter has shown.</summary>
-        public int maxVisibleCharacters => visible;
-        public bool allLettersShown => visible >= shown.Length;
 
         internal TextMeshProUGUI Tmp => GetComponent<TextMeshProUGUI>();
 

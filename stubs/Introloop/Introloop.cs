@@ -1,21 +1,17 @@
 // Stand-in for Introloop: IntroloopAudio (a music asset), IntroloopPlayer (the one music player: play, fade, stop,
-// pause, as state to read back) and IntroloopTrack (the player's track object). No sound is made.
+// as state to read back) and IntroloopTrack (the player's track object). No sound is made.
 using System;
 using UnityEngine;
 using UnityEngine.Audio;
 
 /// <summary>A piece of looping music.</summary>
-public class IntroloopAudio : ScriptableObject
-{
-    public AudioClip audioClip;
-}
+public class IntroloopAudio : ScriptableObject { }
 
 /// <summary>The track that plays the player's music: what plays, at what volume, through which mixer group.</summary>
 public class IntroloopTrack : MonoBehaviour
 {
     [NonSerialized] public IntroloopAudio audio;
     [NonSerialized] public bool isPlaying;
-    [NonSerialized] public bool isPaused;
     /// <summary>The fade volume, 0 to 1.</summary>
     [NonSerialized] public float volume;
     [NonSerialized] public AudioMixerGroup mixerGroup;
@@ -64,7 +60,6 @@ public class IntroloopPlayer : MonoBehaviour
         var t = Track;
         t.audio = audio;
         t.isPlaying = audio != null;
-        t.isPaused = false;
         t.fadeTarget = 1f;
         if (fadeLengthSeconds > 0) { t.volume = 0f; t.fadeRate = 1f / fadeLengthSeconds; }
         else { t.volume = 1f; t.fadeRate = 0f; }
@@ -83,19 +78,16 @@ public class IntroloopPlayer : MonoBehaviour
     public void Stop()
     {
         var t = Track;
-        t.isPlaying = false; t.isPaused = false; t.volume = 0f; t.fadeRate = 0f;
+        t.isPlaying = false; t.volume = 0f; t.fadeRate = 0f;
     }
 
-    public void Pause() { if (Track.isPlaying) Track.isPaused = true; }
-    public void Resume() => Track.isPaused = false;
-
-    /// <summary>The audio playing now (or paused), null when stopped.</summary>
+    /// <summary>The audio playing now, null when stopped.</summary>
     public IntroloopAudio GetPlayingAudio() => Track.isPlaying ? Track.audio : null;
 
     void Update()
     {
         var t = Track;
-        if (!t.isPlaying || t.isPaused || t.fadeRate <= 0) return;
+        if (!t.isPlaying || t.fadeRate <= 0) return;
         t.volume = Mathf.MoveTowards(t.volume, t.fadeTarget, t.fadeRate * Time.unscaledDeltaTime);
         if (t.volume == t.fadeTarget)
         {

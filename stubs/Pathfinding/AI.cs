@@ -30,7 +30,6 @@ namespace Pathfinding
         public Vector3 velocity => currentVelocity;
         /// <summary>The point it walks to: the end of its (straight) path, or where it stands without one.</summary>
         public Vector3 steeringTarget => hasPath ? pathEnd : transform.position;
-        public bool reachedEndOfPath => reached;
         public bool TargetReached => reached;
 
         void Update()

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Canvas (UnityEngine namespace, UI module) and RectTransformUtility: hold what is set.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     public sealed class Canvas : Behaviour
     {

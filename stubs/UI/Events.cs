@@ -14,9 +14,7 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<Delegate> listeners;
         internal List<Delegate> Calls => listeners ??= new List<Delegate>();
         internal void Add(Delegate d) { if (d != null) Calls.Add(d); }
-        internal void Remove(Delegate d) => Calls.RemoveAll(x => x.Equals(d));
         internal Delegate[] Snapshot() => listeners == null ? Array.Empty<Delegate>() : listeners.ToArray();
-        public void RemoveAllListeners() => listeners?.Clear();
     }
 
     [Serializable]
@@ -24,7 +22,6 @@ namespace UnityEngine.Events
     {
         public UnityEvent() { }
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction d in Snapshot()) d(); }
     }
 
@@ -33,7 +30,6 @@ namespace UnityEngine.Events
     {
         public UnityEvent() { }
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in Snapshot()) d(arg0); }
     }
 }

@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
+        public Sprite pressedSprite;
     }
 
     /// <summary>Base of the controls: interactable, and Select() makes it the current EventSystem's selection.</summary>
@@ -55,59 +55,46 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>onClick is raised by OnPointerClick and OnSubmit while the button is interactable (and by onClick.Invoke()).</summary>
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    /// <summary>onClick is raised by OnSubmit while the button is interactable (and by onClick.Invoke()).</summary>
+    public class Button : Selectable, ISubmitHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         [NonSerialized] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
 
         void Press() { if (IsInteractable()) m_OnClick.Invoke(); }
-        public virtual void OnPointerClick(PointerEventData eventData) => Press();
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    /// <summary>isOn raises onValueChanged when it changes; SetIsOnWithoutNotify does not; a click or submit flips it.</summary>
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    /// <summary>isOn raises onValueChanged when it changes; a submit flips it.</summary>
+    public class Toggle : Selectable, ISubmitHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [NonSerialized] public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn = true;
-        public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-        void Set(bool value, bool notify)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (notify) onValueChanged.Invoke(m_IsOn);
-        }
+        public bool isOn { get => m_IsOn; set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(m_IsOn); } }
         void Flip() { if (IsInteractable()) isOn = !isOn; }
-        public virtual void OnPointerClick(PointerEventData eventData) => Flip();
         public virtual void OnSubmit(BaseEventData eventData) => Flip();
     }
 
-    /// <summary>value is clamped to minValue..maxValue (rounded when wholeNumbers) and raises onValueChanged when it changes.</summary>
+    /// <summary>value is clamped to 0..maxValue and raises onValueChanged when it changes.</summary>
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [NonSerialized] public SliderEvent onValueChanged = new SliderEvent();
-        [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] float m_MaxValue = 1f, m_Value;
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get => m_Value; set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        void Set(float input, bool notify)
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
+        public virtual float value
         {
-            float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (notify) onValueChanged.Invoke(v);
+            get => m_Value;
+            set
+            {
+                float v = Mathf.Clamp(value, Math.Min(0, m_MaxValue), Math.Max(0, m_MaxValue));
+                if (m_Value == v) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
         }
     }
 
@@ -130,25 +117,23 @@ namespace UnityEngine.UI
         [SerializeField] int m_Value;
         public TCaption captionText;
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
+        public int value { get => m_Value; set => Set(value); }
         // Instantiate copies the options list by reference; each dropdown takes its own copy when it wakes.
         protected virtual void Awake() { m_Options = m_Options.ConvertAll(o => new OptionData(o.text, o.image)); }
 
-        void Set(int input, bool notify)
+        void Set(int input)
         {
             int v = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
             if (m_Value == v) return;
             m_Value = v;
             RefreshShownValue();
-            if (notify) onValueChanged.Invoke(m_Value);
+            onValueChanged.Invoke(m_Value);
         }
         public void RefreshShownValue()
         {
             if (captionText != null) ShowCaption(captionText, m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "");
         }
         public void AddOptions(List<string> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         protected abstract void ShowCaption(TCaption caption, string text);
     }
@@ -201,8 +186,6 @@ namespace UnityEngine.UI
 
     /// <summary>Layout groups: enabled only; no layout is computed.</summary>
     public abstract class LayoutGroup : UIBehaviour { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class VerticalLayoutGroup : LayoutGroup { }
     public class GridLayoutGroup : LayoutGroup { }
 
     public class Shadow : UIBehaviour

@@ -1,12 +1,10 @@
-// Stand-in for Unity's Animator and its controller types: parameters are held and answered, Play/CrossFade record
+// Stand-in for Unity's Animator: parameters are held and answered, Play records
 // the current state name; nothing is animated and no animation events are raised.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object { }
-
     /// <summary>State info: IsName matches the state last played (by its full "Layer.State" name or its short name);
     /// normalizedTime is the Play's start time plus scaled seconds since, times speed (each state taken as 1 s long).</summary>
     public struct AnimatorStateInfo
@@ -24,9 +22,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool keepAnimatorStateOnDisable;
 
         [NonSerialized] Dictionary<string, object> parameters;
         [NonSerialized] string state;
@@ -40,21 +36,14 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => Params[name] = value;
         public int GetInteger(string name) => Get<int>(name);
         public void SetFloat(string name, float value) => Params[name] = value;
-        public float GetFloat(string name) => Get<float>(name);
-        /// <summary>A trigger stays set until ResetTrigger (no transitions consume it here); GetBool reads it.</summary>
-        public void SetTrigger(string name) => Params[name] = true;
-        public void ResetTrigger(string name) => Params[name] = false;
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
             stateStart = Time.time;
             startNormalized = normalizedTime > 0 ? normalizedTime : 0f;
         }
-        public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName, -1, 0f);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer, 0f);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
             => new AnimatorStateInfo { stateName = state, normalizedTime = state == null ? 0f : startNormalized + (Time.time - stateStart) * speed };

@@ -18,7 +18,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Audio source. Play starts the clip; isPlaying stays true until Stop, Pause, or until clip.length seconds of
+    /// Audio source. Play starts the clip; isPlaying stays true until Stop or until clip.length seconds of
     /// unscaled time have passed (never for a looping clip). PlayOneShot only records the clip (lastOneShot,
     /// oneShotCount). With playOnAwake and a clip, the source plays when it is enabled, as in Unity.
     /// (Engine sends OnEnable and OnDisable to every Behaviour, so playOnAwake works.)
@@ -29,43 +29,29 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public AudioMixerGroup outputAudioMixerGroup;
 
-        [NonSerialized] bool playing, paused;
-        [NonSerialized] float startedAt, pausedAt;
+        [NonSerialized] bool playing;
+        [NonSerialized] float startedAt;
         /// <summary>The clip of the latest PlayOneShot, and how many PlayOneShot calls were made (for tests).</summary>
         [field: NonSerialized] public AudioClip lastOneShot { get; private set; }
         [field: NonSerialized] public int oneShotCount { get; private set; }
 
         void OnEnable() { if (playOnAwake && clip != null) Play(); }
-        void OnDisable() { playing = paused = false; }
+        void OnDisable() { playing = false; }
 
-        float Elapsed => paused ? pausedAt - startedAt : Time.unscaledTime - startedAt;
-        bool Finished => clip == null || (!loop && Elapsed >= clip.length);
+        bool Finished => clip == null || (!loop && Time.unscaledTime - startedAt >= clip.length);
 
-        public bool isPlaying => playing && !paused && !Finished;
-        public float time
-        {
-            get
-            {
-                if (!playing || clip == null || Finished) return 0f;
-                float e = Elapsed;
-                return loop && clip.length > 0 ? e % clip.length : e;
-            }
-            set { startedAt = (paused ? pausedAt : Time.unscaledTime) - value; }
-        }
+        public bool isPlaying => playing && !Finished;
 
         public void Play()
         {
             if (clip == null) return;
-            playing = true; paused = false;
+            playing = true;
             startedAt = Time.unscaledTime;
         }
-        public void Stop() { playing = false; paused = false; }
-        public void Pause() { if (playing && !paused) { paused = true; pausedAt = Time.unscaledTime; } }
-        public void UnPause() { if (paused) { paused = false; startedAt += Time.unscaledTime - pausedAt; } }
+        public void Stop() { playing = false; }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {

@@ -62,53 +62,10 @@ namespace UnityEngine
         public GradientColorKey(Color col, float time) { color = col; this.time = time; }
     }
 
-    [Serializable]
-    public struct GradientAlphaKey
-    {
-        public float alpha;
-        public float time;
-        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
-    }
-
     /// <summary>Colour gradient (src keeps them as fields and reads colorKeys[0]); default is opaque white.</summary>
     [Serializable]
     public class Gradient
     {
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        /// <summary>Linear blend between the keys around time (keys assumed sorted by time).</summary>
-        public Color Evaluate(float time)
-        {
-            Color c = Color.white;
-            if (colorKeys != null && colorKeys.Length > 0)
-            {
-                int i = 0;
-                while (i < colorKeys.Length && colorKeys[i].time < time) i++;
-                if (i == 0) c = colorKeys[0].color;
-                else if (i == colorKeys.Length) c = colorKeys[i - 1].color;
-                else
-                {
-                    GradientColorKey k0 = colorKeys[i - 1], k1 = colorKeys[i];
-                    float t = k1.time > k0.time ? (time - k0.time) / (k1.time - k0.time) : 0f;
-                    c = new Color(Mathf.Lerp(k0.color.r, k1.color.r, t), Mathf.Lerp(k0.color.g, k1.color.g, t), Mathf.Lerp(k0.color.b, k1.color.b, t));
-                }
-            }
-            c.a = 1f;
-            if (alphaKeys != null && alphaKeys.Length > 0)
-            {
-                int i = 0;
-                while (i < alphaKeys.Length && alphaKeys[i].time < time) i++;
-                if (i == 0) c.a = alphaKeys[0].alpha;
-                else if (i == alphaKeys.Length) c.a = alphaKeys[i - 1].alpha;
-                else
-                {
-                    GradientAlphaKey k0 = alphaKeys[i - 1], k1 = alphaKeys[i];
-                    float t = k1.time > k0.time ? (time - k0.time) / (k1.time - k0.time) : 0f;
-                    c.a = Mathf.Lerp(k0.alpha, k1.alpha, t);
-                }
-            }
-            return c;
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutines and yield instructions (WaitForSeconds, WaitUntil, ...), stepped by Engine.
+// Stand-in for Unity's coroutines and yield instructions (WaitForSeconds, WaitForSecondsRealtime, ...), stepped by Engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,26 +91,12 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
         public override bool keepWaiting => Time.realtimeSinceStartup < until - 1e-5f;
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         internal bool loaded;
         public bool allowSceneActivation = true;
         public bool isDone => loaded && allowSceneActivation;
-        public float progress => isDone ? 1f : 0.9f;
-        public int priority;
         public event Action<AsyncOperation> completed;
         internal void Complete() { loaded = true; completed?.Invoke(this); }
     }

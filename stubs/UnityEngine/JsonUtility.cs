@@ -24,7 +24,6 @@ namespace UnityEngine
             Fill(obj, JsonNode.Parse(json).AsObject());
             return obj;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Fill(objectToOverwrite, JsonNode.Parse(json).AsObject());
 
         static object New(Type t) => t.IsValueType || t.GetConstructor(Type.EmptyTypes) == null ? RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t);
 

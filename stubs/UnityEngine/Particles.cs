@@ -1,25 +1,17 @@
-// Stand-in for Unity's ParticleSystem (with its module structs, MinMaxCurve/MinMaxGradient and Particle),
+// Stand-in for Unity's ParticleSystem (with its module structs, MinMaxGradient and Particle),
 // ParticleSystemRenderer, and UnityEngine.Pool.ObjectPool: play state and module settings are held on the system;
-// particles exist only as set by SetParticles or made by Emit; nothing moves or draws. The pool is a real pool.
+// particles exist only as set by SetParticles; nothing moves or draws. The pool is a real pool.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
+    public enum ParticleSystemSimulationSpace { Local, Custom }
 
     public class ParticleSystemRenderer : Renderer { }
 
     public class ParticleSystem : Component
     {
-        public struct MinMaxCurve
-        {
-            public float constant, constantMin, constantMax;
-            public MinMaxCurve(float constant) { this.constant = constantMin = constantMax = constant; }
-            public MinMaxCurve(float min, float max) { constant = max; constantMin = min; constantMax = max; }
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-        }
-
         public struct MinMaxGradient
         {
             public Color color;
@@ -41,12 +33,6 @@ namespace UnityEngine
         {
             readonly ParticleSystem s;
             internal MainModule(ParticleSystem s) { this.s = s; }
-            public float duration { get => s.m_duration; set => s.m_duration = value; }
-            public bool loop { get => s.m_loop; set => s.m_loop = value; }
-            public MinMaxCurve startLifetime { get => s.m_startLifetime; set => s.m_startLifetime = value; }
-            public MinMaxCurve startSize { get => s.m_startSize; set => s.m_startSize = value; }
-            public MinMaxGradient startColor { get => s.m_startColor; set => s.m_startColor = value; }
-            public float simulationSpeed { get => s.m_simulationSpeed; set => s.m_simulationSpeed = value; }
             public ParticleSystemSimulationSpace simulationSpace { get => s.m_simulationSpace; set => s.m_simulationSpace = value; }
             public Transform customSimulationSpace { get => s.m_customSpace; set => s.m_customSpace = value; }
         }
@@ -56,7 +42,6 @@ namespace UnityEngine
             readonly ParticleSystem s;
             internal EmissionModule(ParticleSystem s) { this.s = s; }
             public bool enabled { get => s.m_emissionEnabled; set => s.m_emissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => s.m_rateOverTime; set => s.m_rateOverTime = value; }
         }
 
         public struct ColorOverLifetimeModule
@@ -68,18 +53,13 @@ namespace UnityEngine
         }
 
         // Module state (copied by Instantiate like a prefab's settings).
-        float m_duration = 5f, m_simulationSpeed = 1f;
-        bool m_loop = true;
-        MinMaxCurve m_startLifetime = 5f, m_startSize = 1f;
-        MinMaxGradient m_startColor = Color.white;
         ParticleSystemSimulationSpace m_simulationSpace;
         Transform m_customSpace;
         bool m_emissionEnabled = true;
-        MinMaxCurve m_rateOverTime = 10f;
         bool m_colorEnabled;
         MinMaxGradient m_colorOverLifetime = Color.white;
 
-        [NonSerialized] bool playing, paused;
+        [NonSerialized] bool playing;
         [NonSerialized] List<Particle> particles;
         List<Particle> Parts => particles ??= new List<Particle>();
 
@@ -87,24 +67,10 @@ namespace UnityEngine
         public EmissionModule emission => new EmissionModule(this);
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
-        public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
-        public bool isStopped => !playing;
         public int particleCount => particles?.Count ?? 0;
 
-        // As in Unity, these act on the child systems too.
-        public void Play() => ForAll(p => { p.playing = true; p.paused = false; });
-        public void Stop() => ForAll(p => p.playing = p.paused = false);
-        public void Pause() => ForAll(p => p.paused = p.playing);
-        public void Clear() => ForAll(p => p.particles?.Clear());
-
-        /// <summary>Adds count particles at the system's origin with the main module's start lifetime.</summary>
-        public void Emit(int count)
-        {
-            Vector3 at = m_simulationSpace == ParticleSystemSimulationSpace.World ? transform.position : Vector3.zero;
-            for (int i = 0; i < count; i++)
-                Parts.Add(new Particle { position = at, startLifetime = m_startLifetime.constant, remainingLifetime = m_startLifetime.constant });
-        }
+        // As in Unity, Play acts on the child systems too.
+        public void Play() => ForAll(p => p.playing = true);
 
         public int GetParticles(Particle[] particles)
         {
@@ -157,8 +123,6 @@ namespace UnityEngine.Pool
         }
 
         public int CountAll { get; private set; }
-        public int CountActive => CountAll - CountInactive;
-        public int CountInactive => inactive.Count;
 
         public T Get()
         {

@@ -8,9 +8,7 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode2D { Discrete, Continuous }
-    [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+    [Flags] public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
 
     public struct LayerMask
     {
@@ -27,42 +25,31 @@ namespace UnityEngine
             names.Add(name);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Count ? names[layer] : "";
         public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
-
-    public class PhysicsMaterial2D : Object { public float bounciness, friction; }
 
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
         public Vector2 offset;
-        public PhysicsMaterial2D sharedMaterial;
-        public bool usedByEffector;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-        public Bounds bounds { get { var (c, h) = Box(); return new Bounds(c, new Vector3(h.x * 2, h.y * 2, 0)); } }
         internal Vector2 Center => (Vector2)transform.TransformPoint(offset);
         internal virtual (Vector2 center, Vector2 half) Box() => (Center, Vector2.zero);
         internal virtual bool IsCircle => false;
         internal virtual float Radius => 0;
         internal bool Live => !destroyed && enabled && gameObject.activeInHierarchy;
-        public bool IsTouching(Collider2D other) => Physics2D.Overlaps(this, other);
-        public bool OverlapPoint(Vector2 p) => Physics2D.ContainsPoint(this, p);
-        public Vector2 ClosestPoint(Vector2 p) => Physics2D.Closest(this, p);
     }
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
         public float edgeRadius;
-        public bool autoTiling;
         internal override (Vector2 center, Vector2 half) Box()
         {
             var s = transform.lossyScale;
             return (Center, new Vector2(Mathf.Abs(size.x * s.x) / 2 + edgeRadius, Mathf.Abs(size.y * s.y) / 2 + edgeRadius));
         }
     }
-    public enum CapsuleDirection2D { Vertical, Horizontal }
-    public class CapsuleCollider2D : BoxCollider2D { public CapsuleDirection2D direction; }
+    public class CapsuleCollider2D : BoxCollider2D { }
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
@@ -70,40 +57,23 @@ namespace UnityEngine
         internal override float Radius { get { var s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
         internal override (Vector2 center, Vector2 half) Box() => (Center, new Vector2(Radius, Radius));
     }
-    public class PolygonCollider2D : BoxCollider2D { }
-    public class EdgeCollider2D : BoxCollider2D { }
-    public class CompositeCollider2D : BoxCollider2D { }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public Vector2 linearVelocity { get => velocity; set => velocity = value; }
         public float angularVelocity;
         public RigidbodyType2D bodyType;
         public bool simulated = true;
-        public float mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f, inertia;
-        public float linearDamping { get => drag; set => drag = value; }
+        public float mass = 1f, drag, gravityScale = 1f;
         public RigidbodyConstraints2D constraints;
-        public RigidbodyInterpolation2D interpolation;
-        public CollisionDetectionMode2D collisionDetectionMode;
         public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        [NonSerialized] internal Vector2? moveTo;
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
             velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
         }
-        public void AddTorque(float torque) { if (bodyType == RigidbodyType2D.Dynamic) angularVelocity += torque / Mathf.Max(mass, 0.0001f); }
-        public void MovePosition(Vector2 p) => moveTo = p;
-        public void MoveRotation(float angle) => rotation = angle;
-        public void Sleep() { velocity = Vector2.zero; angularVelocity = 0; }
-        public void WakeUp() { }
-        public bool IsSleeping() => false;
-        public bool IsAwake() => true;
     }
 
     public struct ContactPoint2D
@@ -111,7 +81,6 @@ namespace UnityEngine
         public Vector2 point, normal, relativeVelocity;
         public Collider2D collider, otherCollider;
         public Rigidbody2D rigidbody;
-        public float separation;
     }
 
     public class Collision2D
@@ -121,9 +90,6 @@ namespace UnityEngine
         public Vector2 relativeVelocity;
         public ContactPoint2D[] contacts;
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int i) => contacts[i];
     }
 
     public struct RaycastHit2D
@@ -131,25 +97,17 @@ namespace UnityEngine
         public Vector2 point, normal, centroid;
         public float distance, fraction;
         public Collider2D collider;
-        public Transform transform => collider?.transform;
-        public Rigidbody2D rigidbody => collider?.attachedRigidbody;
-        public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
-
-    public struct ContactFilter2D { public bool useTriggers; public LayerMask layerMask; public bool useLayerMask; }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
-        public static Vector2 gravity = new Vector2(0, -9.81f);
         public static bool queriesHitTriggers = true;
         public static bool queriesStartInColliders = true;
         static readonly List<Collider2D> colliders = new List<Collider2D>();
         static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
         static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
-        static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
-        static Physics2D() { Engine.OnReset += () => { colliders.Clear(); contacts.Clear(); ignoredLayers.Clear(); ignoredPairs.Clear(); }; }
+        static Physics2D() { Engine.OnReset += () => { colliders.Clear(); contacts.Clear(); ignoredLayers.Clear(); }; }
 
         internal static void ComponentAwake(Component c) { if (c is Collider2D col && !colliders.Contains(col)) colliders.Add(col); }
         internal static void ComponentDestroyed(Component c)
@@ -163,11 +121,6 @@ namespace UnityEngine
         {
             if (ignore) { ignoredLayers.Add((a, b)); ignoredLayers.Add((b, a)); } else { ignoredLayers.Remove((a, b)); ignoredLayers.Remove((b, a)); }
         }
-        public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers.Contains((a, b));
-        public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
-        {
-            if (ignore) { ignoredPairs.Add((a, b)); ignoredPairs.Add((b, a)); } else { ignoredPairs.Remove((a, b)); ignoredPairs.Remove((b, a)); }
-        }
 
         /// <summary>One fixed step: bodies move by their velocity, then overlaps raise Enter, Stay and Exit messages.</summary>
         internal static void Step(float dt)
@@ -175,7 +128,6 @@ namespace UnityEngine
             foreach (var rb in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody2D>()).ToList())
             {
                 if (!rb.simulated) continue;
-                if (rb.moveTo.HasValue) { rb.position = rb.moveTo.Value; rb.moveTo = null; }
                 if (rb.bodyType == RigidbodyType2D.Static) continue;
                 var v = rb.velocity;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
@@ -210,7 +162,7 @@ namespace UnityEngine
             Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
             if (ra != null && ra == rb) return false;
             if ((ra != null && !ra.simulated) || (rb != null && !rb.simulated)) return false;
-            if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) || ignoredPairs.Contains((a, b))) return false;
+            if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) return false;
             bool trigger = a.isTrigger || b.isTrigger;
             if (trigger) return ra != null || rb != null;
             return (ra != null && ra.bodyType == RigidbodyType2D.Dynamic) || (rb != null && rb.bodyType == RigidbodyType2D.Dynamic);
@@ -281,20 +233,10 @@ namespace UnityEngine
         static IEnumerable<Collider2D> Query(int layerMask) =>
             colliders.Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger)).ToList();
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => Query(layerMask).FirstOrDefault(c => ContainsPoint(c, point));
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
             => Query(layerMask).Where(c => (Closest(c, point) - point).sqrMagnitude <= radius * radius).ToArray();
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault();
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-            => Query(layerMask).Where(c =>
-            {
-                var p = Closest(c, point);
-                return Mathf.Abs(p.x - point.x) <= size.x / 2 && Mathf.Abs(p.y - point.y) <= size.y / 2;
-            }).ToArray();
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
             => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

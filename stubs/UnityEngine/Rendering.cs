@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point, Bilinear }
 
     public class Texture : Object
     {
@@ -20,7 +20,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public int depth;
-        public RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
         public static void ReleaseTemporary(RenderTexture temp) { }
@@ -29,10 +28,7 @@ namespace UnityEngine
     /// <summary>A sprite is only a named handle here (tests create them with new Sprite { name = ... }).</summary>
     public class Sprite : Object { }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     /// <summary>Material: colour, floats and colours by property name, held in dictionaries.</summary>
     public class Material : Object
@@ -43,7 +39,6 @@ namespace UnityEngine
         [NonSerialized] internal Renderer instanceOf;
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
         {
             shader = source.shader;
@@ -54,7 +49,6 @@ namespace UnityEngine
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetFloat(string name, float value) => (floats ??= new Dictionary<string, float>())[name] = value;
-        public float GetFloat(string name) => floats != null && floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetColor(string name, Color value) => (colors ??= new Dictionary<string, Color>())[name] = value;
         public Color GetColor(string name) => colors != null && colors.TryGetValue(name, out var v) ? v : (name == "_Color" ? Color.white : new Color(0, 0, 0, 0));
     }
@@ -65,7 +59,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         Material shared;
 
         public Material sharedMaterial { get => shared; set => shared = value; }
@@ -88,7 +81,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class MeshRenderer : Renderer { }
@@ -96,8 +88,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[0];
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
-        public void SetPosition(int index, Vector3 position) => points[index] = position;
         public Vector3 GetPosition(int index) => points[index];
     }
 
@@ -109,7 +99,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
@@ -172,11 +161,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    /// <summary>Sorting group: holds its sorting order and layer.</summary>
+    /// <summary>Sorting group: holds its sorting order.</summary>
     public sealed class SortingGroup : Behaviour
     {
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 }
 
@@ -198,5 +186,5 @@ namespace UnityEngine.VFX
 namespace UnityEngine.UIElements
 {
     /// <summary>src only imports this namespace (TextEvents.cs); one plain type keeps the using valid.</summary>
-    public class VisualElement { public string name; }
+    public class VisualElement { }
 }
