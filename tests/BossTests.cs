@@ -428,7 +428,7 @@ public class BossTests : EngineTest
         EnemyTests.Kill(cleric);
         Assert.False(cleric.reviveBeam.emission.enabled);
         Assert.DoesNotContain(cleric, gm.enemyListAlive);
-        EnemyTests.NoErrors();
+        NoErrors();
     }
 
     // ---------- J53 Boss 4 ----------

@@ -269,12 +269,6 @@ public class EnemyTests : EngineTest
         Object.DestroyImmediate(weapon);
     }
 
-    internal static void NoErrors()
-    {
-        var errors = Debug.Lines.Where(l => l.Contains("Exception")).ToList();
-        if (errors.Count > 0) Assert.Fail(string.Join("\n", errors));
-    }
-
     static T Spawned<T>() where T : Component => Object.FindObjectsOfType<T>().Single();
     internal static int Count(string namePart) => Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(namePart));
 

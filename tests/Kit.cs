@@ -49,4 +49,11 @@ public abstract class EngineTest : IDisposable
 
     protected static void Frames(int n = 1) => Engine.Frames(n);
     protected static bool Logged(string part) => Debug.Lines.Any(l => l.Contains(part));
+
+    /// <summary>No message or coroutine of the scene threw on the way.</summary>
+    protected static void NoErrors()
+    {
+        var errors = Debug.Lines.Where(l => l.Contains("Exception")).ToList();
+        if (errors.Count > 0) Assert.Fail(string.Join("\n", errors));
+    }
 }

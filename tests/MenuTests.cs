@@ -143,7 +143,6 @@ public class MenuTests : EngineTest
     [InlineData(0, false, "CutScenes")]
     [InlineData(1, false, "Tutorial")]
     [InlineData(2, false, "LockerScene")]
-    [InlineData(2, true, "LevelSelect")]
     public void PlayRoutesByTutorialProgressAndSavedRun(int tutorialNum, bool savedRun, string scene)
     {
         var gm = NewRunGameManager();

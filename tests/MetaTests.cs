@@ -37,9 +37,6 @@ public class MetaTests : EngineTest
         return go.AddComponent<T>();
     }
 
-    /// <summary>No message or coroutine of the scene threw on the way.</summary>
-    static void NoErrors() { foreach (var l in Debug.Lines.Where(l => l.Contains("Exception"))) System.Console.WriteLine("LOGGED " + l); Assert.DoesNotContain(Debug.Lines, l => l.Contains("Exception")); }
-
     static Sprite[] Sprites(string name, int n) => Enumerable.Range(0, n).Select(i => new Sprite { name = name + i }).ToArray();
 
     /// <summary>The pause menu that every screen asks for its gamepad cursor.</summary>

@@ -78,8 +78,6 @@ public class PlayerAbilityTests : EngineTest
         Act(action).Press();
     }
 
-    static void NoErrors() => Assert.DoesNotContain(Debug.Lines, l => l.Contains("Exception"));
-
     static GameObject[] Live(string name) =>
         Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name.StartsWith(name)).ToArray();
 

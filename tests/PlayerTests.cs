@@ -782,5 +782,4 @@ public class PlayerTests : EngineTest
     }
 
     static PlayerAttack attack0(GameObject p) => p.GetComponent<PlayerAttack>();
-    static void NoErrors() => Assert.DoesNotContain(Debug.Lines, l => l.Contains("Exception"));
 }

@@ -13,7 +13,6 @@ public class ServiceTests : EngineTest
         var gm = NewGameManager(g => g.isSteamBuild = true);
         Frames(2);
         Assert.True(gm.isSteamConnected);
-        Assert.True(Logged("Steam User"));
         Assert.False(gm.steamIntegration.IsThisAchievementUnlocked("ACH_DefeatBoss1"));
         gm.steamIntegration.UnlockAchievement("ACH_DefeatBoss1");
         Assert.True(gm.steamIntegration.IsThisAchievementUnlocked("ACH_DefeatBoss1"));

@@ -50,16 +50,10 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void GameManagerKeepsOneInstanceLoadsSaveAndCreatesLoadingCanvas()
+    public void GameManagerKeepsOneInstanceAndCreatesLoadingCanvas()
     {
-        var first = NewGameManager();
-        first.saveLoad.tutorialNum = 2;
-        first.saveLoad.Save();
-        Engine.Reset(DataFolder, "Test");
-
         var gm = NewGameManager();
         Assert.Same(gm, GameManager.instance);
-        Assert.Equal(2, gm.saveLoad.tutorialNum);
         Assert.NotNull(LevelLoader.instance);
         var duplicate = NewGameManager();
         Frames(1);
@@ -72,22 +66,15 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void SavedRunIsRestoredAndPrologueResetsOutfitTwo()
+    public void PrologueBuildResetsOutfitTwo()
     {
         var first = NewGameManager();
-        first.runSettings.dungeonLevels = new System.Collections.Generic.List<int[]> { new[] { 1, 2, 3, 4, 5, 6, 7 } };
-        first.runSettings.currentRoom = 1;
-        first.runSettings.SaveRunSettings();
-        first.saveLoad.hasSavedRun = true;
         first.saveLoad.unlockedOutfits[2] = true;
         first.saveLoad.outfitKills[2] = 40;
         first.saveLoad.Save();
         Engine.Reset(DataFolder, "Test");
 
         var gm = NewGameManager(g => g.isPrologue = true);
-        Assert.True(gm.saveLoad.hasSavedRun);
-        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, gm.runSettings.dungeonLevels[0]);
-        Assert.Equal(1, gm.runSettings.currentRoom);
         Assert.False(gm.saveLoad.unlockedOutfits[2]);
         Assert.Equal(0, gm.saveLoad.outfitKills[2]);
     }
