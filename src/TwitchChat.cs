@@ -18,7 +18,7 @@ public class TwitchChat : MonoBehaviour
     public TwitchCredentials credentials;
     public TwitchIntegrationsMenu twitchMenu;
     public bool hasConnected;
-    public string host = "irc.chat.twitch.tv"; //the chat server; tests point it at a local one
+    public string host = "irc.chat.twitch.tv"; //the chat server's host
     public int port = 6667;
 
     [Header("TWITCH OPTIONS")]
