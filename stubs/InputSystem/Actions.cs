@@ -61,12 +61,8 @@ namespace UnityEngine.InputSystem
         public void Press() => Press(new Vector2(1f, 0f));
         /// <summary>Test: the action has this value during the next frame only (e.g. one step of Navigate).</summary>
         public void Press(Vector2 value) { pressQueued = true; pressValue = value; }
-        /// <summary>Test: held (value 1) from the next frame until Hold(false).</summary>
-        public void Hold(bool held) => target = held ? new Vector2(1f, 0f) : Vector2.zero;
         /// <summary>Test: the value from the next frame on, kept until changed (Move, Navigate ...).</summary>
         public void SetValue(Vector2 value) => target = value;
-        /// <summary>Test: the value from the next frame on, kept until changed (a button or trigger; 0.5 or more is pressed).</summary>
-        public void SetValue(float value) => target = new Vector2(value, 0f);
 
         // ---- reading ----
         /// <summary>Vector2 reads the value; float reads its first component; zero while disabled.</summary>

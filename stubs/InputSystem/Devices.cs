@@ -99,14 +99,6 @@ namespace UnityEngine.InputSystem
             return device;
         }
 
-        /// <summary>Creates and adds a device of the given type (a test connects a gamepad this way).</summary>
-        public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
-        {
-            var device = new TDevice { name = name ?? typeof(TDevice).Name };
-            AddDevice(device);
-            return device;
-        }
-
         /// <summary>Adds a device; it becomes its type's current device when there is none.</summary>
         public static void AddDevice(InputDevice device)
         {
@@ -277,7 +269,7 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.LowLevel
 {
-    public enum MouseButton { Left, Right, Middle, Forward, Back }
+    public enum MouseButton { Left, Right, Middle }
 
     /// <summary>A mouse's state as a value: position, delta and a bit per button.</summary>
     public struct MouseState

@@ -99,11 +99,7 @@ namespace Assets.SimpleLocalization
 
     /// <summary>A tab of the online spreadsheet that LocalizationSync would download (not used at run time).</summary>
     [Serializable]
-    public class Sheet
-    {
-        public string Name;
-        public long Id;
-    }
+    public class Sheet { }
 
     /// <summary>Shows the text of LocalizationKey on the TextMeshProUGUI of its object, again at each language change.</summary>
     public class LocalizedTextMeshPro : MonoBehaviour
