@@ -1,6 +1,8 @@
 // The objects of the game's first scene, created in code as the scene would hold them: the GameManager object with the
-// components that its Awake and Start read, and the splash screen with its two objects.
+// components that its Awake and Start read, the splash screen with its two objects, and the welcome screen's title.
 using System.IO;
+using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.InputSystem;
@@ -66,6 +68,29 @@ public static class FirstScene
         // The scene reads the sheet before the texts localize (Example.Awake in the scene).
         new GameObject("Localization").AddComponent<Example>();
         return splash;
+    }
+
+    /// <summary>The welcome screen: the prompt, Play (StartGame), Settings and Exit (ExitGame), hidden until input.</summary>
+    public static WelcomeScreenButton CreateWelcomeScreen(out TextMeshProUGUI playText)
+    {
+        var root = new GameObject("WelcomeScreen");
+        root.SetActive(false);
+        var title = root.AddComponent<WelcomeScreenButton>();
+        title.audioSource = root.AddComponent<AudioSource>();
+        title.pressAnyButtonText = new GameObject("PressAnyButton");
+        title.buttons = new[] { "Play", "Settings", "Exit" }.Select(n =>
+        {
+            var button = new GameObject(n);
+            button.SetActive(false);
+            button.transform.SetParent(root.transform);
+            return button.AddComponent<Button>();
+        }).ToArray();
+        title.buttons[0].onClick.AddListener(title.StartGame);
+        title.buttons[2].onClick.AddListener(title.ExitGame);
+        playText = title.buttons[0].gameObject.AddComponent<TextMeshProUGUI>();
+        title.playButtonTextLocalizer = title.buttons[0].gameObject.AddComponent<LocalizedTextMeshPro>();
+        root.SetActive(true);
+        return title;
     }
 
     public static readonly string[] Languages =

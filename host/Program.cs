@@ -1,6 +1,7 @@
 // The start: does Unity's part for the first scene. Creates the first scene's objects, runs the stand-in engine's frames
 // and plays the user's part: on a first launch it clicks the language named on the command line (English when none is
-// named), then presses a key, until "WelcomeScreen" is reached. PlayerPrefs and the save live in STANDIN_DATA_DIR.
+// named), then presses a key, until "WelcomeScreen" is reached, whose title it then creates. PlayerPrefs and the save
+// live in STANDIN_DATA_DIR.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -41,6 +42,8 @@ public static class Program
             Engine.Frame();
         }
         bool reached = SceneManager.GetActiveScene().name == "WelcomeScreen";
+        // The welcome scene's title applies the saved language at its Start.
+        if (reached) { FirstScene.CreateWelcomeScreen(out _); Engine.Frame(); }
         Debug.Log("Language: " + PlayerPrefs.GetString("CurrentLanguage") + " (LocalizationManager: " + Assets.SimpleLocalization.LocalizationManager.Language + ")");
         Debug.Log(reached ? "WelcomeScreen reached" : "WelcomeScreen not reached");
         Application.Quit();

@@ -49,23 +49,6 @@ public class MenuTests : EngineTest
         gm.gameObject.AddComponent<Pooler>();
     });
 
-    /// <summary>The welcome screen: the prompt, Play (StartGame), Settings and Exit (ExitGame), hidden until input.</summary>
-    static WelcomeScreenButton NewTitleScreen(out TextMeshProUGUI playText)
-    {
-        var root = new GameObject("WelcomeScreen");
-        root.SetActive(false);
-        var title = root.AddComponent<WelcomeScreenButton>();
-        title.audioSource = root.AddComponent<AudioSource>();
-        title.pressAnyButtonText = new GameObject("PressAnyButton");
-        title.buttons = new[] { "Play", "Settings", "Exit" }.Select(n => Hidden(n, title).AddComponent<Button>()).ToArray();
-        title.buttons[0].onClick.AddListener(title.StartGame);
-        title.buttons[2].onClick.AddListener(title.ExitGame);
-        playText = title.buttons[0].gameObject.AddComponent<TextMeshProUGUI>();
-        title.playButtonTextLocalizer = title.buttons[0].gameObject.AddComponent<LocalizedTextMeshPro>();
-        root.SetActive(true);
-        return title;
-    }
-
     /// <summary>The pause menu of a run scene, with its exit (abandon / save and quit) and settings submenus.</summary>
     static PauseMenu NewPauseMenu()
     {
@@ -119,7 +102,7 @@ public class MenuTests : EngineTest
         var gm = NewRunGameManager();
         gm.saveLoad.tutorialNum = 2;
         gm.saveLoad.hasSavedRun = true;
-        var title = NewTitleScreen(out var playText);
+        var title = FirstScene.CreateWelcomeScreen(out var playText);
         Frames(2);
         Assert.Equal("Continue", playText.text);
         Assert.All(title.buttons, b => Assert.False(b.gameObject.activeSelf));
@@ -147,7 +130,7 @@ public class MenuTests : EngineTest
         var gm = NewRunGameManager();
         gm.saveLoad.tutorialNum = tutorialNum;
         gm.saveLoad.hasSavedRun = savedRun;
-        var title = NewTitleScreen(out var playText);
+        var title = FirstScene.CreateWelcomeScreen(out var playText);
         Frames(2);
         Assert.Equal(savedRun, playText.text == "Continue");
 
@@ -162,7 +145,7 @@ public class MenuTests : EngineTest
         gm.saveLoad.hasSavedRun = true;
         gm.runSettings.levelNumber = 3;
         gm.runSettings.currentRelics = new List<int> { 5 };
-        NewTitleScreen(out _);
+        FirstScene.CreateWelcomeScreen(out _);
         Frames(1);
         Assert.Equal(1, gm.runSettings.levelNumber);
         Assert.Empty(gm.runSettings.currentRelics);
@@ -215,7 +198,7 @@ public class MenuTests : EngineTest
         // A new start: the title screen takes the saved language.
         Engine.Reset(DataFolder, "Test");
         NewGameManager();
-        NewTitleScreen(out _);
+        FirstScene.CreateWelcomeScreen(out _);
         Frames(1);
         Assert.Equal("Traditional Chinese", LocalizationManager.Language);
     }
@@ -553,7 +536,7 @@ public class MenuTests : EngineTest
         pause.SaveAndQuit();
         Assert.Equal(1, Time.timeScale);
         Assert.True(Engine.RunUntil(() => Scene == "WelcomeScreen", 60));
-        var title = NewTitleScreen(out var playText);
+        var title = FirstScene.CreateWelcomeScreen(out var playText);
         Frames(1);
         Assert.Equal("Continue", playText.text);
         title.ExitGame();
