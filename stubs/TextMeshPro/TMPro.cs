@@ -2,7 +2,6 @@
 // and TMP_Dropdown hold their values and raise their events when a value is set. Nothing is drawn.
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -16,31 +15,14 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    /// <summary>text raises onValueChanged when it changes; Select() selects it; onSubmit and onEndEdit are raised by OnSubmit.</summary>
-    public class TMP_InputField : Selectable, ISubmitHandler
+    /// <summary>An InputFieldBase whose OnSubmit raises onSubmit before onEndEdit.</summary>
+    public class TMP_InputField : InputFieldBase
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [NonSerialized] public OnChangeEvent onValueChanged = new OnChangeEvent();
-        [NonSerialized] public SubmitEvent onEndEdit = new SubmitEvent();
         [NonSerialized] public SubmitEvent onSubmit = new SubmitEvent();
-        [SerializeField] string m_Text = "";
-        public string text
+        public override void OnSubmit(BaseEventData eventData)
         {
-            get => m_Text;
-            set
-            {
-                string v = value ?? "";
-                if (m_Text == v) return;
-                m_Text = v;
-                onValueChanged.Invoke(m_Text);
-            }
-        }
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsInteractable()) return;
-            onSubmit.Invoke(m_Text);
-            onEndEdit.Invoke(m_Text);
+            if (IsInteractable()) onSubmit.Invoke(text);
+            base.OnSubmit(eventData);
         }
     }
 

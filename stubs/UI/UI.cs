@@ -143,8 +143,9 @@ namespace UnityEngine.UI
         protected override void ShowCaption(Text caption, string text) => caption.text = text;
     }
 
-    /// <summary>text raises onValueChanged when it changes; OnSubmit raises onEndEdit.</summary>
-    public class InputField : Selectable, ISubmitHandler
+    /// <summary>The part that InputField and TMP_InputField share: text raises onValueChanged when it changes; OnSubmit
+    /// raises onEndEdit.</summary>
+    public abstract class InputFieldBase : Selectable, ISubmitHandler
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -164,6 +165,8 @@ namespace UnityEngine.UI
         }
         public virtual void OnSubmit(BaseEventData eventData) { if (IsInteractable()) onEndEdit.Invoke(m_Text); }
     }
+
+    public class InputField : InputFieldBase { }
 
     /// <summary>Holds its scroll position (0..1 each way, clamped); setting the position raises onValueChanged.</summary>
     public class ScrollRect : UIBehaviour
