@@ -274,6 +274,7 @@ public class BasicKnight : MonoBehaviour
         // Cleared because the cancelled attack can no longer reset it; isBeingHit holds further
         // attacks back until WhiteFlash ends.
         isMidAttack = false;
+        destinationSetter.target = player.transform;
     }
 
     IEnumerator WhiteFlash(Vector3 pushbackDir)
