@@ -74,6 +74,7 @@ public class BloodSpatter : MonoBehaviour
                 yield return null;
             }
             spriteRenderer.color = new Color32(0, 0, 0, 0);
+            _killAction?.Invoke(this);
         }
     }
 }
