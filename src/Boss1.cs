@@ -276,9 +276,10 @@ public class Boss1 : MonoBehaviour {
     private void OnTriggerEnter2D(Collider2D other) {
         if (other.CompareTag("PlayerProjectile") || other.CompareTag("PlayerProjectileRanged")) {
             health -= other.GetComponent<PlayerDamage>().ReturnDamage(transform.position).x;
-            // Each hit that leaves health at zero or below starts another Death coroutine, since
-            // nothing here checks whether one is already running.
-            if (health <= 0) {
+            // The first hit that leaves health at zero or below starts the Death coroutine; later
+            // hits see isAlive already cleared and do not start it again.
+            if (health <= 0 && isAlive) {
+                isAlive = false;
                 StartCoroutine("Death");
             }
             // Restarting the flash on every hit keeps a second hit within 0.1s from having the
