@@ -135,6 +135,10 @@ public class Boss3 : MonoBehaviour
 
     public void StartBoss()
     {
+        if (hasStarted)
+        {
+            return;
+        }
         StopCoroutine("StartInum");
         StartCoroutine("StartInum");
     }
@@ -724,9 +728,12 @@ public class Boss3 : MonoBehaviour
 
     public void CrystalDestroyed(Vector3 position, bool isRedPillar)
     {
-        // Nothing is counted until at least one red pillar remains. Once the last red one breaks,
-        // Attack1 is torn down and Attack2 begins, even if plain pillars are still standing.
-        if (spawnedRedIceCrystals > 0)
+        // Nothing is counted unless a red pillar remains, or the cycle spawned no red ones and
+        // plain ones remain. Once the last red one breaks, Attack1 is torn down and Attack2
+        // begins, even if plain pillars are still standing. With no red ones, the last pillar
+        // does this.
+        bool noRedPillars = redPillarObjects.Count == 0;
+        if (spawnedRedIceCrystals > 0 || (noRedPillars && spawnedIceCrystals > 0))
         {
             spawnedIceCrystals--;
             if (isRedPillar)
@@ -734,7 +741,7 @@ public class Boss3 : MonoBehaviour
                 StartCoroutine(RedCrystalProjectiles(position));
                 spawnedRedIceCrystals--;
             }
-            if (spawnedRedIceCrystals <= 0)
+            if (spawnedRedIceCrystals <= 0 && (!noRedPillars || spawnedIceCrystals <= 0))
             {
                 groundColliderWhenAtWall.SetActive(false);
                 sortingLayersForCannons[0].enabled = true;
