@@ -61,6 +61,7 @@ public class ChainLightning : MonoBehaviour
         List<EnemyBase> testList = new List<EnemyBase>();
         Vector3 testPosition = transform.position;
         newEnemyList.Add(firstEnemy);
+        enemys.Remove(firstEnemy);
         // Each bounce picks a random enemy within 6 units of the last chosen point. The pick is
         // then removed from the candidates.
         while (bounceCount > 0 && enemys.Count > 0)
