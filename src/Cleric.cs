@@ -161,16 +161,17 @@ public class Cleric : MonoBehaviour
     {
         aiPath.canMove = false;
         isMidAttack = true;
-        // enemy is never reassigned from the dead list here, so the loop below only ends if
-        // something else changes it.
+        // enemy starts as this cleric and the loop below picks a target from the dead list.
         enemy = health;
 
-        // Polls every 0.5 s; the target must be another enemy that can be revived and is not
-        // already being revived.
-        while (enemy == health || enemy.canBeRevived == false || enemy.isBeingRevived == true)
+        // Polls every 0.5 s; the target must be another enemy that has EnemyHealth, can be revived
+        // and is not already being revived.
+        while (enemy == null || enemy == health || enemy.canBeRevived == false || enemy.isBeingRevived == true)
         {
             if (GameManager.instance.enemyListDead.Count <= 0)
                 enemy = health;
+            else
+                enemy = GameManager.instance.enemyListDead[UnityEngine.Random.Range(0, GameManager.instance.enemyListDead.Count)].GetComponent<EnemyHealth>();
             
             yield return new WaitForSeconds(0.5f);
         }
