@@ -42,12 +42,12 @@ public class EmpoweredAttack : MonoBehaviour
         {
             hasTennisRacket = true;
         }
-        if (GameManager.instance.runSettings.currentRelics.Contains(30))
+        if (playerSpawned && GameManager.instance.runSettings.currentRelics.Contains(30))
         {
             // Multiplicative, so relics 30 and 165 stack: +20% then 0.7 gives 0.84.
             transform.localScale *= 1 + (GameManager.instance.GetRelicValue(30) * 0.01f);
         }
-        if (GameManager.instance.runSettings.currentRelics.Contains(165))
+        if (playerSpawned && GameManager.instance.runSettings.currentRelics.Contains(165))
         {
             transform.localScale *= 0.7f; //70% of the original size
             playerDamage.damage *= 1f + (GameManager.instance.GetRelicValue(165) * 0.01f);
@@ -61,7 +61,7 @@ public class EmpoweredAttack : MonoBehaviour
                 StartCoroutine(PowerCleaver());
             }
         }
-        if (GameManager.instance.runSettings.currentRelics.Contains(167))
+        if (playerSpawned && GameManager.instance.runSettings.currentRelics.Contains(167))
         {
             playerDamage.damageID.Add(16);
         }
