@@ -58,7 +58,8 @@ public class GM_ChargeStatue : MonoBehaviour
     #region Start_Game
     public void StartGame()
     {
-        // Restarting the coroutine is harmless because hasStarted limits setup to one run.
+        // Calls after the first are ignored because hasStarted limits setup to one run.
+        if (hasStarted) return;
         StopCoroutine("StartGameInum");
         StartCoroutine("StartGameInum");
     }
