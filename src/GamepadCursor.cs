@@ -99,7 +99,9 @@ public class GamepadCursor : MonoBehaviour
         }
         else { previousControlScheme = mouseScheme; cursorTransform.gameObject.SetActive(false); Cursor.visible = true; }
 
-        cursorTransform.anchoredPosition = mainCamera.ScreenToWorldPoint(currentMouse.position.ReadValue());
+        Vector2 anchoredStart;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRectTransform, currentMouse.position.ReadValue(), canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : mainCamera, out anchoredStart);
+        cursorTransform.anchoredPosition = anchoredStart;
 
         // Motion runs after each input update, so the virtual mouse state changes are picked up by
         // the next UI pass.
