@@ -105,7 +105,7 @@ public class IceCrystal : MonoBehaviour
 
         // Checked after the frame yield, so the 30 that DealDamage subtracts after starting Hit is
         // already counted.
-        if (HP <= 0)
+        if (HP <= 0 && !isDestroyed)
         {
             myAnim.SetInteger("ActionNum", 3);
             isDestroyed = true;
