@@ -545,6 +545,13 @@ public class LockerRoom : MonoBehaviour
         //RELICS IMAGES AND DESCRIPTIONS 
         for (int i = 0; i < 10; i++)
         {
+            if (tenRelics[i] < 0)
+            {
+                itemImagesBack[i].sprite = notAvailableBig;
+                itemImages[i].sprite = notAvailableBig;
+                itemDescriptions[i] = Assets.SimpleLocalization.LocalizationManager.Localize("Additional.SoldOut");
+                continue;
+            }
             itemImagesBack[i].sprite = GameManager.instance.GetRelicSprite(tenRelics[i]);
             itemImages[i].sprite = itemImagesBack[i].sprite;
             string[] relicTexts = GameManager.instance.GetRelicTexts(tenRelics[i]);
@@ -586,22 +593,21 @@ public class LockerRoom : MonoBehaviour
         SortByRarity();
 
         // Each pick is removed from its pool, so no relic is offered twice. A pool with fewer
-        // entries than its slots leaves Random.Range(0, 0) returning 0 and the index throws on an
-        // empty list.
+        // entries than its slots leaves the remaining slots empty (-1), shown as sold out.
         for (int i = 0; i < 10; i++)
         {
             switch (relicRarities[i])
             {
                 case 0:
-                    relics[i] = commonRelics[Random.Range(0, commonRelics.Count)];
+                    relics[i] = commonRelics.Count > 0 ? commonRelics[Random.Range(0, commonRelics.Count)] : -1;
                     commonRelics.Remove(relics[i]);
                     break;
                 case 1:
-                    relics[i] = uncommonRelics[Random.Range(0, uncommonRelics.Count)];
+                    relics[i] = uncommonRelics.Count > 0 ? uncommonRelics[Random.Range(0, uncommonRelics.Count)] : -1;
                     uncommonRelics.Remove(relics[i]);
                     break;
                 case 2:
-                    relics[i] = rareRelics[Random.Range(0, rareRelics.Count)];
+                    relics[i] = rareRelics.Count > 0 ? rareRelics[Random.Range(0, rareRelics.Count)] : -1;
                     rareRelics.Remove(relics[i]);
                     break;
                 // Rarity 3 never comes from the shuffle table above; if it is set, it falls back
@@ -614,19 +620,21 @@ public class LockerRoom : MonoBehaviour
                     }
                     else
                     {
-                        relics[i] = rareRelics[Random.Range(0, rareRelics.Count)];
+                        relics[i] = rareRelics.Count > 0 ? rareRelics[Random.Range(0, rareRelics.Count)] : -1;
                         relicRarities[i] = 2;
                         rareRelics.Remove(relics[i]);
                     }
                     break;
             }
+            if (relics[i] < 0)
+                relicRarities[i] = -1;
         }
 
         // Runs over all 13 slots, so rarityOutlines and rarityColors must cover 13 entries and
         // every rarity value used.
         for (int i = 0; i < 13; i++)
         {
-            rarityOutlines[i].effectColor = rarityColors[relicRarities[i]];
+            rarityOutlines[i].effectColor = rarityColors[Mathf.Max(relicRarities[i], 0)];
         }
 
         return relics;
