@@ -64,9 +64,8 @@ public class ParticleSeek : MonoBehaviour
                 particle.velocity += forceVector;
                 if (reactOnTargetReached)
                 {
-                    // This check uses the raw particle position, not particlePos, and compares
-                    // only x and y.
-                    if (Vector2.Distance(particle.position, target.position) < destroyDistance)
+                    // This check uses the world-space particlePos and compares only x and y.
+                    if (Vector2.Distance(particlePos, target.position) < destroyDistance)
                     {
                         if (stopParticleOnTarget)
                         {
@@ -83,9 +82,9 @@ public class ParticleSeek : MonoBehaviour
                             particle.remainingLifetime /= particle.velocity.magnitude;
                             if (particle.velocity.magnitude < 1)
                             {
-                                // This changes the shared field, so it affects every later
-                                // particle and frame, not just this one.
-                                remainingParticleLifetimeOnTarget /= particle.velocity.magnitude;
+                                // Slow or stopped particles keep the setting itself, so the
+                                // lifetime is never lengthened and the shared field is untouched.
+                                particle.remainingLifetime = remainingParticleLifetimeOnTarget;
                             }
                         }
 
