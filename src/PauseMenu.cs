@@ -362,10 +362,11 @@ public class PauseMenu : MonoBehaviour
 
         for (int i = 0; i < GameManager.instance.runSettings.equipedGems.Length; i++)
         {
-            // A negative entry means an empty slot and hides that image. Hidden images are never
-            // re-shown here, and gemImages must be at least as long as equipedGems.
+            // A negative entry means an empty slot and hides that image. Filled slots re-show
+            // their image, and gemImages must be at least as long as equipedGems.
             if(GameManager.instance.runSettings.equipedGems[i] > -1)
             {
+                gemImages[i].gameObject.SetActive(true);
                 gemImages[i].sprite = GameManager.instance.gemSprites[GameManager.instance.runSettings.equipedGems[i]];
             }
             else
