@@ -401,7 +401,7 @@ public class PitchforksGuy : MonoBehaviour
         var emission = reviveParticles.emission;
         emission.enabled = true;
         // Set early so Attack cannot start during the revive animation; cleared 1 s after the
-        // enemy is alive again.
+        // enemy is alive again, or by the weapon search if the weapon is still thrown.
         isMidAttack = true;
         yield return new WaitForSeconds(0.4f);
         sprite.material = materialSolidWhite;
@@ -425,6 +425,11 @@ public class PitchforksGuy : MonoBehaviour
         isBeingHit = false;
         health.isBeingRevived = false;
         yield return new WaitForSeconds(1f);
+        if (hasWeapon == false)
+        {
+            StartCoroutine(SearchForWeapon());
+            yield break;
+        }
         isMidAttack = false;
         aiPath.canMove = true;
         destinationSetter.target = player.transform;
