@@ -265,11 +265,11 @@ public class PlayerHealth : MonoBehaviour
                 // only takes from one pool.
                 if (GameManager.instance.runSettings.playerTemporaryHP > 0)
                 {
-                    HealthChange(0, 0, -hitAmount);
+                    HealthChange(0, 0, -Mathf.Min(hitAmount, GameManager.instance.runSettings.playerTemporaryHP));
                 }
                 else if (GameManager.instance.runSettings.playerSoulHP > 0)
                 {
-                    HealthChange(0, -hitAmount, 0);
+                    HealthChange(0, -Mathf.Min(hitAmount, GameManager.instance.runSettings.playerSoulHP), 0);
                 }
                 else
                 {
