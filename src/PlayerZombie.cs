@@ -276,7 +276,7 @@ public class PlayerZombie : MonoBehaviour
                 StartCoroutine("ExecuteAttack");
             }
         }
-        else if(other.gameObject.name == "ColliderForPlayerStuff")
+        else if(other.gameObject.name == "ColliderForPlayerStuff" && isAlive == true)
         {
             StopAllCoroutines();
             transform.localScale = Vector3.one;
