@@ -9,6 +9,7 @@ public class Projectile : MonoBehaviour
     public bool destroyOnDisable;
     public bool playerProjectile;
     public CircleCollider2D circleCollider2D;
+    float deathTimerHolder;
     
 
     [Header("BOUNCE")]
@@ -21,8 +22,14 @@ public class Projectile : MonoBehaviour
     public bool changeMaterialAfterBounce;
     public SpriteRenderer sprite;
     
+    void Awake()
+    {
+        deathTimerHolder = deathTimer;
+    }
+
     void OnEnable()
     {
+        deathTimer = deathTimerHolder;
         if(circleCollider2D)
             circleCollider2D.enabled = false;
         
