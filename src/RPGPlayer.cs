@@ -13,7 +13,7 @@ public class RPGPlayer : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = new RPGPlayer();
+                _instance = new GameObject(nameof(RPGPlayer)).AddComponent<RPGPlayer>();
             }
 
             return _instance;
