@@ -14,15 +14,21 @@ public class TargetFollower : MonoBehaviour
 		}
 		
 		Vector3 position = Vector3.zero;
+		int count = 0;
 		for(int i = 0; i < targets.Length; i++)
 		{
 			if(targets[i] != null)
 			{
 				position += targets[i].transform.position;
+				count++;
 			}
 		}
-		// The division uses the full array length.
-		position /= targets.Length;
+		if(count == 0)
+		{
+			return;
+		}
+		// The division uses the number of assigned targets.
+		position /= count;
 		transform.position = position;
 	}
 }
