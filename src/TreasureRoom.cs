@@ -616,23 +616,23 @@ public class TreasureRoom : MonoBehaviour
             {
                 if (i < 2)
                 {
-                    // Outfit rarity depends only on player level, with no fallback: an empty
-                    // bucket here makes Random.Range return 0 and indexing the empty list throws.
+                    // Outfit rarity depends only on player level; an empty bucket falls back to
+                    // the other buckets, and 238 is used when every bucket is empty.
                     if (GameManager.instance.runSettings.currentPlayerLevel < 3)
                     {
-                        availableRelics.Add(commonRelics[Random.Range(0, commonRelics.Count)]);
+                        availableRelics.Add(PickOutfitRelic(commonRelics));
                     }
                     else if (GameManager.instance.runSettings.currentPlayerLevel < 5)
                     {
-                        availableRelics.Add(uncommonRelics[Random.Range(0, uncommonRelics.Count)]);
+                        availableRelics.Add(PickOutfitRelic(uncommonRelics));
                     }
                     else if (GameManager.instance.runSettings.currentPlayerLevel < 7)
                     {
-                        availableRelics.Add(rareRelics[Random.Range(0, rareRelics.Count)]);
+                        availableRelics.Add(PickOutfitRelic(rareRelics));
                     }
                     else
                     {
-                        availableRelics.Add(epicRelics[Random.Range(0, epicRelics.Count)]);
+                        availableRelics.Add(PickOutfitRelic(epicRelics));
                     }
                 }
                 else
@@ -730,6 +730,13 @@ public class TreasureRoom : MonoBehaviour
     string[] TextDivider(int relicID)
     {
         return GameManager.instance.GetRelicTexts(relicID);
+    }
+
+    private int PickOutfitRelic(List<int> bucket)
+    {
+        if (bucket.Count == 0)
+            bucket = commonRelics.Count > 0 ? commonRelics : uncommonRelics.Count > 0 ? uncommonRelics : rareRelics.Count > 0 ? rareRelics : epicRelics;
+        return bucket.Count > 0 ? bucket[Random.Range(0, bucket.Count)] : 238;
     }
 
     void SetTextsToUI(string[] relicTexts, int relicID)
