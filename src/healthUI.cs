@@ -49,6 +49,7 @@ public class HealthUI : MonoBehaviour
 					    GameObject heartToRemove = normalHeartsList[normalHeartsList.Count - 1].gameObject;
 					    
 					    normalHeartsList.Remove(normalHeartsList[normalHeartsList.Count - 1]);
+					    normalInnerHeartsList.RemoveAt(normalInnerHeartsList.Count - 1);
 						
 						Destroy(heartToRemove);
 				    }	
@@ -104,11 +105,14 @@ public class HealthUI : MonoBehaviour
 				    // delay.
 				    if(GameManager.instance.runSettings.playerSoulHP < soulHeartsList.Count)
 				    {
+					    while(GameManager.instance.runSettings.playerSoulHP < soulHeartsList.Count)
+					    {
 					    soulHeartsList[soulHeartsList.Count - 1].SetInteger("ActionNum", 2);
 					    
 					    StartCoroutine(DestroyDelay(soulHeartsList[soulHeartsList.Count - 1].gameObject));
 					    
 					    soulHeartsList.Remove(soulHeartsList[soulHeartsList.Count - 1]);
+					    }
 				    }
 				    else
 				    {
@@ -146,11 +150,14 @@ public class HealthUI : MonoBehaviour
 				
 				    if(GameManager.instance.runSettings.playerTemporaryHP < temporaryHeartsList.Count)
 				    {
+					    while(GameManager.instance.runSettings.playerTemporaryHP < temporaryHeartsList.Count)
+					    {
 					    temporaryHeartsList[temporaryHeartsList.Count - 1].SetInteger("ActionNum", 2);
 					    
 					    StartCoroutine(DestroyDelay(temporaryHeartsList[temporaryHeartsList.Count - 1].gameObject));
 					    
 					    temporaryHeartsList.Remove(temporaryHeartsList[temporaryHeartsList.Count - 1]);
+					    }
 				    }
 				    else
 				    {
