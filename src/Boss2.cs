@@ -73,6 +73,10 @@ public class Boss2 : MonoBehaviour
 
     public void StartBoss()
     {
+        if (hasStarted)
+        {
+            return;
+        }
         StopCoroutine("StartInum");
         StartCoroutine("StartInum");
     }
