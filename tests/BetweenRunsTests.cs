@@ -94,6 +94,7 @@ public class BetweenRunsTests : EngineTest
         gm.saveLoad.unlockedOutfits[1] = true;
         gm.saveLoad.outfitKills[1] = 300;
         gm.saveLoad.dayNumber = 4;
+        gm.saveLoad.unlockedRelics[6] = 0;                            // one common short of the shop's four
         var locker = NewLockerRoom();
         Assert.True(Engine.RunUntil(() => !locker.room.somethingIsHappening));
         Assert.Equal("Day 4", locker.room.dayCounter.text);
@@ -128,6 +129,9 @@ public class BetweenRunsTests : EngineTest
         Assert.True(locker.room.outfitPackages[0].activeSelf);
         Assert.Equal(10, gm.runSettings.extraMaxEnergy);
         Assert.Equal("Stars left: 2", locker.room.starsCountText.text);
+        int empty = Enumerable.Range(0, 10).Single(i => locker.room.itemImages[i].sprite == locker.room.notAvailableBig);
+        locker.room.BuyItem(empty);
+        Assert.Same(locker.negative, locker.audio.lastOneShot);
 
         int rare = Enumerable.Range(0, 10).First(i => locker.room.itemImages[i].sprite.name == "relic16" || locker.room.itemImages[i].sprite.name == "relic17");
         locker.room.BuyItem(rare);

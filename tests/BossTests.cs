@@ -378,6 +378,7 @@ public class BossTests : EngineTest
         BossController<GM_Boss2>(out _, out _, out _).boss = boss;
         Frames(2);
         boss.StartBoss();
+        boss.StartBoss();                                         // a second start during the intro
         Engine.Seconds(5.5f);
         for (int i = 0; i < 3; i++) boss.ChainPieceCollected();
         Frames(1);
@@ -654,6 +655,7 @@ public class BossTests : EngineTest
         Assert.Equal(1000, slider.maxValue);
 
         room.StartBoss();
+        boss.StartBoss();                                         // a second start during the intro
         Assert.True(Engine.RunUntil(() => Count("TargetIndicator") > 0, 1500));   // the rows of crystals stand, red ones marked
         Engine.Seconds(1);
         Assert.True(boss.groundTarget.enabled);                   // the laser sight follows the player

@@ -534,9 +534,12 @@ public class PlayerTests : EngineTest
         gm.pauseMenu.gameObject.SetActive(false);
         gm.pauseMenu.gamepadCursorControl = PlayerKit.Obj("Cursor");
 
+        run.currentRelics.Add(153);                                     // stress ball: a hit takes 2, but no more than the pool
         var hit = EnemyHit(player.transform.position + Vector3.right * 0.3f);
         Frames(3);
+        run.currentRelics.Remove(153);
         Assert.Equal(0, run.playerTemporaryHP);
+        Assert.Equal(1, run.playerSoulHP);
         Assert.True(gm.playerHealth.isDamaged);
         Assert.True(player.GetComponent<Rigidbody2D>().velocity.x < 0); // knocked away
         Object.Destroy(hit);

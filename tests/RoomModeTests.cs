@@ -213,6 +213,7 @@ public class RoomModeTests : EngineTest
         Assert.Equal(max, statue.maxCharge, 2);
 
         statue.StartGame();
+        statue.StartGame();                                   // a second start during the first one's wait
         Engine.Seconds(0.6f);
         Assert.True(gm.playerAttack.canMove);
         Assert.Equal(1, Anim("Controls").GetInteger("ActionNum"));

@@ -673,11 +673,14 @@ public class RoomTests : EngineTest
         Assert.Equal(1 + gm.runSettings.currentCurse, gm.runSettings.currentRelics.Count);
     }
 
-    [Fact]
-    public void OutfitTreasureRoomOffersTwoOutfitRelicsAndGoesWhereTheRoomArraySays()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(5)]                                           // the rare bucket is empty: the common relics are offered
+    public void OutfitTreasureRoomOffersTwoOutfitRelicsAndGoesWhereTheRoomArraySays(int playerLevel)
     {
         var gm = Manager(roomType5: 1);
         gm.runSettings.nextLevelReady = true;
+        gm.runSettings.currentPlayerLevel = playerLevel;
         gm.runSettings.outfitSpecificRelics = new List<List<int>> { new List<int> { 40, 41 }, new List<int> { 42 }, new List<int>() };
         Scene(gm);
         var room = NewTreasureRoom(gm, new[] { 40, 41, 42, 30 }, outfit: true);
