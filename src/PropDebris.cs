@@ -51,6 +51,7 @@ public class PropDebris : MonoBehaviour
             // The one-second lerp leaves some alpha, so the sprite is forced fully transparent
             // here.
             spriteRenderer.color = new Color32(0, 0, 0, 0);
+            _killAction?.Invoke(this);
         }
     }
 }
