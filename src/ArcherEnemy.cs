@@ -28,7 +28,7 @@ public class ArcherEnemy : EnemyBase
             {
                 Move();
                 // isMidAttack stops a new attack from starting while one is still running.
-                if (Vector3.Distance(transform.position, (Vector3)player.transform.position) < attackDistance && isMidAttack == false)
+                if (Vector3.Distance(transform.position, player.transform.position) < attackDistance && isMidAttack == false)
                 {
                     StartAttack();
                 }

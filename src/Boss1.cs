@@ -52,10 +52,10 @@ public class Boss1 : MonoBehaviour {
         // Relic modifiers are percentages of max health, e.g. a value of 20 on 217 gives 1.2 times
         // and on 248 gives 0.8 times; both can apply and multiply together.
         if (GameManager.instance.runSettings.currentRelics.Contains(217)) {
-            maxHealth *= 1f + ((float)GameManager.instance.GetRelicValue(217) * .01f);
+            maxHealth *= 1f + (GameManager.instance.GetRelicValue(217) * .01f);
         }
         if (GameManager.instance.runSettings.currentRelics.Contains(248)) {
-            maxHealth *= 1f - ((float)GameManager.instance.GetRelicValue(248) * .01f);
+            maxHealth *= 1f - (GameManager.instance.GetRelicValue(248) * .01f);
         }
         health = maxHealth;
         // The boss stays still until StartBoss runs the intro.
@@ -319,7 +319,7 @@ public class Boss1 : MonoBehaviour {
         audioSource.PlayOneShot(deathAudio);
         for (int i = 0; i < 15; i++) {
             Vector3 randPos = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0);
-            Instantiate(explosionPrefab, transform.position + randPos, Quaternion.Euler(0, 0, (float)Random.Range(0, 360)));
+            Instantiate(explosionPrefab, transform.position + randPos, Quaternion.Euler(0, 0, Random.Range(0, 360)));
             yield return new WaitForSeconds(.2f);
         }
         emmision.enabled = false;

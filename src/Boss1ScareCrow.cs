@@ -202,7 +202,7 @@ public class Boss1ScareCrow : MonoBehaviour
         for (int i = 0; i < projectilesNum; i++)
         {
             float plusAngle = (currentPhase == 1 ? -15 : 0) + angle + startAngle * i;
-            Vector3 dir = new Vector3(Mathf.Cos(((float)plusAngle) * Mathf.Deg2Rad), Mathf.Sin(((float)plusAngle) * Mathf.Deg2Rad), 0);
+            Vector3 dir = new Vector3(Mathf.Cos(plusAngle * Mathf.Deg2Rad), Mathf.Sin(plusAngle * Mathf.Deg2Rad), 0);
             // Reset each shot so GetProjectile increments it to 3, which makes every phase-two
             // hand shot blue.
             currentProjectileInt = 2;

@@ -238,7 +238,7 @@ public class Boss2 : MonoBehaviour
         for (int i = 0; i < 15; i++)
         {
             Vector3 offset = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0);
-            Instantiate(explosionPrefab, transform.position + offset + new Vector3(0f, 1.2f, 0), Quaternion.Euler(0f, 0f, (float)Random.Range(0, 360)));
+            Instantiate(explosionPrefab, transform.position + offset + new Vector3(0f, 1.2f, 0), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
             yield return new WaitForSeconds(0.2f);
             if (i == 12)
             {

@@ -242,10 +242,10 @@ public class Boss4 : MonoBehaviour
 		// 36 bullets at 360 / 36 = 10 degree steps make a full ring; the integer division is exact
 		// only while 360 divides evenly.
 		int num = 36;
-		float num2 = (float)(360 / num);
+		float num2 = 360 / num;
 		for (int i = 0; i < num; i++)
 		{
-			float f = num2 * (float)i * 0.017453292f;
+			float f = num2 * i * 0.017453292f;
 			Vector3 vector = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
 			Rigidbody2D component = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.bombSpawnPosition.transform.position + Vector3.up * 0.75f + vector * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
 			component.velocity = vector * 6f;
@@ -314,11 +314,11 @@ public class Boss4 : MonoBehaviour
 		}
 		// Several balls fan across 60 degrees centred on the aim; for 3 balls that is -30, 0 and
 		// +30 degrees.
-		float num2 = Mathf.Atan2(normalized.y, normalized.x) * 57.29578f + (float)((num <= 1) ? 0 : -30);
-		float num3 = (num <= 1) ? 0f : (60f / (float)(num - 1));
+		float num2 = Mathf.Atan2(normalized.y, normalized.x) * 57.29578f + ((num <= 1) ? 0 : -30);
+		float num3 = (num <= 1) ? 0f : (60f / (num - 1));
 		for (int i = 0; i < num; i++)
 		{
-			float f = (num2 + num3 * (float)i) * 0.017453292f;
+			float f = (num2 + num3 * i) * 0.017453292f;
 			Vector3 vector = new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.ballPrefab, this.pinballSpawnPosition.transform.position + vector * 0.25f, Quaternion.identity);
 			gameObject.GetComponent<Rigidbody2D>().velocity = vector * 7f;
@@ -384,10 +384,10 @@ public class Boss4 : MonoBehaviour
 		this.cameraController.ScreenShake(0.15f, 0.4f);
 		UnityEngine.Object.Instantiate<GameObject>(this.groundSlamPrefab, this.groundSlamSpawnPosition.transform.position, Quaternion.identity);
 		int num = 36;
-		float num2 = (float)(360 / num);
+		float num2 = 360 / num;
 		for (int i = 0; i < num; i++)
 		{
-			float f = num2 * (float)i * 0.017453292f;
+			float f = num2 * i * 0.017453292f;
 			Vector3 vector = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
 			Rigidbody2D component = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.groundSlamSpawnPosition.transform.position + Vector3.up * 0.75f + vector * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
 			component.velocity = vector * 6f;
@@ -552,7 +552,7 @@ public class Boss4 : MonoBehaviour
 				}
 			}
 			// This relic switches to phase two the first time health falls below half.
-			if (GameManager.instance.runSettings.currentRelics.Contains(257) && (double)(this.health / this.maxHealth) < 0.5 && this.currentPhase == 0)
+			if (GameManager.instance.runSettings.currentRelics.Contains(257) && this.health / this.maxHealth < 0.5f && this.currentPhase == 0)
 			{
 				this.currentPhase = 1;
 				UnityEngine.Object.Instantiate<GameObject>(this.phaseChangeExplosion, base.transform.position + Vector3.up * 0.5f, Quaternion.identity);
@@ -669,7 +669,7 @@ public class Boss4 : MonoBehaviour
 		for (int i = 0; i < numOfExplosions; i++)
 		{
 			Vector3 v = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f);
-			UnityEngine.Object.Instantiate<GameObject>(this.explosionPrefab, base.transform.position + v + new Vector3(0f, 1.2f, 0f), Quaternion.Euler(0f, 0f, (float)UnityEngine.Random.Range(0, 360)));
+			UnityEngine.Object.Instantiate<GameObject>(this.explosionPrefab, base.transform.position + v + new Vector3(0f, 1.2f, 0f), Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0, 360)));
 			yield return new WaitForSeconds(0.2f);
 			if (i == 12 && GameManager.instance.saveLoad.tutorialNum != 4)
 			{

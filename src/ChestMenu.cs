@@ -138,7 +138,7 @@ public class ChestMenu : MonoBehaviour
 
 	void SetDescriptions()
     {
-		string[] texts = GameManager.instance.gemDescriptionsAndUpgrades[selectedGemNum].Split(char.Parse("\n"));
+		string[] texts = GameManager.instance.gemDescriptionsAndUpgrades[selectedGemNum].Split('\n');
 
 		gemName.text = texts[0];
 		activeDescription.text = texts[1];

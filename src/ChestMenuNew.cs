@@ -239,7 +239,7 @@ public class ChestMenuNew : MonoBehaviour
 	{
 		// The description entry must hold at least two lines: a name key then a description key,
 		// both localized.
-		string[] texts = GameManager.instance.gemDescriptionsAndUpgrades[selectedGemNum].Split(char.Parse("\n"));
+		string[] texts = GameManager.instance.gemDescriptionsAndUpgrades[selectedGemNum].Split('\n');
 
 		gemName.text = LocalizationManager.Localize(texts[0]);
 		activeDescription.text = LocalizationManager.Localize(texts[1]);

@@ -86,14 +86,14 @@ public class Currency : MonoBehaviour
     {
         if (type == 1)
         {
-            if (amount <= (int)GameManager.instance.runSettings.coins)
+            if (amount <= GameManager.instance.runSettings.coins)
             {
                 return (true);
             }
         }
         else if (type == 2)
         {
-            if (amount <= (int)shardCount)
+            if (amount <= shardCount)
             {
                 return (true);
             }

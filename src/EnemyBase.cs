@@ -959,7 +959,7 @@ public class EnemyBase : MonoBehaviour
 				float angleToRotate = angle * i * Mathf.Deg2Rad; // degrees to radians
 				Vector3 v = -new Vector3(Mathf.Cos(angleToRotate), Mathf.Sin(angleToRotate), 0);
 
-				GameObject instantiatedObject = Instantiate(GameManager.instance.playerThrowingKnife, transform.position + Vector3.up * 0.5f + v * 0.25f, Quaternion.identity) as GameObject;
+				GameObject instantiatedObject = Instantiate(GameManager.instance.playerThrowingKnife, transform.position + Vector3.up * 0.5f + v * 0.25f, Quaternion.identity);
 				Rigidbody2D rig = instantiatedObject.GetComponent<Rigidbody2D>();
 				rig.velocity = v * 16;
 			}

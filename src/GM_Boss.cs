@@ -98,7 +98,7 @@ public class GM_Boss : MonoBehaviour
 
     public void BossDefeated()
     {
-        progressBar.SetInteger("ActionNum", (int)0);
+        progressBar.SetInteger("ActionNum", 0);
         // Advances the run's level before anything else reads it for the next room.
         GameManager.instance.runSettings.levelNumber++;
 

@@ -88,7 +88,7 @@ public class GM_Boss2 : MonoBehaviour
         controlsAnim.SetInteger("ActionNum", 1);
         FindObjectOfType<PlayerAttack>().canMove = true;
 
-        progressBar.SetInteger("ActionNum", (int)2);
+        progressBar.SetInteger("ActionNum", 2);
         yield return new WaitForSeconds(1);
 
         barValueHolder = boss.health;
@@ -99,7 +99,7 @@ public class GM_Boss2 : MonoBehaviour
 
     public void BossDefeated()
     {
-        progressBar.SetInteger("ActionNum", (int)0);
+        progressBar.SetInteger("ActionNum", 0);
         // Increments the run level as the boss falls.
         GameManager.instance.runSettings.levelNumber++;
 

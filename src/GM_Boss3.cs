@@ -83,7 +83,7 @@ public class GM_Boss3 : MonoBehaviour
 
         controlsAnim.SetInteger("ActionNum", 1);
         FindObjectOfType<PlayerAttack>().canMove = true;
-        progressBarAnim.SetInteger("ActionNum", (int)2);
+        progressBarAnim.SetInteger("ActionNum", 2);
         yield return new WaitForSeconds(1);
 
         barValueHolder = boss.health;
@@ -94,7 +94,7 @@ public class GM_Boss3 : MonoBehaviour
 
     public void BossDefeated()
     {
-        progressBarAnim.SetInteger("ActionNum", (int)0);
+        progressBarAnim.SetInteger("ActionNum", 0);
         // Moves the run on to the next level.
         GameManager.instance.runSettings.levelNumber++;
 

@@ -99,7 +99,7 @@ public class GM_Boss4 : MonoBehaviour
 
         controlsAnim.SetInteger("ActionNum", 1);
         FindObjectOfType<PlayerAttack>().canMove = true;
-        progressBar.SetInteger("ActionNum", (int)2);
+        progressBar.SetInteger("ActionNum", 2);
         yield return new WaitForSeconds(1);
 
         barValueHolder = boss.health;
@@ -130,7 +130,7 @@ public class GM_Boss4 : MonoBehaviour
 
     public void BossDefeated()
     {
-        progressBar.SetInteger("ActionNum", (int)0);
+        progressBar.SetInteger("ActionNum", 0);
         GameManager.instance.runSettings.levelNumber++;
 
         // Relic 8 heal: its relic value, rounded, is added to health.

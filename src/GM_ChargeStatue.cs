@@ -76,7 +76,7 @@ public class GM_ChargeStatue : MonoBehaviour
             GameManager.instance.playerAttack.canMove = true;
             GameManager.instance.SetTargetIndicator(transform.position, transform);
 
-            powerBar.GetComponent<Animator>().SetInteger("ActionNum", (int)1);
+            powerBar.GetComponent<Animator>().SetInteger("ActionNum", 1);
             barValueHolder = maxCharge;
             StartCoroutine("SpawnEnemies");
             StartCoroutine("ChargeBarControl");
@@ -139,7 +139,7 @@ public class GM_ChargeStatue : MonoBehaviour
                 // Clears the room once, stops the waves, and releases the GameManager reference
                 // before leaving the loop.
                 GameManager.instance.roomStairs.RoomCleared();
-                myAnim.SetInteger("ActionNum", (int)2);
+                myAnim.SetInteger("ActionNum", 2);
                 StopCoroutine("SpawnEnemies");
                 roomCleared = true;
                 GameManager.instance.chargeStatue = null;

@@ -145,12 +145,12 @@ public class GM_Crystals : MonoBehaviour
         {
             yield return new WaitForSeconds(1);
 
-            timerBar.GetComponent<Animator>().SetInteger("ActionNum", (int)2);
+            timerBar.GetComponent<Animator>().SetInteger("ActionNum", 2);
 
             // The timer animator stays in state 2 for one frame as a tick pulse.
             yield return new WaitForEndOfFrame();
 
-            timerBar.GetComponent<Animator>().SetInteger("ActionNum", (int)1);
+            timerBar.GetComponent<Animator>().SetInteger("ActionNum", 1);
             barValueHolder--;
             timerText.text = barValueHolder.ToString();
         }

@@ -1980,7 +1980,7 @@ public class GameManager : MonoBehaviour
         
         // The entry is split on newlines. The result must have at least four parts, because index
         // 3 is written below.
-        string[] uiInfoStrings = relicNamesAndDescriptions[relicID].Split(char.Parse("\n"));
+        string[] uiInfoStrings = relicNamesAndDescriptions[relicID].Split('\n');
         uiInfoStrings[0] = LocalizationManager.Localize("RelicNames.ID" + relicID.ToString("000"));
         uiInfoStrings[1] = LocalizationManager.Localize("RelicDescriptions.ID" + relicID.ToString("000"));
         if(LocalizationManager.Localize("RelicFlavours.ID" + relicID.ToString("000")) != null)
@@ -2567,7 +2567,7 @@ public class GameManager : MonoBehaviour
 
         for (int i = 0; i < availableRelicsNow.Count; i++)
         {
-            string[] textsTexts = relicNamesAndDescriptions[availableRelicsNow[i]].Split(char.Parse("\n"));
+            string[] textsTexts = relicNamesAndDescriptions[availableRelicsNow[i]].Split('\n');
             // Part 2 of the text entry is matched against the rarity strings. Any other text
             // leaves the relic out of every pool.
             switch (textsTexts[2])

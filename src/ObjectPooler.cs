@@ -17,7 +17,7 @@ public class ObjectPooler : MonoBehaviour
         // Pre-warms pooledAmount inactive copies; zero or negative just starts with an empty list.
         for (int i = 0; i < pooledAmount; i++)
         {
-            GameObject obj = (GameObject)Instantiate(pooledObject, transform.position, Quaternion.identity);
+            GameObject obj = Instantiate(pooledObject, transform.position, Quaternion.identity);
             obj.SetActive(false);
             pooledObjects.Add(obj);
         }  
@@ -38,7 +38,7 @@ public class ObjectPooler : MonoBehaviour
         }
 
         // When all are active, one more copy is added permanently rather than returning null.
-        GameObject obj = (GameObject)Instantiate(pooledObject, transform.position, Quaternion.identity);
+        GameObject obj = Instantiate(pooledObject, transform.position, Quaternion.identity);
         obj.SetActive(false);
         pooledObjects.Add(obj);
 

@@ -219,7 +219,7 @@ public class PlayerDamage : MonoBehaviour
                     for (int i = 0; i < numberOfZombies; i++)
                     {
                         // Zombies line up to the left, 0.75 units apart.
-                        GameManager.instance.skills.SpawnZombie(position + Vector3.left * (float)i * 0.75f, false);
+                        GameManager.instance.skills.SpawnZombie(position + Vector3.left * i * 0.75f, false);
                     }
                     GameManager.instance.procketRelics.RelicProcked(150, 2);
                 }

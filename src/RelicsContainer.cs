@@ -166,7 +166,7 @@ public class RelicsContainer : MonoBehaviour {
         instructionsBox.SetActive(false);
 
         // The gem entry is split into lines; line 0 is its name key.
-        string[] gemInfoSplit = GameManager.instance.gemDescriptionsAndUpgrades[GameManager.instance.runSettings.equipedGems[slotId]].Split(char.Parse("\n"));
+        string[] gemInfoSplit = GameManager.instance.gemDescriptionsAndUpgrades[GameManager.instance.runSettings.equipedGems[slotId]].Split('\n');
         relicName.text = LocalizationManager.Localize(gemInfoSplit[0]);
 
         //zero level, has no description only a flavour

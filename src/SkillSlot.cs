@@ -118,14 +118,14 @@ public class SkillSlot : MonoBehaviour {
 
     private Vector3 GetSpawnLocation() {
         // Integer overload: the upper bound is exclusive, so offsets are -3..3 on each axis.
-        int x = (int)(Random.Range(-3, 4));
-        int y = (int)(Random.Range(-3, 4));
+        int x = Random.Range(-3, 4);
+        int y = Random.Range(-3, 4);
         var nNode = AstarPath.active.GetNearest(playerAttack.transform.position + new Vector3(x, y, 0));
         // Retries until a walkable node is found, or stops if the nearest node is the one under
         // the player, even if that node is not walkable.
         while (nNode.node.Walkable == false && nNode.node != AstarPath.active.GetNearest(playerAttack.transform.position).node) {
-            x = (int)(Random.Range(-3, 4));
-            y = (int)(Random.Range(-3, 4));
+            x = Random.Range(-3, 4);
+            y = Random.Range(-3, 4);
             nNode = AstarPath.active.GetNearest(playerAttack.transform.position + new Vector3(x, y, 0));
         }
 

@@ -109,7 +109,7 @@ public class Skills : MonoBehaviour
         {
             // Relic 201 spawns a near-endless stream (10000). Its relic value is the seconds
             // between spawns, not a count.
-            StartCoroutine(SpawnZombiesInum(Mathf.RoundToInt(10000), GameManager.instance.GetRelicValue(201)));
+            StartCoroutine(SpawnZombiesInum(10000, GameManager.instance.GetRelicValue(201)));
             GameManager.instance.procketRelics.RelicProcked(201, 2f);
         }
     }

@@ -72,7 +72,7 @@ public class TwitchIntegrationsMenu : MonoBehaviour {
     public void DisplayErrorMessage(string message) { // Example that I recieved: ":tmi.twitch.tv NOTICE * :Login authentication failed"
         // Split always returns at least one element, so parts[parts.Length - 1] exists even when
         // there is no colon.
-        string[] parts = message.Split(char.Parse(":"));
+        string[] parts = message.Split(':');
 
         // Messages without NOTICE change nothing on screen.
         if (message.Contains("NOTICE")) { //Something went wrong

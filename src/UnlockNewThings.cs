@@ -91,7 +91,7 @@ public class UnlockNewThings : MonoBehaviour
                 num = num % 10000;
                 // The first line of the gem's description text is used as the localization key for
                 // its name.
-                description = GameManager.instance.gemDescriptionsAndUpgrades[num].Split(char.Parse("\n"), System.StringSplitOptions.None);
+                description = GameManager.instance.gemDescriptionsAndUpgrades[num].Split('\n', System.StringSplitOptions.None);
                 textBox.text = "- " + LocalizationManager.Localize("Additional.NewStuffNewPowerGem") + ": <color=#68D648>" + LocalizationManager.Localize(description[0])+ "</color>";
             }
             else if (num > 999)
