@@ -241,14 +241,14 @@ public class Boss4 : MonoBehaviour
 	{
 		// 36 bullets at 360 / 36 = 10 degree steps make a full ring; the integer division is exact
 		// only while 360 divides evenly.
-		int num = 36;
-		float num2 = 360 / num;
-		for (int i = 0; i < num; i++)
+		int bulletCount = 36;
+		float angleStep = 360 / bulletCount;
+		for (int i = 0; i < bulletCount; i++)
 		{
-			float f = num2 * i * 0.017453292f;
-			Vector3 vector = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
-			Rigidbody2D component = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.bombSpawnPosition.transform.position + Vector3.up * 0.75f + vector * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
-			component.velocity = vector * 6f;
+			float f = angleStep * i * 0.017453292f;
+			Vector3 direction = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
+			Rigidbody2D bulletBody = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.bombSpawnPosition.transform.position + Vector3.up * 0.75f + direction * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
+			bulletBody.velocity = direction * 6f;
 		}
 	}
 
@@ -303,27 +303,27 @@ public class Boss4 : MonoBehaviour
 
 	public void ShootPinballs()
 	{
-		Vector3 normalized = -(GameManager.instance.playerAttack.transform.position - this.pinballSpawnPosition.transform.position).normalized;
-		base.transform.localScale = new Vector3((normalized.x >= 0f) ? -1f : 1f, 1f, 1f);
+		Vector3 aimDirection = -(GameManager.instance.playerAttack.transform.position - this.pinballSpawnPosition.transform.position).normalized;
+		base.transform.localScale = new Vector3((aimDirection.x >= 0f) ? -1f : 1f, 1f, 1f);
 		// GetPercentOfHealth is the share already lost, so full health gives 1 ball, 40% lost
 		// gives floor(1.2)+1 = 2, and 70% lost gives 3, with one more in phase two.
-		int num = Mathf.FloorToInt(this.GetPercentOfHealth() * 3f) + 1;
+		int ballCount = Mathf.FloorToInt(this.GetPercentOfHealth() * 3f) + 1;
 		if (this.currentPhase == 1)
 		{
-			num++;
+			ballCount++;
 		}
 		// Several balls fan across 60 degrees centred on the aim; for 3 balls that is -30, 0 and
 		// +30 degrees.
-		float num2 = Mathf.Atan2(normalized.y, normalized.x) * 57.29578f + ((num <= 1) ? 0 : -30);
-		float num3 = (num <= 1) ? 0f : (60f / (num - 1));
-		for (int i = 0; i < num; i++)
+		float firstAngle = Mathf.Atan2(aimDirection.y, aimDirection.x) * 57.29578f + ((ballCount <= 1) ? 0 : -30);
+		float angleStep = (ballCount <= 1) ? 0f : (60f / (ballCount - 1));
+		for (int i = 0; i < ballCount; i++)
 		{
-			float f = (num2 + num3 * i) * 0.017453292f;
-			Vector3 vector = new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.ballPrefab, this.pinballSpawnPosition.transform.position + vector * 0.25f, Quaternion.identity);
-			gameObject.GetComponent<Rigidbody2D>().velocity = vector * 7f;
-			gameObject.GetComponent<PinBall>().bossObject = base.gameObject;
-			this.spawnedPinballs.Add(gameObject);
+			float f = (firstAngle + angleStep * i) * 0.017453292f;
+			Vector3 direction = new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
+			GameObject pinball = UnityEngine.Object.Instantiate<GameObject>(this.ballPrefab, this.pinballSpawnPosition.transform.position + direction * 0.25f, Quaternion.identity);
+			pinball.GetComponent<Rigidbody2D>().velocity = direction * 7f;
+			pinball.GetComponent<PinBall>().bossObject = base.gameObject;
+			this.spawnedPinballs.Add(pinball);
 		}
 	}
 
@@ -383,14 +383,14 @@ public class Boss4 : MonoBehaviour
 	{
 		this.cameraController.ScreenShake(0.15f, 0.4f);
 		UnityEngine.Object.Instantiate<GameObject>(this.groundSlamPrefab, this.groundSlamSpawnPosition.transform.position, Quaternion.identity);
-		int num = 36;
-		float num2 = 360 / num;
-		for (int i = 0; i < num; i++)
+		int bulletCount = 36;
+		float angleStep = 360 / bulletCount;
+		for (int i = 0; i < bulletCount; i++)
 		{
-			float f = num2 * i * 0.017453292f;
-			Vector3 vector = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
-			Rigidbody2D component = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.groundSlamSpawnPosition.transform.position + Vector3.up * 0.75f + vector * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
-			component.velocity = vector * 6f;
+			float f = angleStep * i * 0.017453292f;
+			Vector3 direction = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
+			Rigidbody2D bulletBody = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.groundSlamSpawnPosition.transform.position + Vector3.up * 0.75f + direction * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
+			bulletBody.velocity = direction * 6f;
 		}
 	}
 
@@ -485,23 +485,23 @@ public class Boss4 : MonoBehaviour
 		}
 		else
 		{
-			for (int num = 0; num < this.cannonsTop.Length; num++)
+			for (int i = 0; i < this.cannonsTop.Length; i++)
 			{
-				this.cannonsTop[num].firePatteren = new bool[12];
-				this.cannonsTop[num].firePatteren[1] = true;
-				this.cannonsTop[num].firePatteren[2] = true;
-				this.cannonsBot[num].firePatteren = new bool[12];
-				this.cannonsBot[num].firePatteren[7] = true;
-				this.cannonsBot[num].firePatteren[8] = true;
+				this.cannonsTop[i].firePatteren = new bool[12];
+				this.cannonsTop[i].firePatteren[1] = true;
+				this.cannonsTop[i].firePatteren[2] = true;
+				this.cannonsBot[i].firePatteren = new bool[12];
+				this.cannonsBot[i].firePatteren[7] = true;
+				this.cannonsBot[i].firePatteren[8] = true;
 			}
-			for (int num2 = 0; num2 < this.cannonsRight.Length; num2++)
+			for (int j = 0; j < this.cannonsRight.Length; j++)
 			{
-				this.cannonsRight[num2].firePatteren = new bool[12];
-				this.cannonsRight[num2].firePatteren[4] = true;
-				this.cannonsRight[num2].firePatteren[5] = true;
-				this.cannonsLeft[num2].firePatteren = new bool[12];
-				this.cannonsLeft[num2].firePatteren[10] = true;
-				this.cannonsLeft[num2].firePatteren[11] = true;
+				this.cannonsRight[j].firePatteren = new bool[12];
+				this.cannonsRight[j].firePatteren[4] = true;
+				this.cannonsRight[j].firePatteren[5] = true;
+				this.cannonsLeft[j].firePatteren = new bool[12];
+				this.cannonsLeft[j].firePatteren[10] = true;
+				this.cannonsLeft[j].firePatteren[11] = true;
 			}
 			result = 24f;
 		}
@@ -530,19 +530,19 @@ public class Boss4 : MonoBehaviour
 		this.isDamagedThisFrame = true;
 		if (other.CompareTag("PlayerProjectile") || other.CompareTag("PlayerProjectileRanged"))
 		{
-			float num = other.GetComponent<PlayerDamage>().ReturnDamage(base.transform.position).x;
+			float damage = other.GetComponent<PlayerDamage>().ReturnDamage(base.transform.position).x;
 			if (GameManager.instance.runSettings.currentRelics.Contains(4))
 			{
-				num *= 1f + GameManager.instance.GetRelicValue(4) * 0.01f;
+				damage *= 1f + GameManager.instance.GetRelicValue(4) * 0.01f;
 			}
 			if (GameManager.instance.CheckDamageID(other.GetComponent<PlayerDamage>().damageID, 21) || GameManager.instance.CheckDamageID(other.GetComponent<PlayerDamage>().damageID, 23))
 			{
-				num *= 2f;
+				damage *= 2f;
 			}
 			// When the hit overshoots the cycle cap the remainder is negative, so subtracting it
 			// puts the overshoot back into health, and health drops by exactly the cap.
-			this.maxDamageThisCycle -= num;
-			this.health -= num;
+			this.maxDamageThisCycle -= damage;
+			this.health -= damage;
 			if (this.maxDamageThisCycle < 0f)
 			{
 				this.health -= this.maxDamageThisCycle;

@@ -14,8 +14,8 @@ public class Crystal : MonoBehaviour
 		// The child count at start is recorded, so any child added later, at that index, can be
 		// told to play its hit animation.
 		this.numOfChilds = base.transform.childCount;
-		int num = UnityEngine.Random.Range(0, this.baseSprite.Length);
-		this.sprite.sprite = this.baseSprite[num];
+		int spriteIndex = UnityEngine.Random.Range(0, this.baseSprite.Length);
+		this.sprite.sprite = this.baseSprite[spriteIndex];
 		float x = 1f;
 		if (UnityEngine.Random.Range(0f, 1f) < 0.5f)
 		{
@@ -51,13 +51,13 @@ public class Crystal : MonoBehaviour
 			}
 			base.StopCoroutine("Hit");
 			base.StartCoroutine("Hit");
-			float num = 1f;
+			float damageMultiplier = 1f;
 			if (GameManager.instance.runSettings.currentRelics.Contains(31))
 			{
-				num = GameManager.instance.GetRelicValue(31);
+				damageMultiplier = GameManager.instance.GetRelicValue(31);
 			}
 			// Relic 31 replaces the damage multiplier of 1 with its own value.
-			this.HP -= num * other.GetComponent<PlayerDamage>().ReturnDamage(base.transform.position).x;
+			this.HP -= damageMultiplier * other.GetComponent<PlayerDamage>().ReturnDamage(base.transform.position).x;
 		}
 	}
 
@@ -80,12 +80,12 @@ public class Crystal : MonoBehaviour
 			{
 				base.GetComponentInParent<GM_Crystals>().CrystalDestroyed(base.transform.position);
 				// Only values 1 or 2 drop coins, so coins drop with a 2 in 7 chance.
-				int num = UnityEngine.Random.Range(-4, 3);
-				if (num > 0)
+				int coinAmount = UnityEngine.Random.Range(-4, 3);
+				if (coinAmount > 0)
 				{
 					Currency component = GameManager.instance.GetComponent<Currency>();
 					Vector3 position = base.transform.position;
-					component.SpawnCoins(position, num);
+					component.SpawnCoins(position, coinAmount);
 				}
 				GameManager.instance.statCounter.StatChange(57, 1);
 			}
