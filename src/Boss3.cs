@@ -243,9 +243,9 @@ public class Boss3 : MonoBehaviour
         // At full health this gives 3 max, 1 min and 1 red pillar. At zero health it gives 8, 5
         // and 3. Random.Range with ints excludes the max value, so the row count runs from min to
         // max - 1.
-        int maxPilarsCount = 3 + Mathf.RoundToInt(GetPercentOfHealth() * 5f);
-        int minPilarsCount = 1 + Mathf.RoundToInt(GetPercentOfHealth() * 4f);
-        int maxSpawnedRedPilars = 1 + Mathf.RoundToInt(GetPercentOfHealth() * 2);
+        int maxPilarsCount = 3 + Mathf.RoundToInt(GetHealthLostFraction() * 5f);
+        int minPilarsCount = 1 + Mathf.RoundToInt(GetHealthLostFraction() * 4f);
+        int maxSpawnedRedPilars = 1 + Mathf.RoundToInt(GetHealthLostFraction() * 2);
 
         for (int i = 0; i < 8; i++)
         {
@@ -305,12 +305,12 @@ public class Boss3 : MonoBehaviour
             {
                 if (trapsLeft[i].gameObject.activeSelf)
                 {
-                    trapsLeft[i].fireRate = 2f + GetPercentOfHealth() * 1f;
+                    trapsLeft[i].fireRate = 2f + GetHealthLostFraction() * 1f;
                     trapsLeft[i].StartShooting();
                 }
                 if (trapsRight[i].gameObject.activeSelf)
                 {
-                    trapsRight[i].fireRate = 2f + GetPercentOfHealth() * 1f;
+                    trapsRight[i].fireRate = 2f + GetHealthLostFraction() * 1f;
                     trapsRight[i].StartShooting();
                 }
             }
@@ -342,7 +342,7 @@ public class Boss3 : MonoBehaviour
             yield return new WaitForSeconds(1f);
             // The playback rate doubles for projectile 1, then scales with lost health. For
             // example, projectile 1 at half health gives 2 × 1.0 = 2.
-            myAnim.SetFloat("CannonSpeed", (currentProjectile + 1) * (0.5f + GetPercentOfHealth()));
+            myAnim.SetFloat("CannonSpeed", (currentProjectile + 1) * (0.5f + GetHealthLostFraction()));
             myAnim.SetInteger("ActionNum2", 2);
             yield return new WaitForSeconds(5f);
             myAnim.SetInteger("ActionNum2", 0);
@@ -382,7 +382,7 @@ public class Boss3 : MonoBehaviour
         // The rounded step count is doubled, which keeps the total odd: 5 moves at full health and
         // up to 19 at zero. Even indices are vertical, matching the toggle below, which starts on
         // true.
-        numberOfMovements += Mathf.RoundToInt(GetPercentOfHealth() * 7) * 2;
+        numberOfMovements += Mathf.RoundToInt(GetHealthLostFraction() * 7) * 2;
 
         List<float> movementsList = new List<float>();
         for (int i = 0; i < numberOfMovements; i++)
@@ -413,7 +413,7 @@ public class Boss3 : MonoBehaviour
             {
                 if (trapsTop[i].gameObject.activeSelf)
                 {
-                    trapsTop[i].fireRate = 1.5f + GetPercentOfHealth() * 0.75f;
+                    trapsTop[i].fireRate = 1.5f + GetHealthLostFraction() * 0.75f;
                     trapsTop[i].StartShooting();
                 }
             }
@@ -460,7 +460,7 @@ public class Boss3 : MonoBehaviour
         }
     }
 
-    private float GetPercentOfHealth()
+    private float GetHealthLostFraction()
     {
         // Returns the fraction of health already lost, from 0 at full health to 1 at zero health.
         // Attack counts, fire rates and cannon speed all scale up with it.
@@ -711,7 +711,7 @@ public class Boss3 : MonoBehaviour
 
         yield return new WaitForSeconds(0.4f);
 
-        int numberOfProjectiles = 4 + Mathf.RoundToInt(GetPercentOfHealth() * 10f);
+        int numberOfProjectiles = 4 + Mathf.RoundToInt(GetHealthLostFraction() * 10f);
 
         float angle = 360 / numberOfProjectiles;
 

@@ -305,9 +305,9 @@ public class Boss4 : MonoBehaviour
 	{
 		Vector3 aimDirection = -(GameManager.instance.playerAttack.transform.position - this.pinballSpawnPosition.transform.position).normalized;
 		base.transform.localScale = new Vector3((aimDirection.x >= 0f) ? -1f : 1f, 1f, 1f);
-		// GetPercentOfHealth is the share already lost, so full health gives 1 ball, 40% lost
+		// GetHealthLostFraction is the share already lost, so full health gives 1 ball, 40% lost
 		// gives floor(1.2)+1 = 2, and 70% lost gives 3, with one more in phase two.
-		int ballCount = Mathf.FloorToInt(this.GetPercentOfHealth() * 3f) + 1;
+		int ballCount = Mathf.FloorToInt(this.GetHealthLostFraction() * 3f) + 1;
 		if (this.currentPhase == 1)
 		{
 			ballCount++;
@@ -402,7 +402,7 @@ public class Boss4 : MonoBehaviour
 			{
 				// The phase-two double-shot chance grows with health lost; for example 50% lost
 				// gives 0.025, clamped to the range 0.02 to 0.05.
-				this.cannonsAll[i].secondProjectileChance = Mathf.Clamp((1f - this.GetPercentOfHealth()) * 0.05f, 0.02f, 0.05f);
+				this.cannonsAll[i].secondProjectileChance = Mathf.Clamp((1f - this.GetHealthLostFraction()) * 0.05f, 0.02f, 0.05f);
 			}
 			this.cannonsAll[i].StartShooting();
 		}
@@ -422,11 +422,11 @@ public class Boss4 : MonoBehaviour
 
 	private float SetFirePatterens()
 	{
-		float percentOfHealth = this.GetPercentOfHealth();
+		float healthLost = this.GetHealthLostFraction();
 		float result;
 		// Lower health remaining means longer cannon patterns: 0.25 or more lost gives 19 s, 0.5
 		// or more gives 14 s, 0.75 or more gives 9.3 s.
-		if (percentOfHealth < 0.25f)
+		if (healthLost < 0.25f)
 		{
 			for (int i = 0; i < this.cannonsTop.Length; i++)
 			{
@@ -447,7 +447,7 @@ public class Boss4 : MonoBehaviour
 			}
 			result = 9.3f;
 		}
-		else if (percentOfHealth < 0.5f)
+		else if (healthLost < 0.5f)
 		{
 			for (int k = 0; k < this.cannonsTop.Length; k++)
 			{
@@ -465,7 +465,7 @@ public class Boss4 : MonoBehaviour
 			}
 			result = 14f;
 		}
-		else if (percentOfHealth < 0.75f)
+		else if (healthLost < 0.75f)
 		{
 			for (int m = 0; m < this.cannonsTop.Length; m++)
 			{
@@ -579,7 +579,7 @@ public class Boss4 : MonoBehaviour
 		this.isDamagedThisFrame = false;
 	}
 
-	private float GetPercentOfHealth()
+	private float GetHealthLostFraction()
 	{
 		float num = this.health / this.maxHealth;
 		return 1f - num;
