@@ -11,13 +11,13 @@ public class AttackWavePowerUp : MonoBehaviour
         if(other.CompareTag("Player") && GameManager.instance.playerAttack.maxEnergy > GameManager.instance.playerAttack.remainingEnergy)
         {
             // Base refill of 5; with relic 54 at value 3 it becomes 8.
-            int num = 5;
+            int energyAmount = 5;
             if(GameManager.instance.runSettings.currentRelics.Contains(54))
             {
-                num += Mathf.RoundToInt(GameManager.instance.GetRelicValue(54));
+                energyAmount += Mathf.RoundToInt(GameManager.instance.GetRelicValue(54));
                 GameManager.instance.procketRelics.RelicProcked(54, 2f);
             }
-            GameManager.instance.playerAttack.ChangeEnergyAmount(num);
+            GameManager.instance.playerAttack.ChangeEnergyAmount(energyAmount);
             // Picked up only after the energy is applied, and only on the success path.
             GetComponent<PowerUpPickUp>().PickUp();
             GameManager.instance.statCounter.StatChange(14);

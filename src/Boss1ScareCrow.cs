@@ -168,13 +168,13 @@ public class Boss1ScareCrow : MonoBehaviour
     /// </summary>
     public void SpawnAttackProjectile(int handNum)
     {
-        Vector3 vector3 = particleSystem1.gameObject.transform.position;
+        Vector3 handPosition = particleSystem1.gameObject.transform.position;
         if (handNum == 2)
         {
-            vector3 = particleSystem2.gameObject.transform.position;
+            handPosition = particleSystem2.gameObject.transform.position;
         }
 
-        Vector3 difference = player.transform.position - vector3;
+        Vector3 difference = player.transform.position - handPosition;
         // flip
         if (difference.x < 0)
         {
@@ -197,18 +197,18 @@ public class Boss1ScareCrow : MonoBehaviour
         float angle = rad * Mathf.Rad2Deg;
 
         // Integer division: 45/3 gives 15 between shots, 45/1 gives 45 but only one shot is fired.
-        float startAngle = 45 / projectilesNum;
+        float angleStep = 45 / projectilesNum;
 
         for (int i = 0; i < projectilesNum; i++)
         {
-            float plusAngle = (currentPhase == 1 ? -15 : 0) + angle + startAngle * i;
+            float plusAngle = (currentPhase == 1 ? -15 : 0) + angle + angleStep * i;
             Vector3 dir = new Vector3(Mathf.Cos(plusAngle * Mathf.Deg2Rad), Mathf.Sin(plusAngle * Mathf.Deg2Rad), 0);
             // Reset each shot so GetProjectile increments it to 3, which makes every phase-two
             // hand shot blue.
             currentProjectileInt = 2;
             difference = -dir;
-            GameObject gameObject = Instantiate(GetProjectile(), vector3, Quaternion.identity);
-            gameObject.GetComponent<Rigidbody2D>().velocity = difference.normalized * 10;
+            GameObject projectile = Instantiate(GetProjectile(), handPosition, Quaternion.identity);
+            projectile.GetComponent<Rigidbody2D>().velocity = difference.normalized * 10;
         }
 
         audioSource.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
@@ -322,13 +322,13 @@ public class Boss1ScareCrow : MonoBehaviour
         {
             for (int j = 0; j < maxProjectiles; j++)
             {
-                float value = (360 / maxProjectiles) * (j + 1);
-                GameObject gameObject = Instantiate(GetProjectile(), spawnPosition, Quaternion.identity);
-                Vector3 direction = Quaternion.AngleAxis(value, Vector3.down) * Vector3.right;
+                float angle = (360 / maxProjectiles) * (j + 1);
+                GameObject projectile = Instantiate(GetProjectile(), spawnPosition, Quaternion.identity);
+                Vector3 direction = Quaternion.AngleAxis(angle, Vector3.down) * Vector3.right;
                 // Rotating around the down axis leaves the result in the XZ plane, so z is moved
                 // into y for 2D.
                 direction = new Vector3(direction.x, direction.z, 0);
-                gameObject.GetComponent<Rigidbody2D>().velocity = direction.normalized * 5;
+                projectile.GetComponent<Rigidbody2D>().velocity = direction.normalized * 5;
 
             }
             plusAngle += 360 / (maxProjectiles * 2);
@@ -551,15 +551,15 @@ public class Boss1ScareCrow : MonoBehaviour
 
 
         // Base currency of 21; relic 45 multiplies it, value 2 giving 42.
-        int num = 21;
+        int coinAmount = 21;
         if(GameManager.instance.runSettings.currentRelics.Contains(45))
         {
-            num *= Mathf.RoundToInt(GameManager.instance.GetRelicValue(45));
+            coinAmount *= Mathf.RoundToInt(GameManager.instance.GetRelicValue(45));
             GameManager.instance.procketRelics.RelicProcked(45, 2f);
         }
         // Spawn gold
         GameManager.instance.playerLevelManager.SpawnExperience(transform.position, true);
-        GameManager.instance.GetComponent<Currency>().SpawnRandomSHAIT(num, 7);
+        GameManager.instance.GetComponent<Currency>().SpawnRandomSHAIT(coinAmount, 7);
 
 
 

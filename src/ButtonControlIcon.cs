@@ -36,18 +36,18 @@ public class ButtonControlIcon : MonoBehaviour
 
     private void UpdateDisplay(PlayerInput input)
     {
-        int num = 0;
+        int bindingIndex = 0;
         string displayString;
         // Binding index 0 is used for every scheme except "Gamepad", which reads index 1, so the
         // action's bindings must be ordered that way.
         if(GameManager.instance.playerInput.currentControlScheme == "Gamepad")
         {
-            num = 1;
+            bindingIndex = 1;
         }
 
         if(actionRef)
         {
-            displayString = actionRef.action.bindings[num].ToDisplayString();
+            displayString = actionRef.action.bindings[bindingIndex].ToDisplayString();
             buttonText.text = displayString;
             // Resized after the text changes so the key frame fits the new label.
             sizeControl.UpdateSize();

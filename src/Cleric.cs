@@ -183,14 +183,14 @@ public class Cleric : MonoBehaviour
         doneReviving = false;
         float xDis = transform.position.x - enemy.transform.position.x;
 
-        bool val = true;
+        bool lookRight = true;
 
         if (xDis >= 0)
         {
-            val = false;
+            lookRight = false;
         }
 
-        LocalScale(val);
+        LocalScale(lookRight);
 
         myAnim.SetInteger("ActionNum", 2);
         body2D.velocity = Vector3.zero;

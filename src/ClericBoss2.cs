@@ -56,20 +56,20 @@ public class ClericBoss2 : EnemyBase
 		doneReviving = false;
 
 		// Turns the healer to face the boss: a positive distance means the boss is to the left.
-		float dist = transform.position.x - bossObject.transform.position.x;
+		float dx = transform.position.x - bossObject.transform.position.x;
 
-		bool signedPos = true;
-		if (dist >= 0)
+		bool lookRight = true;
+		if (dx >= 0)
         {
-			signedPos = false;
+			lookRight = false;
         }
         else
         {
-			signedPos = true;
+			lookRight = true;
 
 		}
 
-		LocalScale(signedPos);
+		LocalScale(lookRight);
 
 		myAnim.SetInteger("ActionNum", 2);
 

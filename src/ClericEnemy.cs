@@ -100,15 +100,15 @@ public class ClericEnemy : EnemyBase
         // Claiming the ally here keeps other clerics' loops from selecting the same target.
         enemy.isBeingRevived = true;
         doneReviving = false;
-        float num = transform.position.x - enemy.transform.position.x;
-        bool direction = true;
+        float dx = transform.position.x - enemy.transform.position.x;
+        bool lookRight = true;
 
-        if (num >= 0)
+        if (dx >= 0)
         {
-            direction = false;
+            lookRight = false;
         }
 
-        LocalScale(direction);
+        LocalScale(lookRight);
 
         myAnim.SetInteger("ActionNum", 2);
 
@@ -136,15 +136,15 @@ public class ClericEnemy : EnemyBase
     {
         aiPath.canMove = false;
         isMidAttack = true;
-        float num = transform.position.x - GameManager.instance.playerAttack.transform.position.x;
+        float dx = transform.position.x - GameManager.instance.playerAttack.transform.position.x;
 
-        bool direction = true;
-        if (num >= 0)
+        bool lookRight = true;
+        if (dx >= 0)
         {
-            direction = false;
+            lookRight = false;
         }
 
-        LocalScale(direction);
+        LocalScale(lookRight);
 
         myAnim.SetInteger("ActionNum", 2);
 

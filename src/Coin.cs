@@ -51,11 +51,11 @@ public class Coin : MonoBehaviour
         float time = 1f;
         // Picks a random offset up to 2 units on each axis; Lerp at rate 1 eases toward it for one
         // second, covering roughly two thirds of the distance.
-        Vector3 direction = new Vector3(Random.Range(2f, -2f), Random.Range(2f, -2f), 0);
-        direction += transform.position;
+        Vector3 target = new Vector3(Random.Range(2f, -2f), Random.Range(2f, -2f), 0);
+        target += transform.position;
             while (time > 0f)
             {
-                transform.position = Vector3.Lerp(transform.position, direction, 1 * Time.deltaTime);
+                transform.position = Vector3.Lerp(transform.position, target, 1 * Time.deltaTime);
                 time -= Time.deltaTime;
             yield return new WaitForEndOfFrame();
             }

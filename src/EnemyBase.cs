@@ -359,13 +359,13 @@ public class EnemyBase : MonoBehaviour
 
 	public void UpdateHpBar(float currentHp)
 	{
-		float minHealth = currentHp;
+		float shownHealth = currentHp;
 		// The bar never shows less than one ninth so a nearly dead enemy stays visible. The real
 		// value is still used for colour and death.
-		if (minHealth < maxHP/9)
-			minHealth = maxHP/9;
+		if (shownHealth < maxHP/9)
+			shownHealth = maxHP/9;
 
-		slider.value = minHealth;
+		slider.value = shownHealth;
 
 		// Reaching zero only hides the bar and queues the enemy for the dead list. Death itself
 		// runs from WhiteFlash or the poison and burn ticks.

@@ -91,9 +91,9 @@ public class FrostArcher : EnemyBase
 
         // Recovery grows as HP drops: at full HP it is 2.5 to 5 s, and at zero HP 3 s more, so 5.5
         // to 8 s.
-        float temp = Random.Range(2.5f, 5f);
-        temp += 3 * (1 - currentHP / maxHP);
-        yield return new WaitForSeconds(temp);
+        float recoveryTime = Random.Range(2.5f, 5f);
+        recoveryTime += 3 * (1 - currentHP / maxHP);
+        yield return new WaitForSeconds(recoveryTime);
         aiPath.canMove = true;
 
         isMidAttack = false;

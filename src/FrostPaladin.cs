@@ -106,9 +106,9 @@ public class FrostPaladin : EnemyBase
 
 
         // Recovery is 1.5 to 3.5 s at full HP and up to 3 s longer as HP falls to zero.
-        float temp = Random.Range(1.5f, 3.5f);
-        temp += 3 * (1 - currentHP / maxHP);
-        yield return new WaitForSeconds(temp);
+        float recoveryTime = Random.Range(1.5f, 3.5f);
+        recoveryTime += 3 * (1 - currentHP / maxHP);
+        yield return new WaitForSeconds(recoveryTime);
         aiPath.canMove = true;
         aiPath.canSearch = true;
         isMidAttack = false;

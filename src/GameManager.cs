@@ -1962,13 +1962,13 @@ public class GameManager : MonoBehaviour
 
         int[] unlockedIDs = new int[totel];
 
-        int add = 0;
+        int nextIndex = 0;
         for (int i = 0; i < saveLoad.unlockedRelics.Length; i++)
         {
             if (saveLoad.unlockedRelics[i] > 0)
             {
-                unlockedIDs[add] = i;
-                add++;
+                unlockedIDs[nextIndex] = i;
+                nextIndex++;
             }
         }
 
@@ -2125,12 +2125,12 @@ public class GameManager : MonoBehaviour
 
     public bool CheckOutfitId(int outfitId)
     {
-        bool isIt = false;
+        bool isSelected = false;
         if (outfitId == runSettings.selectedOutfitNum)
         {
-            isIt = true;
+            isSelected = true;
         }
-        return isIt;
+        return isSelected;
     }
 
     public IEnumerator DoubleDamage()
@@ -2516,19 +2516,19 @@ public class GameManager : MonoBehaviour
 
     public bool CheckDamageID(List<int> damageIdList, int wantedDamageID)
     {
-        bool isIt = false;
+        bool found = false;
 
         // Stops at the first match. An empty list returns false.
         for (int i = 0; i < damageIdList.Count; i++)
         {
             if (damageIdList[i] == wantedDamageID)
             {
-                isIt = true;
+                found = true;
                 break;
             }
         }
 
-        return isIt;
+        return found;
     }
 
     public List<int> availableRelicsNow = new List<int>();

@@ -115,9 +115,9 @@ public class Goon : EnemyBase
         // exact-destination mode returns once it can attack again.
         aiPath.whenCloseToDestination = CloseToDestinationMode.Stop;
         // Recovery after the 1 s pause is 1 to 2 s at full HP and up to 3 s more as HP falls.
-        float temp = Random.Range(1f, 2f);
-        temp += 3 * (1 - currentHP / maxHP);
-        yield return new WaitForSeconds(temp);
+        float recoveryTime = Random.Range(1f, 2f);
+        recoveryTime += 3 * (1 - currentHP / maxHP);
+        yield return new WaitForSeconds(recoveryTime);
         aiPath.whenCloseToDestination = CloseToDestinationMode.ContinueToExactDestination;
 
         isMidAttack = false;

@@ -6,19 +6,19 @@ using UnityEngine.UI;
 public class HueShifter : MonoBehaviour
 {
 
-	Text rend;
+	Text label;
 	public float Speed = 1f;
 	public bool rainbows;
 	
     // Start is called before the first frame update
     void Start()
     {
-        rend = GetComponent<Text>();
+        label = GetComponent<Text>();
 		
 		if(rainbows)
 		{
 			// A white vertex colour leaves the material tint unchanged.
-			rend.color = Color.white;
+			label.color = Color.white;
 			StartCoroutine("Rainbows");
 		}
     }
@@ -29,7 +29,7 @@ public class HueShifter : MonoBehaviour
 		while(rainbows)
 		{
 			 // Hue ping-pongs across 0 to 1, one sweep per 1/Speed seconds.
-			 rend.material.SetColor ("_Color", HSBColor.ToColor (new HSBColor (Mathf.PingPong (Time.time * Speed, 1), 1, 1)));
+			 label.material.SetColor ("_Color", HSBColor.ToColor (new HSBColor (Mathf.PingPong (Time.time * Speed, 1), 1, 1)));
 			 
 			 yield return null;
 		}

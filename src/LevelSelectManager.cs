@@ -698,17 +698,17 @@ public class LevelSelectManager : MonoBehaviour
                     divisionValue = 3;
                 }
                 relicHuntRoomFrequency = Mathf.RoundToInt(GameManager.instance.runSettings.dungeonLevels.Count/divisionValue);
-                int cP = relicHuntRoomFrequency;
-                while(cP < GameManager.instance.runSettings.dungeonLevels.Count - 1)
+                int roomIndex = relicHuntRoomFrequency;
+                while(roomIndex < GameManager.instance.runSettings.dungeonLevels.Count - 1)
                 {
                     // Random.Range with ints excludes the upper bound. With a divisor of 2, the
                     // range is 3 and the offset is -3 to 2.
                     int range = Mathf.RoundToInt(6/divisionValue);
                     int offSet = Random.Range(-range, range);
-                    GameManager.instance.runSettings.dungeonLevels[cP + offSet][3] = 3;
-                    GameManager.instance.runSettings.dungeonLevels[cP + offSet][4] = 0;
-                    GameManager.instance.runSettings.dungeonLevels[cP + offSet][5] = 0;
-                    cP += relicHuntRoomFrequency;
+                    GameManager.instance.runSettings.dungeonLevels[roomIndex + offSet][3] = 3;
+                    GameManager.instance.runSettings.dungeonLevels[roomIndex + offSet][4] = 0;
+                    GameManager.instance.runSettings.dungeonLevels[roomIndex + offSet][5] = 0;
+                    roomIndex += relicHuntRoomFrequency;
                 }
             }
         }
@@ -721,15 +721,15 @@ public class LevelSelectManager : MonoBehaviour
                 divisionValue = 3;
             }
             relicHuntRoomFrequency = Mathf.RoundToInt(GameManager.instance.runSettings.dungeonLevels.Count/divisionValue);
-            int cP = relicHuntRoomFrequency;
-            while(cP < GameManager.instance.runSettings.dungeonLevels.Count - 1)
+            int roomIndex = relicHuntRoomFrequency;
+            while(roomIndex < GameManager.instance.runSettings.dungeonLevels.Count - 1)
             {
                 int range = Mathf.RoundToInt(6/divisionValue);
                 int offSet = Random.Range(-range, range);
-                GameManager.instance.runSettings.dungeonLevels[cP + offSet][3] = 8;
-                GameManager.instance.runSettings.dungeonLevels[cP + offSet][4] = 0;
-                GameManager.instance.runSettings.dungeonLevels[cP + offSet][5] = 0;
-                cP += relicHuntRoomFrequency;
+                GameManager.instance.runSettings.dungeonLevels[roomIndex + offSet][3] = 8;
+                GameManager.instance.runSettings.dungeonLevels[roomIndex + offSet][4] = 0;
+                GameManager.instance.runSettings.dungeonLevels[roomIndex + offSet][5] = 0;
+                roomIndex += relicHuntRoomFrequency;
             }
         }
 

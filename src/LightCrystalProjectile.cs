@@ -245,9 +245,9 @@ public class LightCrystalProjectile : MonoBehaviour
 
     private void Bounce(Vector3 collisionNormal)
     {
-        var speed = Vector3.Reflect(lastFrameVelocity.normalized, collisionNormal);
+        var direction = Vector3.Reflect(lastFrameVelocity.normalized, collisionNormal);
         // The speed is always clamped to 5 for any non-zero direction. A stored velocity of zero
         // gives a velocity of zero.
-        this.body2D.velocity = Vector3.ClampMagnitude(speed * 1000, 5);
+        this.body2D.velocity = Vector3.ClampMagnitude(direction * 1000, 5);
     }
 }

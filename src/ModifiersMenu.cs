@@ -69,7 +69,7 @@ public class ModifiersMenu : MonoBehaviour
     {
         int addition = 0;
         int counter = 0;
-        int add = 20;
+        int step = 20;
         for(int i = 0; i < this.negativeModifiersOrder.Length; i++)
         {
             if(GameManager.instance.saveLoad.unlockedRelics[this.negativeModifiersOrder[i]] > 0)
@@ -77,8 +77,8 @@ public class ModifiersMenu : MonoBehaviour
                 counter++;
                 if(counter % 2 == 0)
                 {
-                    addition += add;
-                    add += 10;
+                    addition += step;
+                    step += 10;
                 }
             }
         }

@@ -31,12 +31,12 @@ public class PinballPillar : MonoBehaviour
 
     public void FireBullets()
     {
-        int loop = 24;
+        int bulletCount = 24;
         // Integer division: 360 / 24 = 15, so 24 bullets 15 degrees apart cover the full circle.
-        float num = 360 / loop;
-        for (int i = 0; i < loop; i++)
+        float angleStep = 360 / bulletCount;
+        for (int i = 0; i < bulletCount; i++)
         {
-            float angle = num * i * Mathf.Deg2Rad;
+            float angle = angleStep * i * Mathf.Deg2Rad;
             Vector3 bulletDir = -new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0);
             
             // Bullets spawn 0.75 above the pillar, 0.25 out along their direction, and move at

@@ -72,15 +72,15 @@ public class PlayerLevelManager : MonoBehaviour
 
     private void SetMaxXpPerLevel()
     {
-        int temp = 45;
+        int xpPerLevel = 45;
         if (GameManager.instance.runSettings.currentRelics.Contains(246))
         {
-            temp = 60;
+            xpPerLevel = 60;
         }
 
 
         // Example: level 3 needs 100 + 45 * 3 = 235 XP, or 280 with relic 246.
-        maxXpForLevel = 100 + temp * GameManager.instance.runSettings.currentPlayerLevel;
+        maxXpForLevel = 100 + xpPerLevel * GameManager.instance.runSettings.currentPlayerLevel;
         xpBar.maxValue = maxXpForLevel;
     }
 

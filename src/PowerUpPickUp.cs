@@ -23,11 +23,11 @@ public class PowerUpPickUp : MonoBehaviour
         float time = 1f;
         // Drifts toward a random point within 2 units for one second, covering only part of the
         // way because the lerp eases.
-        var direction = new Vector3(Random.Range(2f,-2f),Random.Range(2f,-2f),0f);
-        direction += transform.position;
+        var target = new Vector3(Random.Range(2f,-2f),Random.Range(2f,-2f),0f);
+        target += transform.position;
         while (time > 0)
         {
-            transform.position = Vector3.Lerp(transform.position, direction, 1 * Time.deltaTime);
+            transform.position = Vector3.Lerp(transform.position, target, 1 * Time.deltaTime);
             time -= Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }

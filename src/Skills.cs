@@ -376,27 +376,27 @@ public class Skills : MonoBehaviour
         SetCooldown(slotSkillNums[0], 0);
 
         // Next free gem slot, 1 or 2.
-        int currentCooldown = 1;
+        int nextSlot = 1;
 
         // k counts gem entries read, not gems placed. Only the first two entries are looked at,
         // and an empty (-1) entry still uses one of the two.
         int k = 0;
 
-        foreach (int num in GameManager.instance.runSettings.equipedGems)
+        foreach (int gemId in GameManager.instance.runSettings.equipedGems)
         {
-            if (num > -1 && k < 2)
+            if (gemId > -1 && k < 2)
             {
-                slotSkillNums[currentCooldown] = num;
-                skillIcons[currentCooldown].sprite = skillIconSprites[num];
-                SetCooldown(num, currentCooldown);
-                currentCooldown++;
+                slotSkillNums[nextSlot] = gemId;
+                skillIcons[nextSlot].sprite = skillIconSprites[gemId];
+                SetCooldown(gemId, nextSlot);
+                nextSlot++;
             }
             k++;
         }
 
         // Buttons for slots with no gem are hidden. Their slotSkillNums stay -1, so Update ignores
         // their input.
-        for (int i = currentCooldown; i < buttonImages.Length; i++)
+        for (int i = nextSlot; i < buttonImages.Length; i++)
         {
             buttonImages[i].gameObject.SetActive(false);
         }

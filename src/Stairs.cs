@@ -468,20 +468,20 @@ public class Stairs : MonoBehaviour
         }
         yield return new WaitForSeconds(1);
         int prevNum = 0;
-        int num = 0;
+        int pillarIndex = 0;
         for (int i = 0; i < 12; i++)
         {
             // Never strikes the same pillar twice in a row when there are two or more; with zero
             // pillars the index lookup would fail.
             do
             {
-                num = Random.Range(0, pillarList.Count);
-            }while(prevNum == num && pillarList.Count > 1);
-            prevNum = num;
+                pillarIndex = Random.Range(0, pillarList.Count);
+            }while(prevNum == pillarIndex && pillarList.Count > 1);
+            prevNum = pillarIndex;
             
-            pillarList[num].myAnim.SetInteger("ActionNum", 2);
+            pillarList[pillarIndex].myAnim.SetInteger("ActionNum", 2);
             yield return new WaitForSeconds(.1f);
-            pillarList[num].myAnim.SetInteger("ActionNum", 1);
+            pillarList[pillarIndex].myAnim.SetInteger("ActionNum", 1);
             yield return new WaitForSeconds(.4f);
         }
 

@@ -78,26 +78,26 @@ public class UnlockNewThings : MonoBehaviour
         {
             var textBox = Instantiate(newThingTextObject, allItemContainer.transform);
             string[] description;
-            int num = newThingsNoRelics[i];
+            int thingId = newThingsNoRelics[i];
             // Largest range is checked first because every outfit ID also exceeds 9999. For
             // example, 100003 gives outfit 3, 10002 gives gem 2 and 1004 gives room type 4.
-            if (num > 99999)
+            if (thingId > 99999)
             {
-                num = num % 100000;
-                textBox.text = "- " + LocalizationManager.Localize("Additional.NewStuffNewOutfit") + ": <color=#68D648>" + LocalizationManager.Localize(outfitNames[num])+ "</color>";
+                thingId = thingId % 100000;
+                textBox.text = "- " + LocalizationManager.Localize("Additional.NewStuffNewOutfit") + ": <color=#68D648>" + LocalizationManager.Localize(outfitNames[thingId])+ "</color>";
             }
-            else if (num > 9999)
+            else if (thingId > 9999)
             {
-                num = num % 10000;
+                thingId = thingId % 10000;
                 // The first line of the gem's description text is used as the localization key for
                 // its name.
-                description = GameManager.instance.gemDescriptionsAndUpgrades[num].Split('\n', System.StringSplitOptions.None);
+                description = GameManager.instance.gemDescriptionsAndUpgrades[thingId].Split('\n', System.StringSplitOptions.None);
                 textBox.text = "- " + LocalizationManager.Localize("Additional.NewStuffNewPowerGem") + ": <color=#68D648>" + LocalizationManager.Localize(description[0])+ "</color>";
             }
-            else if (num > 999)
+            else if (thingId > 999)
             {
-                num = num % 1000;
-                textBox.text = "- " + LocalizationManager.Localize("Additional.NewStuffNewRoomType") + ": <color=#68D648>" + LocalizationManager.Localize(roomTypeNames[num])+ "</color>";
+                thingId = thingId % 1000;
+                textBox.text = "- " + LocalizationManager.Localize("Additional.NewStuffNewRoomType") + ": <color=#68D648>" + LocalizationManager.Localize(roomTypeNames[thingId])+ "</color>";
             }
             NewUnlockSound();
             yield return new WaitForSeconds(0.8f);
@@ -127,12 +127,12 @@ public class UnlockNewThings : MonoBehaviour
         }
         for (int i = 0; i < newModifiers.Count; i++)
         {
-            int num = newModifiers[i];
+            int relicId = newModifiers[i];
             GameObject newRelic = Instantiate(relicPrefab, relicsContainer2.transform);
-            newRelic.GetComponentInChildren<RelicPauseMenuElement>().relicID = num;
-            // Marks the relic unlocked in save data as it is shown. num must be a valid index into
+            newRelic.GetComponentInChildren<RelicPauseMenuElement>().relicID = relicId;
+            // Marks the relic unlocked in save data as it is shown. relicId must be a valid index into
             // unlockedRelics.
-            GameManager.instance.saveLoad.unlockedRelics[num] = 1;
+            GameManager.instance.saveLoad.unlockedRelics[relicId] = 1;
             relicsContainer2.GetComponent<GridLayoutGroup>().enabled = true;
             audioSource.PlayOneShot(clickSound);
             yield return new WaitForSeconds(0.2f);
@@ -150,10 +150,10 @@ public class UnlockNewThings : MonoBehaviour
         }
         for (int i = 0; i < newRelics.Count; i++)
         {
-            int num = newRelics[i];
+            int relicId = newRelics[i];
             GameObject newRelic = Instantiate(relicPrefab, relicsContainer.transform);
-            newRelic.GetComponentInChildren<RelicPauseMenuElement>().relicID = num;
-            GameManager.instance.saveLoad.unlockedRelics[num] = 1;
+            newRelic.GetComponentInChildren<RelicPauseMenuElement>().relicID = relicId;
+            GameManager.instance.saveLoad.unlockedRelics[relicId] = 1;
             relicsContainer.GetComponent<GridLayoutGroup>().enabled = true;
             audioSource.PlayOneShot(clickSound);
             yield return new WaitForSeconds(0.2f);
