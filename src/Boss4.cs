@@ -374,8 +374,7 @@ public class Boss4 : MonoBehaviour
 			}
 			this.myAnim.SetInteger("ActionNum", 0);
 			yield return new WaitForSeconds(coolDown);
-			int num = cyclesHolder;
-			cyclesHolder = num + 1;
+			cyclesHolder++;
 		}
 	}
 
@@ -581,8 +580,7 @@ public class Boss4 : MonoBehaviour
 
 	private float GetHealthLostFraction()
 	{
-		float num = this.health / this.maxHealth;
-		return 1f - num;
+		return 1f - this.health / this.maxHealth;
 	}
 
 	private void TriggerVulnerability()

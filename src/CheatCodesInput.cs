@@ -98,9 +98,8 @@ public class CheatCodesInput : MonoBehaviour {
             textPart[1] = inputField.text.Substring(10);
         }
 
-        int num;
         // TryParse only validates the input. The value is parsed again on the next line.
-        if (textPart[0] == "nextrelic" && textPart[1].Length == 3 && int.TryParse(textPart[1], out num)) {
+        if (textPart[0] == "nextrelic" && textPart[1].Length == 3 && int.TryParse(textPart[1], out _)) {
             int relicNum = int.Parse(textPart[1]);
             // The bound here is Length - 1, so the last relic index is refused. GainRelic accepts
             // the full range.
@@ -139,8 +138,7 @@ public class CheatCodesInput : MonoBehaviour {
             textPart[1] = inputField.text.Substring(6);
         }
 
-        int num;
-        if (textPart[0] == "relic" && textPart[1].Length == 3 && int.TryParse(textPart[1], out num)) {
+        if (textPart[0] == "relic" && textPart[1].Length == 3 && int.TryParse(textPart[1], out _)) {
             int relicNum = int.Parse(textPart[1]);
             // A relic the run already holds is refused, so it is never added twice.
             if (relicNum < GameManager.instance.relicSprites.Length && !GameManager.instance.runSettings.currentRelics.Contains(relicNum)) {

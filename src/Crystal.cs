@@ -83,9 +83,7 @@ public class Crystal : MonoBehaviour
 				int coinAmount = UnityEngine.Random.Range(-4, 3);
 				if (coinAmount > 0)
 				{
-					Currency component = GameManager.instance.GetComponent<Currency>();
-					Vector3 position = base.transform.position;
-					component.SpawnCoins(position, coinAmount);
+					GameManager.instance.GetComponent<Currency>().SpawnCoins(base.transform.position, coinAmount);
 				}
 				GameManager.instance.statCounter.StatChange(57, 1);
 			}

@@ -402,10 +402,9 @@ public class EnemyBase : MonoBehaviour
 		if (GameManager.instance.runSettings.currentRelics.Contains(198) && currentHP <= maxHP * GameManager.instance.GetRelicValue(198) * 0.01f)										// relic second wind
 		{
 			float damage = currentHP * 1.1f;
-			Vector3 v = Vector3.zero;
 			List<int> l = new List<int>();
 			l.Add(1);
-			Hit(damage, v, l, false);
+			Hit(damage, Vector3.zero, l, false);
 			GameManager.instance.procketRelics.RelicProcked(198, 2);
 		}
 	}
@@ -1312,11 +1311,9 @@ public class EnemyBase : MonoBehaviour
 		// in Hit, restart WhiteFlash and stagger the enemy once per second.
 		while (burnDutaion > 0 && isAlive)
 		{
-			float d = damage;
-			Vector3 v = Vector3.zero;
 			List<int> l = new List<int>();
 			l.Add(0);
-			Hit(d, v, l, false);
+			Hit(damage, Vector3.zero, l, false);
 			UpdateHpBar(currentHP);
 
 			if (currentHP <= 0 && isAlive)
