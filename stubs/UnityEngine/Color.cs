@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (UnityEngine), written from what src/ calls.
+// Stand-in for Unity's colour types (UnityEngine: Color, Color32, Gradient), written from what src/ calls.
 using System;
 using System.Globalization;
 
