@@ -245,7 +245,7 @@ public class Boss4 : MonoBehaviour
 		float angleStep = 360 / bulletCount;
 		for (int i = 0; i < bulletCount; i++)
 		{
-			float f = angleStep * i * 0.017453292f;
+			float f = angleStep * i * Mathf.Deg2Rad;
 			Vector3 direction = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
 			Rigidbody2D bulletBody = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.bombSpawnPosition.transform.position + Vector3.up * 0.75f + direction * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
 			bulletBody.velocity = direction * 6f;
@@ -314,11 +314,11 @@ public class Boss4 : MonoBehaviour
 		}
 		// Several balls fan across 60 degrees centred on the aim; for 3 balls that is -30, 0 and
 		// +30 degrees.
-		float firstAngle = Mathf.Atan2(aimDirection.y, aimDirection.x) * 57.29578f + ((ballCount <= 1) ? 0 : -30);
+		float firstAngle = Mathf.Atan2(aimDirection.y, aimDirection.x) * Mathf.Rad2Deg + ((ballCount <= 1) ? 0 : -30);
 		float angleStep = (ballCount <= 1) ? 0f : (60f / (ballCount - 1));
 		for (int i = 0; i < ballCount; i++)
 		{
-			float f = (firstAngle + angleStep * i) * 0.017453292f;
+			float f = (firstAngle + angleStep * i) * Mathf.Deg2Rad;
 			Vector3 direction = new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
 			GameObject pinball = UnityEngine.Object.Instantiate<GameObject>(this.ballPrefab, this.pinballSpawnPosition.transform.position + direction * 0.25f, Quaternion.identity);
 			pinball.GetComponent<Rigidbody2D>().velocity = direction * 7f;
@@ -386,7 +386,7 @@ public class Boss4 : MonoBehaviour
 		float angleStep = 360 / bulletCount;
 		for (int i = 0; i < bulletCount; i++)
 		{
-			float f = angleStep * i * 0.017453292f;
+			float f = angleStep * i * Mathf.Deg2Rad;
 			Vector3 direction = -new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f);
 			Rigidbody2D bulletBody = UnityEngine.Object.Instantiate<GameObject>(this.bulletPrefab, this.groundSlamSpawnPosition.transform.position + Vector3.up * 0.75f + direction * 0.25f, Quaternion.identity).GetComponent<Rigidbody2D>();
 			bulletBody.velocity = direction * 6f;

@@ -78,7 +78,7 @@ public class BulletDungeon4 : MonoBehaviour
         for (int i = 0; i < bullets; i++)
         {
             // 0.017453292 converts degrees to radians; with 8 bullets the step is 45 degrees.
-            float projectileDirXposition = (angleStep * i * 0.017453292f);
+            float projectileDirXposition = (angleStep * i * Mathf.Deg2Rad);
             Vector3 projectileVector = -new Vector3(Mathf.Cos(projectileDirXposition), Mathf.Sin(projectileDirXposition), 0);
             GameObject newBullet = Instantiate(splitBullet, transform.position + Vector3.up * .75f + projectileVector * 0.25f, Quaternion.identity);
             newBullet.GetComponent<Rigidbody2D>().velocity = projectileVector * 4.5f;
