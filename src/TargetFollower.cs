@@ -7,12 +7,6 @@ public class TargetFollower : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		// An empty array returns early, so the division by the length below never runs with zero.
-		if(targets.Length == 0)
-		{
-			return;
-		}
-		
 		Vector3 position = Vector3.zero;
 		int count = 0;
 		for(int i = 0; i < targets.Length; i++)
@@ -23,6 +17,7 @@ public class TargetFollower : MonoBehaviour
 				count++;
 			}
 		}
+		// An empty array, or one with no assigned target, leaves the follower where it is.
 		if(count == 0)
 		{
 			return;
