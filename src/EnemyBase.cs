@@ -127,8 +127,8 @@ public class EnemyBase : MonoBehaviour
 		startSpeed = aiPath.speed;
 		
 		// Health grows 200× faster than size. A scaleSize of 1.1 gives maxHP × 21, and 1.5 gives
-		// maxHP × 101; a scale below 1 can push maxHP to zero or below.
-		maxHP += maxHP * (scaleSize - 1) * 200;						// adjust health
+		// maxHP × 101; a scale below 1 keeps the base maxHP.
+		maxHP += maxHP * Mathf.Max(scaleSize - 1, 0) * 200;						// adjust health
 	
 		// adjust enemy type
 		if (scaleSize > 1.5f)
@@ -1359,6 +1359,7 @@ public class EnemyBase : MonoBehaviour
 		if (burnCoroutine != null)
 			StopCoroutine(burnCoroutine);
 		isBurning = false;
+		burnDutaion = 0;
 
 		if (fearCoroutine != null)
 			StopCoroutine(fearCoroutine);

@@ -337,6 +337,13 @@ public class EnemyTests : EngineTest
         Assert.Contains(enemy, gm.enemyListIsDying);
         Engine.Seconds(1.1f);
         Assert.Contains(enemy, gm.enemyListDead);
+
+        // a prefab scaled below one keeps its base health and can still be hurt
+        gm.shovelPeasant.GetComponent<ShovelEnemy>().scaleSize = 0.9f;
+        var small = Spawn<ShovelEnemy>(1, new Vector3(6, 0, 0));
+        Assert.Equal(30, small.maxHP);
+        Strike(small, 12);
+        Assert.Equal(18, small.currentHP);
         NoErrors();
     }
 
@@ -371,6 +378,18 @@ public class EnemyTests : EngineTest
 
         Strike(plain, 0);                                      // a hit with no damage is ignored
         Assert.Equal(90, plain.currentHP);
+
+        // killed while burning and revived, it burns again on the next fire hit
+        Engine.Seconds(1f);
+        Strike(plain, 5, 10);
+        Kill(plain);
+        plain.Revive();
+        Assert.True(Engine.RunUntil(() => plain.isAlive, 600));
+        Strike(plain, 5, 10);
+        Assert.True(plain.statusEffectIcons[2].activeSelf);
+        Engine.Seconds(4f);
+        Assert.Equal(55, plain.currentHP);
+        Assert.False(plain.isBurning);
         NoErrors();
     }
 
@@ -491,6 +510,17 @@ public class EnemyTests : EngineTest
         Assert.True(Engine.RunUntil(() => archer.isBeingRevived, 600));
         Assert.True(cleric.reviveBeam.emission.enabled);
         Assert.Same(archer.transform, cleric.particleSeek.target);
+        // a beam particle that reaches the archer stops there and keeps the on-target lifetime
+        var seek = cleric.particleSeek;
+        seek.reactOnTargetReached = seek.stopParticleOnTarget = true;
+        seek.destroyDistance = 0.5f;
+        seek.remainingParticleLifetimeOnTarget = 0.2f;
+        var particle = new ParticleSystem.Particle { position = seek.transform.InverseTransformPoint(archer.transform.position), startLifetime = 3, remainingLifetime = 1 };
+        cleric.reviveBeam.SetParticles(new[] { particle }, 1);
+        Frames(1);
+        var particles = new ParticleSystem.Particle[1];
+        cleric.reviveBeam.GetParticles(particles);
+        Assert.Equal((Vector3.zero, 0.2f), (particles[0].velocity, particles[0].remainingLifetime));
         Assert.True(Engine.RunUntil(() => archer.isAlive, 600));
         Assert.Equal(archer.maxHP, archer.currentHP);
         Assert.DoesNotContain(archer, gm.enemyListDead);
