@@ -13,9 +13,9 @@ public class CollectableCloset : MonoBehaviour {
 
         if (GameManager.instance.runSettings.currentRelics.Contains(144)) {
 
-            // The loop runs once per point of the relic's rounded value. remainingCollectablesList
-            // needs at least that many entries.
-            for (int i = 0; i < Mathf.RoundToInt(GameManager.instance.GetRelicValue(144)); i++) {
+            // The loop runs once per point of the relic's rounded value, for at most as many
+            // leftovers as remainingCollectablesList holds.
+            for (int i = 0; i < Mathf.Min(Mathf.RoundToInt(GameManager.instance.GetRelicValue(144)), GameManager.instance.runSettings.remainingCollectablesList.Count); i++) {
                 // In GM_Traps, pickups spawn within a few units of the player instead of at a
                 // random walkable tile.
                 if (SceneManager.GetActiveScene().name == "GM_Traps") {

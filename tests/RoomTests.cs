@@ -796,10 +796,11 @@ public class RoomTests : EngineTest
     {
         var gm = Manager();
         gm.runSettings.currentRelics.Add(144);
-        Scene(gm);
+        gm.relicNormalValues[144] = 3;
+        Scene(gm);                                              // no leftovers yet
         var stairs = NewStairs();
         Frames(1);
-        gm.relicNormalValues[144] = 3;
+        Assert.Equal(0, gm.collectableCloset.transform.childCount);
         foreach (var left in new[] { gm.energyDrop, gm.powerUpManager.soulHealthDrop, gm.powerUpManager.temporaryHealthDrop })
             Object.Instantiate(left, Vector3.zero, Quaternion.identity, gm.collectableCloset.transform);
         ClearAndTakeStairs(stairs);
@@ -812,6 +813,7 @@ public class RoomTests : EngineTest
         Assert.Equal(new[] { "EnergyDrop(Clone)", "SoulHealthDrop1(Clone)", "TemporaryHealthDrop1(Clone)" },
             gm.collectableCloset.transform.Cast<Transform>().Select(t => t.name));
         Assert.Contains(144, gm.procketRelics.currentProckedRelics);
+        NoErrors();
     }
 
     [Fact]
