@@ -27,9 +27,9 @@ public class SpriteRandomer : MonoBehaviour
         }
 
         if(sprites.Length != 0) {
-            // Reseeds Unity's global random generator from the clock, which affects every other
-            // use of Random.
-            Random.seed = (int)System.DateTime.Now.Ticks;
+            // Reseeds Unity's global random generator from the clock and this object's ID, so
+            // objects that start in the same frame differ; this affects every other use of Random.
+            Random.seed = (int)System.DateTime.Now.Ticks + GetInstanceID();
             spriteRenderer.sprite = sprites[Random.Range(0, sprites.Length)];
         }
 
